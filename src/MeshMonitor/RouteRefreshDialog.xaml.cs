@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using STP = Garlatix.Landerex.LanderexTagProgress;
+using STCD = Garlatix.Landerex.LanderexTagProgressControlData;
+using SWH = Garlatix.Landerex.LanderexWrapperHelper;
+
+
+namespace Garlatix.MeshMonitor
+{
+    /// <summary>
+    /// Interaction logic for RouteRefreshDialog.xaml
+    /// </summary>
+    public partial class RouteRefreshDialog : Dialog
+    {
+        public RouteRefreshDialog(RouteRefreshDialogModel model)
+        {
+            // The DataContext is set before InitializeComponent so that XAML bindings resolve
+            // against the model from the first load.
+            this.DataContext = model;
+
+            InitializeComponent();
+
+            // A title the caller sets after construction replaces this one.
+            Title = App.Title;
+        }
+    }
+}
