@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Net;
 
@@ -375,6 +376,36 @@ namespace Garlatix.Landerex
 			: base(tagsId, capability, dataSize, data)
 		{
 			this.TagData = null;
+		}
+	}
+
+	/// <summary>
+	/// Set request payload of one tag: the wire bytes of its settings, in list order.
+	/// </summary>
+	public class LanderexSetData : LanderexTagsData
+	{
+		private List<LanderexConfigData> _configs;
+
+		public IList<LanderexConfigData> ConfigList { get { return _configs; } }
+
+		public LanderexSetData(LanderexTagsId tagsId, IEnumerable<LanderexConfigData> configs)
+			: this(tagsId, new List<LanderexConfigData>(configs))
+		{
+		}
+
+		private LanderexSetData(LanderexTagsId tagsId, List<LanderexConfigData> configs)
+			: base(tagsId, 0, (UInt32)configs.Sum(config => 8 + config.DataLength), null)
+		{
+			this._configs = configs;
+		}
+
+		/// <summary>
+		/// Each setting as GetBinaryBytes lays it out (6-byte ID, 2-byte big-endian length, data),
+		/// joined in list order; its length equals DataSize.
+		/// </summary>
+		public byte[] GetBinaryData()
+		{
+			return _configs.SelectMany(config => config.GetBinaryBytes()).ToArray();
 		}
 	}
 

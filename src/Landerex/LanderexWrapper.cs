@@ -1957,10 +1957,10 @@ namespace Garlatix.Landerex
         /// <summary>
         /// Sxsp通信に使用するソケットを生成します。
         /// </summary>
-        /// <param name="isTcp"></param>
+        /// <param name="asyncmode">true: TCP (connects asynchronously and reports TcpConnected), false: UDP</param>
         /// <returns>実行結果</returns>
         /// <remarks>-#　使用しなくなったソケットは<see cref="CloseSocket"/>でクローズしてください</remarks>
-        public LanderexSocket CreateSocket(bool isTcp)
+        public LanderexSocket CreateSocket(bool asyncmode)
         {
             var hwndWnd = new MessageWindow(this, ReceiveId, EventId)
             {
@@ -1979,7 +1979,7 @@ namespace Garlatix.Landerex
             var hwnd = (PresentationSource.FromVisual(hwndWnd) as HwndSource).Handle;
             // The byte 1 selects TCP and 0 selects UDP. A zero handle means the open failed. The
             // window is not closed in that case.
-            var sock = LanderexSocketOpen((byte)(isTcp ? 1 : 0), hwnd, ReceiveId, EventId);
+            var sock = LanderexSocketOpen((byte)(asyncmode ? 1 : 0), hwnd, ReceiveId, EventId);
             if (sock == IntPtr.Zero)
             {
                 return null;

@@ -517,7 +517,7 @@ namespace Garlatix.MeshMonitor
                     if (string.Compare(_device.EthernetAddress, hostid) == 0)
                     {
                         TimerStop();
-                        if (_auth.AuthResponse.ResponseCode == LanderexDefines.ResponseCode.Success)
+                        if (_auth.AuthResponse.ResponseCode == LanderexDefines.ResponseErrorCode.Success)
                         {
                             if (!string.IsNullOrEmpty(_currentPassword))
                             {

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Windows.Media;
-using Garlatix.ColorConverters;
 
 namespace Garlatix.MeshMonitor
 {

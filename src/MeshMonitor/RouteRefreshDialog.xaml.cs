@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using STP = Garlatix.Landerex.LanderexTagProgress;
-using STCD = Garlatix.Landerex.LanderexTagProgressControlData;
-using SWH = Garlatix.Landerex.LanderexWrapperHelper;
 
 
 namespace Garlatix.MeshMonitor

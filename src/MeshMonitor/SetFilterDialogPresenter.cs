@@ -388,7 +388,7 @@ namespace Garlatix.MeshMonitor
 					macAddress = data.HostId.ToMacAddressString();
 
 
-					if(data.ControlResponse.ResponseCode == LanderexDefines.ControlResponseCode.Success)
+					if(data.ControlResponse.ResponseCode == LanderexDefines.ResponseErrorCode.Success)
 					{
 						if(string.Compare(macAddress, sourceMac) == 0)
 						{
@@ -418,7 +418,7 @@ namespace Garlatix.MeshMonitor
 					var data = args.Response;
 					macAddress = data.HostId.ToMacAddressString();
 
-					if(data.ControlResponse.ResponseCode == LanderexDefines.ControlResponseCode.Success)
+					if(data.ControlResponse.ResponseCode == LanderexDefines.ResponseErrorCode.Success)
 					{
 						if(string.Compare(macAddress, sourceMac) == 0)
 						{
