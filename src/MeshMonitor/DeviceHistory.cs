@@ -128,9 +128,16 @@ namespace Garlatix.MeshMonitor
         /// <summary>
         /// WDSDeviceHistory クラスのインスタンスを生成します。
         /// </summary>
-        public WDSDeviceHistory(Device device, DeviceInfo deviceInfo, LanderexTagNetMeshAmcRoot rootAPInfo, LanderexTagNetMeshAmcConnection connection24, LanderexTagNetMeshAmcConnection connection5, LanderexTagNetMeshAmcChildren children24, LanderexTagNetMeshAmcChildren children5, List<WirelessLanInfo> othersList)
+        public WDSDeviceHistory(Device device, DeviceInfo deviceInfo, LanderexTagNetMeshAmcRoot rootAPInfo, LanderexTagNetMeshAmcConnection connection24, LanderexTagNetMeshAmcConnection connection5, LanderexTagNetMeshAmcChildren children24, LanderexTagNetMeshAmcChildren children5, List<WirelessLanInfo> othersList,
+            WirelessModuleInfo wirelessModuleInfo24, WirelessModuleInfo wirelessModuleInfo5, WirelessLanInfo vapAp24, WirelessLanInfo vapAp5, WirelessLanInfo vapSta24, WirelessLanInfo vapSta5)
             : base(device, deviceInfo)
         {
+            this.WirelessModuleInfo24 = wirelessModuleInfo24;
+            this.WirelessModuleInfo5 = wirelessModuleInfo5;
+            this.VapAp24 = vapAp24;
+            this.VapAp5 = vapAp5;
+            this.VapSta24 = vapSta24;
+            this.VapSta5 = vapSta5;
             // Device and DeviceInfo are already set by the base constructor.
             this.RootAPInfo = rootAPInfo;
             this.Connection24 = connection24;

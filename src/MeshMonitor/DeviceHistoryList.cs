@@ -163,6 +163,16 @@ namespace Garlatix.MeshMonitor
         /// <summary>取得した 他ルート AP の無線LAN情報の一覧を取得または設定します。</summary>
         public List<List<WirelessLanInfo>> OthersVapList { get; private set; }
 
+        /// <summary>取得した 無線モジュール情報の一覧 2.4GHz / 5GHz を取得します。</summary>
+        public IList<WirelessModuleInfo> HalList_24 { get; private set; }
+        public IList<WirelessModuleInfo> HalList_5 { get; private set; }
+
+        /// <summary>取得した 無線LAN(VAP AP / VAP STA) 情報の一覧 2.4GHz / 5GHz を取得します。</summary>
+        public IList<WirelessLanInfo> VapApList_24 { get; private set; }
+        public IList<WirelessLanInfo> VapApList_5 { get; private set; }
+        public IList<WirelessLanInfo> VapStaList_24 { get; private set; }
+        public IList<WirelessLanInfo> VapStaList_5 { get; private set; }
+
         /// <summary>
         /// WDSDeviceHitory クラスのインスタンスを生成します。
         /// </summary>
@@ -173,8 +183,20 @@ namespace Garlatix.MeshMonitor
             IList<LanderexTagNetMeshAmcConnection> connectList5,
             IList<LanderexTagNetMeshAmcChildren> childList24,
             IList<LanderexTagNetMeshAmcChildren> childList5,
-            List<List<WirelessLanInfo>> othersVapList) : base(device, deviceInfoList)
+            List<List<WirelessLanInfo>> othersVapList,
+            IList<WirelessModuleInfo> halList24,
+            IList<WirelessModuleInfo> halList5,
+            IList<WirelessLanInfo> vapApList24,
+            IList<WirelessLanInfo> vapApList5,
+            IList<WirelessLanInfo> vapStaList24,
+            IList<WirelessLanInfo> vapStaList5) : base(device, deviceInfoList)
         {
+            this.HalList_24 = halList24;
+            this.HalList_5 = halList5;
+            this.VapApList_24 = vapApList24;
+            this.VapApList_5 = vapApList5;
+            this.VapStaList_24 = vapStaList24;
+            this.VapStaList_5 = vapStaList5;
             // The 2.4 GHz and 5 GHz lists are stored separately, and nothing here requires them to
             // have matching lengths. OthersVapList is a list of lists and is stored as given.
             this.RootAPInfoList = rootAPInfoList;
