@@ -24,11 +24,16 @@ namespace Garlatix.Landerex.ServiceController
 		/// Mesh for a mesh device, DWDS for an AMC (WDS) device.
 		/// </summary>
 		public LanderexDefines.SpecialFunction Function { get; private set; }
+		/// <summary>
+		/// Whether the device answered when this record was read.
+		/// </summary>
+		public DeviceState State { get; private set; }
 		public DateTime GetTime { get; private set; }
 
 		public DeviceInfo(byte[] ethernetAddress, string ipAddress, LanderexTagSysInfoMac infoMac, uint properties,
-			LanderexDefines.SpecialFunction function, DateTime getTime)
+			LanderexDefines.SpecialFunction function, DeviceState state, DateTime getTime)
 		{
+			this.State = state;
 			this.EthernetAddress = ethernetAddress;
 			this.IpAddress = ipAddress;
 			this.InfoMac = infoMac;
@@ -36,5 +41,23 @@ namespace Garlatix.Landerex.ServiceController
 			this.Function = function;
 			this.GetTime = getTime;
 		}
+
+		/// <summary>
+		/// The same device read again, at time and in state.
+		/// </summary>
+		public DeviceInfo At(DateTime time, DeviceState state)
+		{
+			return new DeviceInfo(EthernetAddress, IpAddress, InfoMac, Properties, Function, state, time);
+		}
+	}
+
+	/// <summary>
+	/// Whether a device answered the service.
+	/// </summary>
+	public enum DeviceState
+	{
+		Found,
+		Lost,
+		Error,
 	}
 }

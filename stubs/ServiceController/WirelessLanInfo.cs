@@ -12,16 +12,23 @@ namespace Garlatix.Landerex.ServiceController
 	{
 		public LanderexTagIfVapInfo VapInfo { get; private set; }
 		public LanderexTagNetMeshInfo MeshInfo { get; private set; }
+		public WirelessBand Band { get; private set; }
 		/// <summary>
 		/// The time of the poll that read it.
 		/// </summary>
 		public DateTime? GetTime { get; private set; }
 
-		public WirelessLanInfo(LanderexTagIfVapInfo vapInfo, LanderexTagNetMeshInfo meshInfo, DateTime? getTime)
+		public WirelessLanInfo(LanderexTagIfVapInfo vapInfo, LanderexTagNetMeshInfo meshInfo, WirelessBand band, DateTime? getTime)
 		{
 			this.VapInfo = vapInfo;
 			this.MeshInfo = meshInfo;
+			this.Band = band;
 			this.GetTime = getTime;
+		}
+
+		public WirelessLanInfo At(DateTime time)
+		{
+			return new WirelessLanInfo(VapInfo, MeshInfo, Band, time);
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Garlatix.MeshMonitor.Tests
 
 		static WirelessModuleInfo Hal(byte last, LanderexDefines.IEEE80211ModeType mode, LanderexDefines.ChannelWidhtType width, DateTime? time = null)
 		{
-			return new WirelessModuleInfo(new LanderexTagIfHalInfo(new LanderexTagsId(0x200201, 1), null, Wlan(last), mode, width), time);
+			return new WirelessModuleInfo(new LanderexTagIfHalInfo(new LanderexTagsId(0x200201, 1), null, Wlan(last), mode, width), WirelessBand.Band24, time);
 		}
 
 		static LanderexMeshConnection Link(byte peer, uint metrics, sbyte rssi, bool filtered = false)
@@ -145,7 +145,7 @@ namespace Garlatix.MeshMonitor.Tests
 		[Fact]
 		public void DeviceTypeFollowsInfoMobileAndAccessPointRules()
 		{
-			var info = new DeviceInfo(Mac(1), "192.168.0.10", null, 0, LanderexDefines.SpecialFunction.Mesh, DateTime.Now);
+			var info = new DeviceInfo(Mac(1), "192.168.0.10", null, 0, LanderexDefines.SpecialFunction.Mesh, DeviceState.Found, DateTime.Now);
 			var mesh = new MeshDevice(Mac(1).ToMacAddressString());
 			mesh.MeshInfo = new LanderexTagNetMeshInfo(new LanderexTagsId(0x30A201, 3), null, "mesh", true, false);
 			Assert.Equal(DeviceModeType.MeshPoint, mesh.Type);
@@ -186,7 +186,7 @@ namespace Garlatix.MeshMonitor.Tests
 			var poll = new DateTime(2026, 12, 1, 10, 0, 0);
 			var device = new WdsDevice(Mac(20).ToMacAddressString());
 			var module = Hal(21, LanderexDefines.IEEE80211ModeType.IEEE80211a, LanderexDefines.ChannelWidhtType.HT20, poll);
-			WirelessLanInfo Sta(DateTime time) { return new WirelessLanInfo(Vap(21, 7, LanderexDefines.WirelessModeType.Station), null, time); }
+			WirelessLanInfo Sta(DateTime time) { return new WirelessLanInfo(Vap(21, 7, LanderexDefines.WirelessModeType.Station), null, WirelessBand.Band5, time); }
 
 			WDSDeviceHistory History(WirelessModuleInfo m5, WirelessLanInfo sta5)
 			{
