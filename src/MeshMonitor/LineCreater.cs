@@ -486,7 +486,8 @@ namespace Garlatix.MeshMonitor
     /// <param name="nodeList">ノードリスト</param>
     /// <param name="connectionLines">接続線の情報</param>
     /// <param name="selectedNode">選択されている装置情報</param>
-    public static List<LineInfo> CreateRouteLines(List<Node> nodeList, List<LineInfo> connectionLines, Node selectedNode, Node endPointNode)
+    /// <param name="loopNodes">When given, receives the nodes of every trace that came back to a node it had passed (a routing loop), keyed by WLAN address.</param>
+    public static List<LineInfo> CreateRouteLines(List<Node> nodeList, List<LineInfo> connectionLines, Node selectedNode, Node endPointNode, Dictionary<string, Node> loopNodes = null)
     {
       //戻り値用のリスト
       var lineList = new List<LineInfo>();
@@ -515,7 +516,7 @@ namespace Garlatix.MeshMonitor
         var targetAddress = string.Join(":", routeInfo.TargetAddress.Select(b => b.ToString("X2")));
         if (string.IsNullOrEmpty(endAddress) || string.Compare(targetAddress, endAddress) == 0)
         {
-          CreateRouteLine(nodeList, connectionLines, selectedNode, srcAddress, targetAddress, ref lineList, ref workedList);
+          CreateRouteLine(nodeList, connectionLines, selectedNode, srcAddress, targetAddress, ref lineList, ref workedList, loopNodes);
         }
       }
 
@@ -531,7 +532,7 @@ namespace Garlatix.MeshMonitor
     /// <param name="targetAddress">変換先アドレス</param>
     /// <param name="lineList">戻り値用のリスト</param>
     /// <param name="workedList">処理済みの装置のリスト</param>
-    private static void CreateRouteLine(List<Node> nodeList, List<LineInfo> connectionLines, Node selectedNode, string sourceAddress, string targetAddress, ref List<LineInfo> lineList, ref Dictionary<string, Node> workedList)
+    private static void CreateRouteLine(List<Node> nodeList, List<LineInfo> connectionLines, Node selectedNode, string sourceAddress, string targetAddress, ref List<LineInfo> lineList, ref Dictionary<string, Node> workedList, Dictionary<string, Node> loopNodes)
     {
       //渡された情報をチェック
       if (!(selectedNode?.Device is MeshDevice endMeshDevice) ||
@@ -599,6 +600,13 @@ namespace Garlatix.MeshMonitor
             //処理済みとしてマークされている場合はループさせない
             if (workedList.ContainsKey(viaAddress))
             {
+              // Coming back to a passed node is a routing loop. The nodes this trace passed are
+              // reported: the loop and the hops that led into it.
+              if (loopNodes != null)
+              {
+                foreach (var worked in workedList)
+                  loopNodes[worked.Key] = worked.Value;
+              }
               return;
             }
 
@@ -607,7 +615,7 @@ namespace Garlatix.MeshMonitor
             //線を作成し戻り値用リストに入れる
             MeshLine newLine = new MeshLine(sourceNode, viaNode, (connectedLine as MeshLine).Metrics, LineMode.TargetLine);
             lineList.Add(newLine);
-            CreateRouteLine(nodeList, connectionLines, selectedNode, viaAddress, targetAddress, ref lineList, ref workedList);
+            CreateRouteLine(nodeList, connectionLines, selectedNode, viaAddress, targetAddress, ref lineList, ref workedList, loopNodes);
           }
         }
       }

@@ -812,7 +812,10 @@ namespace Garlatix.MeshMonitor
 					// lines.
 					if (SelectedNode.IsMeshDevice)
 					{
-						selectedRouteLine = LineCreater.CreateRouteLines(nodeList, allConnectList, SelectedNode, EndpointNode);
+						var loopNodes = new Dictionary<string, Node>();
+						selectedRouteLine = LineCreater.CreateRouteLines(nodeList, allConnectList, SelectedNode, EndpointNode, loopNodes);
+						if (loopNodes.Count > 0)
+							LoopDetectedEvent?.Invoke(this, new LoopDetectedEventArgs(loopNodes));
 						selectedConnectLine = LineCreater.CreateSelectedConnectLines(allConnectList, selectedRouteLine, SelectedNode, EndpointNode);
 
 						filterInfoList = LineCreater.CreateSelectedFilterList(filterInfoList, selectedRouteLine, SelectedNode, EndpointNode);

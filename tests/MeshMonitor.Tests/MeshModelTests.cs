@@ -115,6 +115,29 @@ namespace Garlatix.MeshMonitor.Tests
 		}
 
 		[Fact]
+		public void RouteTracingReportsTheNodesOfARoutingLoop()
+		{
+			// A reaches D via B, B via C, and C back via B: the trace from A loops between B and C.
+			var a = Mesh(1, new[] { Link(2, 100, -50) }, (4, 2), (2, 2));
+			var b = Mesh(2, new[] { Link(1, 100, -50), Link(3, 100, -50) }, (4, 3), (3, 3), (1, 1));
+			var c = Mesh(3, new[] { Link(2, 100, -50) }, (4, 2), (2, 2));
+			var d = Mesh(4, new LanderexMeshConnection[0]);
+			var nodes = new Device[] { a, b, c, d }.Select(n => new Node(n)).ToList();
+			var loop = new Dictionary<string, Node>();
+
+			var route = LineCreater.CreateRouteLines(nodes, LineCreater.CreateAllConnectLines(nodes), nodes[0], nodes[3], loop);
+
+			Assert.Equal(2, route.Count);
+			Assert.Equal(new[] { b.WlanAddress, c.WlanAddress }, loop.Keys.OrderBy(k => k).ToArray());
+			Assert.Same(nodes[2], loop[c.WlanAddress]);
+
+			var noLoop = new Dictionary<string, Node>();
+			var small = SmallMesh();
+			LineCreater.CreateRouteLines(small, LineCreater.CreateAllConnectLines(small), small[0], small[2], noLoop);
+			Assert.Empty(noLoop);
+		}
+
+		[Fact]
 		public void RssiLabelsFollowTheSelectedNodesLinksAndTheEndpoint()
 		{
 			var nodes = SmallMesh();
