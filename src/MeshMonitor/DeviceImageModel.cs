@@ -1,4 +1,6 @@
+using System.ComponentModel;
 using System.Windows;
+using System.Windows.Media;
 
 namespace Garlatix.MeshMonitor
 {
@@ -24,7 +26,18 @@ namespace Garlatix.MeshMonitor
         public Node Node
         {
             get { return _node; }
-            set { SetValue(ref _node, value); }
+            set
+            {
+                if (_node != null)
+                {
+                    _node.PropertyChanged -= OnNodePropertyChanged;
+                }
+                SetValue(ref _node, value);
+                if (_node != null)
+                {
+                    _node.PropertyChanged += OnNodePropertyChanged;
+                }
+            }
         }
 
         /// <summary>
@@ -33,7 +46,13 @@ namespace Garlatix.MeshMonitor
         public DeviceModeType? ForceType
         {
             get { return _forceType; }
-            set { SetValue(ref _forceType, value); }
+            set
+            {
+                if (SetValue(ref _forceType, value))
+                {
+                    OnPropertyChanged(nameof(Icon));
+                }
+            }
         }
 
         /// <summary>
@@ -42,7 +61,13 @@ namespace Garlatix.MeshMonitor
         public bool? ForceAPMode
         {
             get { return _forceAPMode; }
-            set { SetValue(ref _forceAPMode, value); }
+            set
+            {
+                if (SetValue(ref _forceAPMode, value))
+                {
+                    OnPropertyChanged(nameof(Icon));
+                }
+            }
         }
 
         /// <summary>
@@ -71,9 +96,51 @@ namespace Garlatix.MeshMonitor
             }
         }
 
+        /// <summary>
+        /// 表示するアイコンのファイル名 ("{モード}_{状態}.png"、選択中は "_Select"、
+        /// エンドポイントは "_EndPoint" が付く)
+        /// </summary>
+        public string IconFileName
+        {
+            get
+            {
+                DeviceModeType type = ForceType ?? Node.Type;
+                // The forced AP mode only switches between the two fixed mesh modes, as
+                // Device.Type does with APMode.
+                if (ForceAPMode.HasValue && (type == DeviceModeType.MeshPoint || type == DeviceModeType.MeshAccessPoint))
+                {
+                    type = ForceAPMode.Value ? DeviceModeType.MeshAccessPoint : DeviceModeType.MeshPoint;
+                }
+                string suffix = Node.IsSelected ? "_Select" : (Node.IsEndpoint ? "_EndPoint" : "");
+                return $"{FloorListIconConverter.GetModeTypeName(type)}_{FloorListIconConverter.GetStatusName(Node.DeviceStatus)}{suffix}.png";
+            }
+        }
+
+        /// <summary>
+        /// 表示するアイコン
+        /// </summary>
+        public ImageSource Icon
+        {
+            get { return FloorListIconConverter.GetNodeIcon(IconFileName); }
+        }
+
         public DeviceImageModel(Node node)
         {
             _node = node;
+            _node.PropertyChanged += OnNodePropertyChanged;
+        }
+
+        private void OnNodePropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            switch (e.PropertyName)
+            {
+                case "Type":
+                case "DeviceStatus":
+                case "IsSelected":
+                case "IsEndpoint":
+                    OnPropertyChanged(nameof(Icon));
+                    break;
+            }
         }
 
         public Point GetPosition()

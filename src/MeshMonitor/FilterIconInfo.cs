@@ -7,6 +7,11 @@ namespace Garlatix.MeshMonitor
     /// </summary>
     public class FilterIconInfo : ViewModel
     {
+        /// <summary>
+        /// 記号の大きさ (FilterIcon)
+        /// </summary>
+        public static readonly Size IconSize = new Size(20, 20);
+
         private bool _isFiltered;
 
         public Node SourceNode { get; private set; }
@@ -20,6 +25,22 @@ namespace Garlatix.MeshMonitor
         public string TargetDeviceAddress
         {
             get { return TargetNode.EthernetAddress; }
+        }
+
+        /// <summary>
+        /// 要素の配置位置(左端): 二つのアイコンを結ぶ線の中点に記号の中心を置く
+        /// </summary>
+        public double Left
+        {
+            get { return (SourceNode.PosX + TargetNode.PosX) / 2.0 + DeviceImage.ImagePoint.X - IconSize.Width / 2; }
+        }
+
+        /// <summary>
+        /// 要素の配置位置(上端)
+        /// </summary>
+        public double Top
+        {
+            get { return (SourceNode.PosY + TargetNode.PosY) / 2.0 + DeviceImage.ImagePoint.Y - IconSize.Height / 2; }
         }
 
         /// <summary>
