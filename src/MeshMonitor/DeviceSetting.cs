@@ -31,7 +31,7 @@ namespace Garlatix.MeshMonitor
 		}
 		public static LanderexConfigData Get_ConfData_Refresh(int refresh)
 		{
-			return new LanderexConfigData(new LanderexConfId(0x00030101, 0x00), refresh);
+			return new LanderexConfigData(new LanderexConfId(0x00030201, 0x00), refresh);
 		}
 		public static LanderexConfigData Get_ConfData_RefreshInterval(int interval)
 		{
@@ -52,7 +52,7 @@ namespace Garlatix.MeshMonitor
         /// </summary>
         public static LanderexConfigData Get_ConfData_RefreshMobile(int refresh)
         {
-            return new LanderexConfigData(new LanderexConfId(0x00030101, 0x00), refresh);
+            return new LanderexConfigData(new LanderexConfId(0x00030201, 0x00), refresh);
         }
         public static LanderexConfigData Get_ConfData_RefreshIntervalMobile(int interval)
         {
