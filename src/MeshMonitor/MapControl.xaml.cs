@@ -905,9 +905,28 @@ namespace Garlatix.MeshMonitor
 
         private void DeviceImage_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
+            // The image's menu offers the items of DeviceContext; each sends the item and the image
+            // to DeviceContextMenuCommand.
+            if (sender is DeviceImage image && image.ContextMenu != null)
+            {
+                image.ContextMenu.Items.Clear();
+                foreach (var item in DeviceContextMenuItems.Where(i => DeviceContext.HasFlag(i.Key)))
+                {
+                    image.ContextMenu.Items.Add(new MenuItem { Header = item.Value, Command = DeviceContextMenuCommand, CommandParameter = new object[] { item.Key, image } });
+                }
+            }
             // Handled only so that a right press does not bubble to the map's MouseDown handlers.
             e.Handled = true;
         }
+
+        private static readonly Dictionary<DeviceContextMenu, string> DeviceContextMenuItems = new Dictionary<DeviceContextMenu, string>
+        {
+            { DeviceContextMenu.Setting, Properties.Resources.ContextMenu_DeviceSetting },
+            { DeviceContextMenu.RouteRefresh, Properties.Resources.ContextMenu_RouteRefresh },
+            { DeviceContextMenu.Endpoint, Properties.Resources.ContextMenu_EndPoint },
+            { DeviceContextMenu.Remove, Properties.Resources.ContextMenu_RemoveDevice },
+            { DeviceContextMenu.Refresh, Properties.Resources.ContextMenu_Refresh },
+        };
 
         private void DeviceImage_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
