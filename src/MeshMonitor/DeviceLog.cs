@@ -127,6 +127,14 @@ namespace Garlatix.MeshMonitor
 	{
 		public string Header { get; protected set; }
 		public List<T> Children { get; } = new List<T>();
+
+		/// <summary>
+		/// A title followed by the band, for example "Repeater (5 GHz)".
+		/// </summary>
+		protected static string BandHeader(string title, AmcMeshBandType bandType)
+		{
+			return string.Format("{0} ({1})", title, bandType == AmcMeshBandType.Band24 ? Properties.Resources.BandWidth_24 : Properties.Resources.BandWidth_5);
+		}
 	}
 
 	/// <summary>
@@ -183,8 +191,7 @@ namespace Garlatix.MeshMonitor
 		public AmcMeshConnectionBandLevel(AmcMeshBandType bandType)
 		{
 			BandType = bandType;
-			Header = string.Format("{0} ({1})", Properties.Resources.DeviceLog_Repeater,
-				bandType == AmcMeshBandType.Band24 ? Properties.Resources.BandWidth_24 : Properties.Resources.BandWidth_5);
+			Header = BandHeader(Properties.Resources.DeviceLog_Repeater, bandType);
 		}
 	}
 
@@ -198,8 +205,7 @@ namespace Garlatix.MeshMonitor
 		public AmcMeshChildrenBandLevel(AmcMeshBandType bandType)
 		{
 			BandType = bandType;
-			Header = string.Format("{0} ({1})", Properties.Resources.DeviceLog_Destination,
-				bandType == AmcMeshBandType.Band24 ? Properties.Resources.BandWidth_24 : Properties.Resources.BandWidth_5);
+			Header = BandHeader(Properties.Resources.DeviceLog_Destination, bandType);
 		}
 	}
 
