@@ -191,6 +191,29 @@ namespace Garlatix.MeshMonitor.Tests
 		}
 
 		[Fact]
+		public void MapRecordDeviceListIsTheSameForTheSameNodesAndGivesTheLayoutBack()
+		{
+			var mesh = new MeshDevice(MeshAddress) { HostName = "mesh-1" };
+			var amc = new WdsDevice(AmcAddress);
+			var map = new MapInfo("Layout", null) { MapId = 7, MapImageId = 3 };
+			Assert.Equal("", MapRecord.CreateRecord(map).DevicesString);
+			map.AddNode(new Node(amc) { PosX = 30, PosY = 40 });
+			map.AddNode(new Node(mesh) { PosX = 10, PosY = 20 });
+			var reordered = new MapInfo("Layout", null);
+			reordered.AddNode(map.NodeList[1]);
+			reordered.AddNode(map.NodeList[0]);
+			Assert.Equal(MapRecord.CreateRecord(map).DevicesString, MapRecord.CreateRecord(reordered).DevicesString);
+
+			var layout = MapRecord.CreateRecord(map).CreateMapInfo();
+
+			Assert.Equal((7, 3L, "Layout"), (layout.MapId, layout.MapImageId, layout.Name));
+			Assert.Equal(new[] { "00:1A:00:00:00:01:10:20:mesh-1:Layout", "00:1A:00:00:00:20:30:40::Layout" },
+				layout.NodeList.Select(n => $"{n.EthernetAddress}:{n.PosX}:{n.PosY}:{n.Name}:{n.Parent}"));
+			Assert.IsType<WdsDevice>(layout.NodeList[1].Device);
+			Assert.NotSame(mesh, layout.NodeList[0].Device);
+		}
+
+		[Fact]
 		public void ExportThenImportGivesTheSameMapUnderANewId()
 		{
 			var manager = Scanned();

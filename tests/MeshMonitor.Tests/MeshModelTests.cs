@@ -166,7 +166,7 @@ namespace Garlatix.MeshMonitor.Tests
 		}
 
 		[Fact]
-		public void DeviceTypeFollowsInfoMobileAndAccessPointRules()
+		public void DeviceTypeAndRouteFeaturesFollowTheDeviceInfo()
 		{
 			var info = new DeviceInfo(Mac(1), "192.168.0.10", null, 0, LanderexDefines.SpecialFunction.Mesh, DeviceState.Found, DateTime.Now);
 			var mesh = new MeshDevice(Mac(1).ToMacAddressString());
@@ -175,6 +175,9 @@ namespace Garlatix.MeshMonitor.Tests
 
 			mesh.DeviceInfo = info;
 			Assert.Equal(DeviceModeType.MeshAccessPoint, mesh.Type);
+			Assert.False(mesh.CanRouteFilter || mesh.CanRouteRefresh);
+			mesh.DeviceInfo = new DeviceInfo(Mac(1), null, null, 0x0400, LanderexDefines.SpecialFunction.Mesh, DeviceState.Found, DateTime.Now);
+			Assert.True(mesh.CanRouteFilter && !mesh.CanRouteRefresh);
 
 			mesh.MeshInfo = new LanderexTagNetMeshInfo(new LanderexTagsId(0x30A201, 3), null, "mesh", true, true);
 			Assert.Equal(DeviceModeType.EmbMeshPoint, mesh.Type);
