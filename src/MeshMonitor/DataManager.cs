@@ -366,11 +366,7 @@ namespace Garlatix.MeshMonitor
                 return false;
             }
             map.MapId = old.MapId;
-            map.FilePath = StoreImage(map, map.FilePath);
-            if (!string.Equals(old.FilePath, map.FilePath, StringComparison.OrdinalIgnoreCase))
-            {
-                DeleteImage(old.FilePath);
-            }
+            ReplaceImage(map, old.FilePath, map.FilePath);
             foreach (var node in old.NodeList)
             {
                 node.Device.RetainCount--;
@@ -427,12 +423,7 @@ namespace Garlatix.MeshMonitor
         /// </summary>
         public bool ResetMapInfoPah(string newPath, MapInfo map)
         {
-            var oldPath = map.FilePath;
-            map.FilePath = StoreImage(map, newPath);
-            if (!string.Equals(oldPath, map.FilePath, StringComparison.OrdinalIgnoreCase))
-            {
-                DeleteImage(oldPath);
-            }
+            ReplaceImage(map, map.FilePath, newPath);
             return MapDataManager.Instance.UpdateMapImage(map);
         }
 
@@ -449,6 +440,19 @@ namespace Garlatix.MeshMonitor
                 File.Copy(path, stored, true);
             }
             return stored;
+        }
+
+        /// <summary>
+        /// Stores newPath as the map's image and deletes the image it replaces, unless it is the
+        /// same file.
+        /// </summary>
+        private static void ReplaceImage(MapInfo map, string oldPath, string newPath)
+        {
+            map.FilePath = StoreImage(map, newPath);
+            if (!string.Equals(oldPath, map.FilePath, StringComparison.OrdinalIgnoreCase))
+            {
+                DeleteImage(oldPath);
+            }
         }
 
         /// <summary>
