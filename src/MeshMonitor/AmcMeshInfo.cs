@@ -1,4 +1,4 @@
-using System.Collections.ObjectModel;
+using System.Collections.Generic;
 
 namespace Garlatix.MeshMonitor
 {
@@ -21,7 +21,7 @@ namespace Garlatix.MeshMonitor
         /// <summary>
         /// 帯域ごとの接続
         /// </summary>
-        public ObservableCollection<AmcMeshConnectInfo_Level2> List { get; } = new ObservableCollection<AmcMeshConnectInfo_Level2>();
+        public List<AmcMeshConnectInfo_Level2> List { get; } = new List<AmcMeshConnectInfo_Level2>();
 
         public AmcMeshConnectInfo_Level1(string hostName)
         {
@@ -36,7 +36,7 @@ namespace Garlatix.MeshMonitor
     {
         public AmcMeshBandType BandType { get; private set; }
         public bool IsExpand { get; set; }
-        public ObservableCollection<DeviceInfoDetailItem> List { get; } = new ObservableCollection<DeviceInfoDetailItem>();
+        public List<DeviceInfoDetailItem> List { get; } = new List<DeviceInfoDetailItem>();
 
         public AmcMeshConnectInfo_Level2(AmcMeshBandType bandType)
         {
@@ -51,7 +51,7 @@ namespace Garlatix.MeshMonitor
     {
         public AmcMeshBandType BandType { get; private set; }
         public bool IsExpand { get; set; }
-        public ObservableCollection<AmcMeshChildrenInfo_Level2> List { get; } = new ObservableCollection<AmcMeshChildrenInfo_Level2>();
+        public List<AmcMeshChildrenInfo_Level2> List { get; } = new List<AmcMeshChildrenInfo_Level2>();
 
         public AmcMeshChildrenInfo_Level1(AmcMeshBandType bandType)
         {
@@ -74,7 +74,7 @@ namespace Garlatix.MeshMonitor
         }
 
         public bool IsExpand { get; set; }
-        public ObservableCollection<DeviceInfoDetailItem> List { get; } = new ObservableCollection<DeviceInfoDetailItem>();
+        public List<DeviceInfoDetailItem> List { get; } = new List<DeviceInfoDetailItem>();
 
         public AmcMeshChildrenInfo_Level2(string address)
         {
