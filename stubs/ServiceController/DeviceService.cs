@@ -112,14 +112,6 @@ namespace Garlatix.Landerex.ServiceController
 			}
 		}
 
-		internal static void Detach(ServiceControllerClient client)
-		{
-			lock (_lock)
-			{
-				_clients.Remove(client);
-			}
-		}
-
 		internal static LicenseInfo GetLicense()
 		{
 			return new LicenseInfo(false, null, null, null, null, null, false);
@@ -164,15 +156,15 @@ namespace Garlatix.Landerex.ServiceController
 		}
 
 		/// <summary>
-		/// Reads a device on the network once, reporting it through StatusReceived on another
-		/// thread; false for a device that is not on the network or of the other kind.
+		/// Reads a device once, as a poll does, reporting it through StatusReceived on another
+		/// thread; false for a device the service has never seen or of the other kind.
 		/// </summary>
 		internal static bool Request(byte[] ethernetAddress, bool isAmc)
 		{
 			var key = ethernetAddress.ToMacAddressString();
 			lock (_lock)
 			{
-				if (!_devices.TryGetValue(key, out var reading) || (reading is AmcMeshReading) != isAmc)
+				if (!_known.TryGetValue(key, out var reading) || (reading is AmcMeshReading) != isAmc)
 				{
 					return false;
 				}
