@@ -140,6 +140,9 @@ namespace Garlatix.MeshMonitor
                 case "IsEndpoint":
                     OnPropertyChanged(nameof(Icon));
                     break;
+                case "Name":
+                    Name = _node.Name;
+                    break;
             }
         }
 
