@@ -542,12 +542,14 @@ namespace Garlatix.MeshMonitor
 
         /// <summary>
         /// Export した XML ファイルからマップを読む。The image goes to a temporary file that the
-        /// caller moves, and the map gets a new id; null when the file cannot be read.
+        /// caller moves into the data folder, which is made here as SaveMap does, and the map
+        /// gets a new id; null when the file cannot be read.
         /// </summary>
         public MapInfo Import(string fileName)
         {
             try
             {
+                Directory.CreateDirectory(DataPath);
                 var element = XElement.Load(fileName);
                 var image = element.Element("image");
                 var imagePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + (string)image.Attribute("extension"));

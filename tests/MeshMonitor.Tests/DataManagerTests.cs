@@ -222,8 +222,20 @@ namespace Garlatix.MeshMonitor.Tests
 			var file = Path.Combine(TestEnvironment.AppData, "export.xml");
 
 			Assert.True(manager.Export(map, file));
-			var imported = manager.Import(file);
+			// A first run: the data folder, into which the caller moves the image, does not exist yet.
+			var firstRun = Path.Combine(TestEnvironment.AppData, "first-run");
+			Environment.SetEnvironmentVariable("APPDATA", firstRun);
+			MapInfo imported;
+			try
+			{
+				imported = manager.Import(file);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("APPDATA", TestEnvironment.AppData);
+			}
 
+			Assert.True(Directory.Exists(Path.Combine(firstRun, DataManager.DataDir)));
 			Assert.Equal(map.Name, imported.Name);
 			Assert.NotEqual(map.MapId, imported.MapId);
 			Assert.Equal(File.ReadAllBytes(map.FilePath), File.ReadAllBytes(imported.FilePath));
