@@ -9,7 +9,7 @@ namespace Garlatix.MeshMonitor
     public partial class MetricsColorBar : UserControl
     {
         /// <summary>
-        /// Loads the markup, which holds only an empty Grid.
+        /// Loads the markup, which draws the colour bar: its title, the gradient of line colours and its labels.
         /// </summary>
         public MetricsColorBar()
         {

@@ -34,12 +34,6 @@ namespace Garlatix.Landerex.ServiceController
 			return true;
 		}
 
-		public void Disconnect()
-		{
-			DeviceService.Detach(this);
-			IsConnected = false;
-		}
-
 		/// <summary>
 		/// Connected to a running service, connecting first if need be.
 		/// </summary>
