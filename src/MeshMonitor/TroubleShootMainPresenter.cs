@@ -107,7 +107,7 @@ namespace Garlatix.MeshMonitor
 				case "PrevError":
 					if (_history != null)
 					{
-						var previous = _model.ErrorMarkerList.LastOrDefault(m => m.Time < CurrentTime);
+						var previous = _model.ErrorMarkerList.LastOrDefault(m => SliderPosition(m.Time) < _model.SliderValue);
 						if (previous != null)
 						{
 							MoveTo(previous.Time);
@@ -117,7 +117,7 @@ namespace Garlatix.MeshMonitor
 				case "NextError":
 					if (_history != null)
 					{
-						var next = _model.ErrorMarkerList.FirstOrDefault(m => m.Time > CurrentTime);
+						var next = _model.ErrorMarkerList.FirstOrDefault(m => SliderPosition(m.Time) > _model.SliderValue);
 						if (next != null)
 						{
 							MoveTo(next.Time);
@@ -254,8 +254,17 @@ namespace Garlatix.MeshMonitor
 		{
 			if (_model.StartTime.HasValue)
 			{
-				_model.SliderValue = Math.Max(0, Math.Min(_model.SliderMax, (int)(time - _model.StartTime.Value).TotalSeconds));
+				_model.SliderValue = SliderPosition(time);
 			}
+		}
+
+		/// <summary>
+		/// The slider position that shows the state including a reading at time: readings carry
+		/// fractions of a second, so it rounds up to the next whole second.
+		/// </summary>
+		private int SliderPosition(DateTime time)
+		{
+			return Math.Max(0, Math.Min(_model.SliderMax, (int)Math.Ceiling((time - _model.StartTime.Value).TotalSeconds)));
 		}
 
 		/// <summary>
