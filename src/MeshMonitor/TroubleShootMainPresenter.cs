@@ -236,6 +236,9 @@ namespace Garlatix.MeshMonitor
 				_model.Map = map;
 				_model.MapImageSource = MapDataManager.Instance.LoadMapImage(map.MapImageId);
 				_model.DeviceImages = new ObservableCollection<DeviceImage>(map.NodeList.Select(node => new DeviceImage(node)));
+				// The layout holds positions at the map's scale, with which the window opened; the
+				// window may have been zoomed since.
+				MainWindowModel.UpdateDevicePosition(_model.DeviceImages, _model.ScaleValue, (int)(_map.Scale * 100));
 			}
 
 			var nodes = _model.Map.NodeList.ToList();
