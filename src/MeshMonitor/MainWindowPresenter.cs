@@ -1074,7 +1074,7 @@ namespace Garlatix.MeshMonitor
 			_viewModel.CurrentMap = mapInfo;
 			// Scale is a factor, and ScaleValue is a percentage. For example, 1.25 gives 125.
 			// Without a map the scale is 100.
-			_viewModel.ScaleValue = ((mapInfo != null) ? ((int)(_viewModel.CurrentMap.Scale * 100.0)) : 100);
+			_viewModel.ScaleValue = ((mapInfo != null) ? ((int)Math.Round(_viewModel.CurrentMap.Scale * 100.0)) : 100);
 			if (mapInfo != null)
 			{
 				ReloadFloorMapSelectedStatus();

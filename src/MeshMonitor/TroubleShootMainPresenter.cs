@@ -35,7 +35,7 @@ namespace Garlatix.MeshMonitor
 			_model = new TroubleShootMainModel();
 			// The scale is set while no device image exists (an old scale of 0 would divide by
 			// zero), and the lists exist before a map or a selection is set.
-			_model.ScaleValue = (int)(map.Scale * 100);
+			_model.ScaleValue = (int)Math.Round(map.Scale * 100);
 			_model.HistoryList = new List<DeviceHistory>();
 			_model.DeviceLogs = new List<DeviceLog>();
 			_model.ErrorMarkerList = new List<ErrorMarker>();
@@ -238,7 +238,7 @@ namespace Garlatix.MeshMonitor
 				_model.DeviceImages = new ObservableCollection<DeviceImage>(map.NodeList.Select(node => new DeviceImage(node)));
 				// The layout holds positions at the map's scale, with which the window opened; the
 				// window may have been zoomed since.
-				MainWindowModel.UpdateDevicePosition(_model.DeviceImages, _model.ScaleValue, (int)(_map.Scale * 100));
+				MainWindowModel.UpdateDevicePosition(_model.DeviceImages, _model.ScaleValue, (int)Math.Round(_map.Scale * 100));
 			}
 
 			var nodes = _model.Map.NodeList.ToList();
