@@ -83,6 +83,10 @@ namespace Garlatix.MeshMonitor {
 
       // ダイアログ非表示
       _dialog = null;
+      // A reply or a tick that comes after the dialog has closed finishes nothing, and the timer
+      // is released with the dialog.
+      _processType = ProcessType.None;
+      _watchTimer.Dispose();
 
       // 受信イベント登録解除
       _socket.Received -= SocketRecieved;
@@ -101,7 +105,8 @@ namespace Garlatix.MeshMonitor {
       else {
         _owner.Dispatcher.BeginInvoke(new Action(
           () => {
-            _dialog.Close();
+            // The dialog may have closed, through OK, before this queued close runs.
+            _dialog?.Close();
           }
         ));
       }
@@ -140,7 +145,7 @@ namespace Garlatix.MeshMonitor {
     /// </summary>
     private void TimerStop() {
       // Infinite (-1) for both values pauses the timer without disposing it, so TimerStart can
-      // reuse it.
+      // reuse it. ShowDialog disposes it when the dialog closes.
       _watchTimer.Change(TimeSpan.FromMilliseconds(-1), TimeSpan.FromMilliseconds(-1));
     }
 
@@ -148,6 +153,12 @@ namespace Garlatix.MeshMonitor {
     /// 処理完了の結果を報告する
     /// </summary>
     private void Finished(bool isFailed, bool isCompleted) {
+      // Only the first result is reported. Clearing the step makes SocketRecieved ignore a reply
+      // that arrives while the message box is open, and a second timeout tick returns here.
+      if (_processType == ProcessType.None) {
+        return;
+      }
+      _processType = ProcessType.None;
       // Clearing IsRunning first enables OK. The message box blocks until it is acknowledged, and
       // only then does the dialog close.
       _viewModel.IsRunning = false;

@@ -180,7 +180,8 @@ namespace Garlatix.MeshMonitor
 
 					ProgramSettings.OptionUseBrightness = this._baseSet.UseBrightness;
 
-					if(this._baseSet.UseBrightness)
+					// Brightness is restored wherever it was written above.
+					if(this._viewSet.UseBrightness)
 					{
 						ProgramSettings.OptionBrightness = this._baseSet.Brightness;
 					}
@@ -200,10 +201,11 @@ namespace Garlatix.MeshMonitor
 
 		public void ShowDialog(Window owner)
 		{
+			// The options are read before the view binds, as Apply's CanExecute compares them.
+			ReadOptions();
+
 			this._dialog = new OptionDialog();
 			this._dialog.DataContext = this._viewModel;
-
-			ReadOptions();
 
 			this._dialog.Owner = null;
 			this._dialog.Owner = owner;

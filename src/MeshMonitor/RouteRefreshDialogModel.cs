@@ -87,6 +87,13 @@ namespace Garlatix.MeshMonitor
             }
       
             _dialog.ShowDialog();
+
+            // A run still going when the dialog closes ends with it: a late tick or reply finishes
+            // nothing, the timer is released and the socket closed.
+            _viewModel.IsRunning = false;
+            _watchTimer.Dispose();
+            _watchTimer = null;
+            DisConnect();
             
              // Clearing _dialog after it closes means this presenter can show it only once.
              _dialog = null;
@@ -140,15 +147,22 @@ namespace Garlatix.MeshMonitor
                 return;
             }
 
-            // This pauses the timer without disposing it, so TimerStart can resume it.
+            // This pauses the timer without disposing it, so TimerStart can resume it. ShowDialog
+            // disposes it when the dialog closes.
             _watchTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
         }
         /// <summary>
         /// Steps run in this order: disconnect, clear IsRunning, show the result box, then close.
-        /// The dialog closes only after the user dismisses the box.
+        /// The dialog closes only after the user dismisses the box. Only the first result of a run
+        /// is reported: once IsRunning is cleared, a later reply or tick returns at once.
         /// </summary>
         private void Finished(bool isFailed, bool isCompleted)
         {
+            if (!_viewModel.IsRunning)
+            {
+                return;
+            }
+
             DisConnect();
 
             _viewModel.IsRunning = false;

@@ -332,7 +332,7 @@ namespace Garlatix.MeshMonitor
 		/// <summary>
 		/// Sent over this node's socket to its own address, carrying the peer's tag interface and
 		/// Ethernet address. The value is 1 to turn filtering on and 0 to turn it off. If the peer
-		/// is not a MeshDevice, nothing is sent and no timer is restarted.
+		/// is not a MeshDevice, nothing is sent and the run fails.
 		/// </summary>
 		private void SendMeshFilter(FilterJobInfo info)
 		{
@@ -340,6 +340,7 @@ namespace Garlatix.MeshMonitor
 
 			if(meshInfo == null)
 			{
+				_hasError = true;
 				return;
 			}
 			else
