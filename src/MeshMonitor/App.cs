@@ -198,15 +198,22 @@ namespace Garlatix.MeshMonitor {
 			security.AddAccessRule(rule);
 			bool createdNew;
 			_mutex = new System.Threading.Mutex(false, uniqueName, out createdNew, security);
-			_localMutex = new System.Threading.Mutex(false, localName, out createdNew, security);
+			// The instance is one per user, as the IPC port it answers on is.
+			_localMutex = new System.Threading.Mutex(false, localUniqueName, out createdNew, security);
 
 			if (!_localMutex.WaitOne(TimeSpan.Zero, false)) {
 				IpcClientChannel clientChannel = new IpcClientChannel();
 				ChannelServices.RegisterChannel(clientChannel, true);
 				string objUri = string.Format("ipc://{0}/Message", localUniqueName);
 				IpcMessage message = RemotingServices.Connect(typeof(IpcMessage), objUri) as IpcMessage;
-				if (message != null)
-					message.InvokeHandler();
+				if (message != null) {
+					try {
+						message.InvokeHandler();
+					}
+					catch (RemotingException) {
+						// The first instance has not opened its port yet; this one still exits.
+					}
+				}
 				_mutex.Close();
 				_mutex = null;
 				_localMutex.Close();

@@ -54,6 +54,12 @@ namespace Garlatix.MeshMonitor
 		private List<RSSIInfo> _rssiList;
 		private List<FilterIconInfo> _filterList;
 
+		/// <summary>
+		/// The lock that the bound DeviceList, ConnectInfoList, RouteInfoList and BasicInfoList
+		/// share with their writers.
+		/// </summary>
+		public readonly object CollectionLock = new object();
+
 		// 各グリッドの UI操作用
 		public MapLines MapLines { get { return _mapLines; } set { SetValue(ref _mapLines, value); } }
 		public List<RSSIInfo> RssiList { get { return this._rssiList; } set { SetValue(ref _rssiList, value); } }
@@ -727,12 +733,12 @@ namespace Garlatix.MeshMonitor
 			AmcMeshConnectInfoList = new List<AmcMeshConnectInfo_Level1>();
 			AmcMeshChildrenList = new List<AmcMeshChildrenInfo_Level1>();
 
-			// Each collection gets its own lock so that it can be changed from worker threads
-			// while it is bound to the UI.
-			BindingOperations.EnableCollectionSynchronization(DeviceList, new object());
-			BindingOperations.EnableCollectionSynchronization(ConnectInfoList, new object());
-			BindingOperations.EnableCollectionSynchronization(RouteInfoList, new object());
-			BindingOperations.EnableCollectionSynchronization(BasicInfoList, new object());
+			// The collections share CollectionLock, which their writers hold, so that they can be
+			// changed from worker threads while they are bound to the UI.
+			BindingOperations.EnableCollectionSynchronization(DeviceList, CollectionLock);
+			BindingOperations.EnableCollectionSynchronization(ConnectInfoList, CollectionLock);
+			BindingOperations.EnableCollectionSynchronization(RouteInfoList, CollectionLock);
+			BindingOperations.EnableCollectionSynchronization(BasicInfoList, CollectionLock);
 
 			SearchListReloadButtonEnabled = true;
 			ToolBarReloadButtonEnabled = true;
@@ -949,9 +955,9 @@ namespace Garlatix.MeshMonitor
 			if (path == null)
 				return;
 
-			// DisplayIndex is stored, but ResetSortInfo uses it as an index into _columns, so the
-			// two agree only while the columns are not reordered.
-			_sortColumn = e.Column.DisplayIndex;
+			// The column's index in _columns is stored, as ResetSortInfo reads it, so a reordered
+			// column keeps its sort.
+			_sortColumn = _columns.IndexOf(e.Column);
 
 			// The column still shows its old direction here, so the stored direction is the next
 			// one: none or descending becomes ascending, and ascending becomes descending. Only

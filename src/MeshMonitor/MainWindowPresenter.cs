@@ -284,11 +284,10 @@ namespace Garlatix.MeshMonitor
 							// finishes.
 							if (_isMeshUpdated && !_isSetFilterDoing)
 							{
-								_viewModel.UpdateLines();
-								// The flag is cleared only after UpdateLines, so an update
-								// arriving during the redraw sets it again and triggers one more
-								// pass.
+								// The flag is cleared before UpdateLines, so an update arriving
+								// during the redraw sets it again and triggers one more pass.
 								SetMeshUpdatedStatus(flag: false);
+								_viewModel.UpdateLines();
 							}
 						}
 						Thread.Sleep(100);
@@ -458,9 +457,9 @@ namespace Garlatix.MeshMonitor
 					}
 					string extension = Path.GetExtension(mapInfo.FilePath);
 					// The image file is renamed after the map id, keeping its extension. The check
-					// covers an extension given with or without a leading dot. For example, id 3
-					// with ".png" gives "3.png".
-					string fileName = ((extension[0] == '.') ? $"{mapInfo.MapId}{extension}" : $"{mapInfo.MapId}.{extension}");
+					// covers an extension given with or without a leading dot, and a file without
+					// one keeps none. For example, id 3 with ".png" gives "3.png".
+					string fileName = ((extension.Length == 0 || extension[0] == '.') ? $"{mapInfo.MapId}{extension}" : $"{mapInfo.MapId}.{extension}");
 					string text = $"{Environment.GetEnvironmentVariable("APPDATA")}\\{DataManager.DataDir}\\{fileName}";
 					// File.Move fails if the target already exists or the source is missing.
 					// Nothing here catches that.
@@ -929,21 +928,27 @@ namespace Garlatix.MeshMonitor
 			{
 				return;
 			}
-			int num = _viewModel.DeviceList.IndexOf(device);
-			if (num >= 0)
+			lock (_viewModel.CollectionLock)
 			{
-				_viewModel.DeviceList[num] = device;
-				return;
+				int num = _viewModel.DeviceList.IndexOf(device);
+				if (num >= 0)
+				{
+					_viewModel.DeviceList[num] = device;
+					return;
+				}
+				_viewModel.DeviceList.Add(device);
 			}
-			_viewModel.DeviceList.Add(device);
 		}
 
 		private void RemoveSearchedListDevice(Device device)
 		{
-			int num = _viewModel.DeviceList.IndexOf(device);
-			if (num >= 0)
+			lock (_viewModel.CollectionLock)
 			{
-				_viewModel.DeviceList.RemoveAt(num);
+				int num = _viewModel.DeviceList.IndexOf(device);
+				if (num >= 0)
+				{
+					_viewModel.DeviceList.RemoveAt(num);
+				}
 			}
 		}
 
@@ -1237,7 +1242,12 @@ namespace Garlatix.MeshMonitor
 						}
 						if (dictionary.ContainsKey(deviceInfoNameItem.Type))
 						{
-							dictionary[deviceInfoNameItem.Type].Value = deviceInfoNameItem.Value;
+							// The root AP's host name and address are kept with the row, which
+							// UpdateDeviceInfoHostName matches by address.
+							DeviceInfoNameItem shownNameItem = (DeviceInfoNameItem)dictionary[deviceInfoNameItem.Type];
+							shownNameItem.HostName = deviceInfoNameItem.HostName;
+							shownNameItem.Address = deviceInfoNameItem.Address;
+							shownNameItem.Value = deviceInfoNameItem.Value;
 						}
 						else
 						{
@@ -1760,30 +1770,33 @@ namespace Garlatix.MeshMonitor
 
 		/// <summary>
 		/// Synchronized because it runs both from UI selection changes and from device update
-		/// callbacks.
+		/// callbacks. The panes' lists are written under the view model's CollectionLock.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		private void ReloadDeviceInfo(bool rebuild)
 		{
-			Node selectedNode = _viewModel.SelectedNode;
-			if (_viewModel.CurrentMap == null || selectedNode == null)
+			lock (_viewModel.CollectionLock)
 			{
-				_viewModel.BasicInfoList.Clear();
-				_viewModel.ConnectInfoList.Clear();
-				_viewModel.RouteInfoList.Clear();
-				_viewModel.AmcMeshConnectInfoList = new List<AmcMeshConnectInfo_Level1>();
-				_viewModel.AmcMeshChildrenList = new List<AmcMeshChildrenInfo_Level1>();
-				return;
+				Node selectedNode = _viewModel.SelectedNode;
+				if (_viewModel.CurrentMap == null || selectedNode == null)
+				{
+					_viewModel.BasicInfoList.Clear();
+					_viewModel.ConnectInfoList.Clear();
+					_viewModel.RouteInfoList.Clear();
+					_viewModel.AmcMeshConnectInfoList = new List<AmcMeshConnectInfo_Level1>();
+					_viewModel.AmcMeshChildrenList = new List<AmcMeshChildrenInfo_Level1>();
+					return;
+				}
+				List<Node> list = _viewModel.CurrentMap.NodeList.ToList();
+				// The mesh map resolves peer addresses to nodes on the current map. It is built once
+				// and shared by all panes.
+				Dictionary<string, Node> meshMap = LineCreater.GetMeshMap(list, false);
+				ReloadBasicInfo(selectedNode, list, rebuild);
+				ReloadConnectionInfo(selectedNode, rebuild, meshMap);
+				ReloadRouteInfo(selectedNode, rebuild, meshMap);
+				ReloadAmcMeshConnectionInfo(selectedNode, meshMap, rebuild);
+				ReloadAmcMeshChildrenInfo(selectedNode, meshMap, rebuild);
 			}
-			List<Node> list = _viewModel.CurrentMap.NodeList.ToList();
-			// The mesh map resolves peer addresses to nodes on the current map. It is built once
-			// and shared by all panes.
-			Dictionary<string, Node> meshMap = LineCreater.GetMeshMap(list, false);
-			ReloadBasicInfo(selectedNode, list, rebuild);
-			ReloadConnectionInfo(selectedNode, rebuild, meshMap);
-			ReloadRouteInfo(selectedNode, rebuild, meshMap);
-			ReloadAmcMeshConnectionInfo(selectedNode, meshMap, rebuild);
-			ReloadAmcMeshChildrenInfo(selectedNode, meshMap, rebuild);
 		}
 
 		/// <summary>
@@ -2384,7 +2397,10 @@ namespace Garlatix.MeshMonitor
 		private void OnReloadButtonClicked(object param)
 		{
 			_viewModel.SearchListReloadButtonEnabled = false;
-			_viewModel.DeviceList.Clear();
+			lock (_viewModel.CollectionLock)
+			{
+				_viewModel.DeviceList.Clear();
+			}
 			if (!_manager.UpdateDeviceList())
 			{
 				ShowServiceErrorMessage();

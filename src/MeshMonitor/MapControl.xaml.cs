@@ -483,6 +483,9 @@ namespace Garlatix.MeshMonitor
                 if (DeviceImages.FirstOrDefault((image) => image.Node.CompareEthernetAddr(node)) == null)
                 {
                     DeviceImage image = new DeviceImage(node);
+                    image.MouseLeftButtonDown += DeviceImage_MouseLeftButtonDown;
+                    image.MouseRightButtonDown += DeviceImage_MouseRightButtonDown;
+                    image.MouseDoubleClick += DeviceImage_MouseDoubleClick;
                     DeviceImages.Add(image);
                 }
             }
@@ -497,7 +500,7 @@ namespace Garlatix.MeshMonitor
         }
 
         /// <summary>
-        /// Collects canvas lines whose Tag is a LineInfo that touches the node. A node that is the
+        /// Collects canvas lines whose Tag is a LineTag that touches the node. A node that is the
         /// source is recorded as source even if it is also the target. Each line is visited once,
         /// so Dictionary.Add never meets a duplicate key.
         /// </summary>
@@ -509,16 +512,14 @@ namespace Garlatix.MeshMonitor
                 Line line;
                 if ((line = child as Line) != null)
                 {
-                    LineInfo info;
-                    if ((info = line.Tag as LineInfo) != null)
+                    LineTag tag;
+                    if ((tag = line.Tag as LineTag) != null)
                     {
-                        Node sourceNode = info.SourceNode;
-                        Node targetNode = info.TargetNode;
-                        if (string.Compare(node.EthernetAddress, sourceNode.EthernetAddress) == 0)
+                        if (string.Compare(node.EthernetAddress, tag.SourceDeviceAddress) == 0)
                         {
                             lineList.Add(line, true);
                         }
-                        else if (string.Compare(node.EthernetAddress, targetNode.EthernetAddress) == 0)
+                        else if (string.Compare(node.EthernetAddress, tag.TargetDeviceAddress) == 0)
                         {
                             lineList.Add(line, false);
                         }
