@@ -666,8 +666,8 @@ namespace Garlatix.MeshMonitor
       //WLAN MACアドレスをKeyにNodeを作れるようにする。
       var meshMap = GetMeshMap(nodeList);
 
-      //ネットマップにある装置分繰り返す
-      foreach (var node in meshMap.Values)
+      //ネットマップにある装置分繰り返す (a WDS unit is listed under each of its addresses, and is taken once)
+      foreach (var node in meshMap.Values.Distinct())
       {
         //装置情報が存在しているかを確認する。
         var srcHistory = historyList.Find(history => string.Compare(history.Device.EthernetAddress, node.Device.EthernetAddress) == 0);
@@ -1050,6 +1050,12 @@ namespace Garlatix.MeshMonitor
         //装置間の線を構築する
         foreach (var connection in list)
         {
+          // An entry without an address is skipped, as the line-building path skips it.
+          if (connection?.Address == null)
+          {
+            continue;
+          }
+
           //履歴情報の有効性のチェック、終点指定があるかないか
           if (GetValidateHistory(historyList, meshMap, connection.Address, out Node targetNode, out DeviceHistory targetHistory) &&
                 targetHistory is MeshDeviceHistory && (targetHistory as MeshDeviceHistory)?.Connect?.ConnectionList?.ToList().Find(connectInfo => string.Compare(node.WlanEthernetAddress, string.Join(":", connectInfo.Address.Select(b => b.ToString("X2")))) == 0) != null)

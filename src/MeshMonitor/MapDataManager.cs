@@ -166,7 +166,7 @@ namespace Garlatix.MeshMonitor
                         string cmdText = String.Format(@"INSERT INTO {0} (image_data) VALUES (@data)", MapImageTable);
                         command.CommandText = cmdText;
 
-                        using (var fileStream = new FileStream(record.MapFilePath, FileMode.Open))
+                        using (var fileStream = new FileStream(record.MapFilePath, FileMode.Open, FileAccess.Read))
                         {
                             imageBuffer = new byte[fileStream.Length];
                             // Convert.ToInt32 throws OverflowException for a file over
@@ -262,7 +262,7 @@ namespace Garlatix.MeshMonitor
                         string cmdText = String.Format(@"INSERT INTO {0} (image_data) VALUES (@data)", MapImageTable);
                         command.CommandText = cmdText;
 
-                        using (var fileStream = new FileStream(record.MapFilePath, FileMode.Open))
+                        using (var fileStream = new FileStream(record.MapFilePath, FileMode.Open, FileAccess.Read))
                         {
                             imageBuffer = new byte[fileStream.Length];
                             fileStream.Read(imageBuffer, 0, Convert.ToInt32(fileStream.Length));
@@ -343,9 +343,10 @@ namespace Garlatix.MeshMonitor
 
                     using (command = new SQLiteCommand(conn))
                     {
-                        // This is the image id of the most recent history row. It returns false
-                        // when the map has no history yet.
-                        string cmdText = String.Format(@"SELECT image_id FROM {0} ORDER BY savetime DESC LIMIT 1", tableName);
+                        // This is the image id of the most recent history row; rows saved within
+                        // the same second are told apart by id. It returns false when the map has
+                        // no history yet.
+                        string cmdText = String.Format(@"SELECT image_id FROM {0} ORDER BY savetime DESC, id DESC LIMIT 1", tableName);
                         command.CommandText = cmdText;
 
                         using (var reader = command.ExecuteReader())
@@ -407,7 +408,7 @@ namespace Garlatix.MeshMonitor
 
                     using (command = new SQLiteCommand(conn))
                     {
-                        string cmdText = String.Format(@"SELECT name, image_id, device_list FROM {0} ORDER BY savetime DESC LIMIT 1", tableName);
+                        string cmdText = String.Format(@"SELECT name, image_id, device_list FROM {0} ORDER BY savetime DESC, id DESC LIMIT 1", tableName);
                         command.CommandText = cmdText;
 
                         using (var reader = command.ExecuteReader())
@@ -558,9 +559,9 @@ namespace Garlatix.MeshMonitor
 
                     using (command = new SQLiteCommand(conn))
                     {
-                        // The ordering uses the stored UTC text. Only the returned time is
-                        // converted to local time.
-                        string cmdText = String.Format(@"SELECT name, image_id, device_list, datetime(savetime, 'localtime') FROM {0} ORDER BY savetime DESC LIMIT 1", tableName);
+                        // The ordering uses the stored UTC text, then the id for rows of the same
+                        // second. Only the returned time is converted to local time.
+                        string cmdText = String.Format(@"SELECT name, image_id, device_list, datetime(savetime, 'localtime') FROM {0} ORDER BY savetime DESC, id DESC LIMIT 1", tableName);
                         command.CommandText = cmdText;
 
                         using (var reader = command.ExecuteReader())

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -464,8 +465,9 @@ namespace Garlatix.MeshMonitor
                     {
                         if (_width != null && _width.Length > 0)
                         {
-                            // For example, widths {120, 80.5} are stored as "120,80.5".
-                            return string.Join(",", _width);
+                            // For example, widths {120, 80.5} are stored as "120,80.5", with the
+                            // invariant decimal point whatever the culture.
+                            return string.Join(",", _width.Select((w) => w.ToString(CultureInfo.InvariantCulture)));
                         }
                         return "";
                     }
@@ -476,11 +478,10 @@ namespace Garlatix.MeshMonitor
                             string[] widthArray = value.Split(',');
                             if (widthArray != null && widthArray.Length > 0)
                             {
-                                // double.Parse uses the current culture, so text written under a
-                                // culture with a comma decimal separator would split wrongly; any
-                                // parse failure ends up in the loader's catch and resets all
-                                // settings.
-                                _width = widthArray.Select((w) => double.Parse(w)).ToArray();
+                                // The widths are read with the invariant culture they are written
+                                // in; any parse failure ends up in the loader's catch and resets
+                                // all settings.
+                                _width = widthArray.Select((w) => double.Parse(w, CultureInfo.InvariantCulture)).ToArray();
                             }
 
                         }

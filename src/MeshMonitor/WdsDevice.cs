@@ -47,7 +47,7 @@ namespace Garlatix.MeshMonitor
             set
             {
                 _amcMeshConnect_24 = value;
-                OnPropertyChanged("MeshConnect_24");
+                OnPropertyChanged("AMCMeshConnect_24");
             }
         }
 
@@ -60,7 +60,7 @@ namespace Garlatix.MeshMonitor
             set
             {
                 _amcMeshConnect_5 = value;
-                OnPropertyChanged("MeshConnect_5");
+                OnPropertyChanged("AMCMeshConnect_5");
             }
         }
 

@@ -265,6 +265,12 @@ namespace Garlatix.MeshMonitor.Tests
 			var latest = MapDataManager.Instance.GetMapInfo(map, DateTime.Now.AddMinutes(1));
 			Assert.Equal(map.Name, latest.Name);
 			Assert.Equal(map.MapImageId, latest.MapImageId);
+			// The rows were saved within a second or so; the latest is still the last one saved.
+			var newest = MapDataManager.Instance.GetLatestMapInfo(map);
+			Assert.Equal((map.Name, map.MapImageId), (newest.Name, newest.MapImageId));
+			var reloaded = new MapInfo(map.Name, null) { MapId = map.MapId };
+			Assert.True(MapDataManager.Instance.LoadMapImageId(reloaded));
+			Assert.Equal(map.MapImageId, reloaded.MapImageId);
 
 			var index = manager.GetIndex(map);
 			Assert.True(manager.RemoveMapInfo(map));

@@ -186,6 +186,11 @@ namespace Garlatix.MeshMonitor.Tests
 
 			var wds = new WdsDevice(Mac(2).ToMacAddressString());
 			Assert.Equal(DeviceModeType.Repeater, wds.Type);
+			var changed = new List<string>();
+			wds.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+			wds.AMCMeshConnect_24 = null;
+			wds.AMCMeshConnect_5 = null;
+			Assert.Equal(new[] { nameof(WdsDevice.AMCMeshConnect_24), nameof(WdsDevice.AMCMeshConnect_5) }, changed);
 			wds.AmcMeshInfo = new LanderexTagNetMeshAmcInfo(new LanderexTagsId(0x30B201, 0), null, "amc", true);
 			Assert.Equal(DeviceModeType.RootAP, wds.Type);
 		}

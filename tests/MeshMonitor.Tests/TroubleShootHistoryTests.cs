@@ -85,6 +85,10 @@ namespace Garlatix.MeshMonitor.Tests
 			var log = TroubleShootHistory.CreateDeviceLogs(nodes, linked);
 			Assert.Equal("02:1A:00:00:00:02", Assert.Single(log[0].TargetDeviceLog).EthernetAddress);
 			Assert.Equal("02:1A:00:00:00:41", Assert.Single(log[2].AmcMeshChildren5.Children).EthernetAddress);
+			// A recorded connection without an address gets no RSSI label, as it gets no line.
+			((MeshDeviceHistory)linked.First(h => h.Device.EthernetAddress == nodes[0].EthernetAddress)).Connect.ConnectionList
+				.Add(new LanderexMeshConnection(null, -40, 100, false, null, null, null, null));
+			Assert.Equal((sbyte)-50, Assert.Single(LineCreater.CreateTroubleShootRssiList(nodes, nodes[0], null, linked)).RSSI);
 
 			var apart = history.GetHistories(nodes, T1);
 			Assert.Empty(LineCreater.CreateTroubleshootAllConnectLines(nodes, apart));
