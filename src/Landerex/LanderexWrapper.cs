@@ -156,10 +156,10 @@ namespace Garlatix.Landerex
                 _receiveId = receiveId;
                 _eventId = eventId;
                 _parent = parent;
-                // The hook can only be added once the window has a real HWND. Attaching it in
-                // Loaded means messages that arrive before the window loads are not seen by
-                // WndProc.
-                this.Loaded += (o, e) =>
+                // The hook can only be added once the window has a real HWND. SourceInitialized
+                // comes when the HWND is created, by Show or by EnsureHandle for a window that is
+                // never shown.
+                this.SourceInitialized += (o, e) =>
                 {
                     HwndSource source = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
                     source.AddHook(new HwndSourceHook(WndProc));
@@ -328,8 +328,8 @@ namespace Garlatix.Landerex
                                     else
                                     {
                                         // A configuration error code the enum does not define is
-                                        // reported as Success.
-                                        stErr.errCode = LanderexDefines.ConfigErrorCode.Success;
+                                        // passed on with its raw value.
+                                        stErr.errCode = (LanderexDefines.ConfigErrorCode)stId.wCfgErrCode;
                                     }
                                     errConf.Add(stErr);
                                 }
@@ -1240,7 +1240,7 @@ namespace Garlatix.Landerex
             {
                 // The first of Instance, InstanceEx or CreateInstanse that succeeds decides
                 // whether the default socket is used. Later calls return that same instance,
-                // whatever they pass. The check has no lock.
+                // whatever they pass, until ReleaseLibrary. The check has no lock.
                 if (_instance == null)
                 {
                     try
@@ -1852,10 +1852,9 @@ namespace Garlatix.Landerex
                     ShowInTaskbar = false,
                     ShowActivated = false
                 };
-                // The handle is read from the window's presentation source without calling Show.
-                // This window is created with zero size, no border, no taskbar entry and no
-                // activation.
-                hwnd = (PresentationSource.FromVisual(_messageWindow) as HwndSource).Handle;
+                // The handle is created with EnsureHandle, without calling Show. This window is
+                // created with zero size, no border, no taskbar entry and no activation.
+                hwnd = new WindowInteropHelper(_messageWindow).EnsureHandle();
                 _messageWindow.LanderexReceived += OnReceived;
                 _messageWindow.LanderexEvent += OnNotificated;
             }
@@ -1932,6 +1931,14 @@ namespace Garlatix.Landerex
                 // With no instance, the library is still uninitialized. This lets a caller reset
                 // native state left over from earlier use before creating an instance.
                 _instance.Dispose();
+                // The instance's windows are closed and the instance is dropped, so the next
+                // getter initializes the library again.
+                foreach (var window in _instance._socketMap.Values)
+                {
+                    window.Close();
+                }
+                _instance._messageWindow?.Close();
+                _instance = null;
             }
             else
             {
@@ -1978,10 +1985,11 @@ namespace Garlatix.Landerex
             hwndWnd.Show();
             var hwnd = (PresentationSource.FromVisual(hwndWnd) as HwndSource).Handle;
             // The byte 1 selects TCP and 0 selects UDP. A zero handle means the open failed. The
-            // window is not closed in that case.
+            // window is closed in that case.
             var sock = LanderexSocketOpen((byte)(asyncmode ? 1 : 0), hwnd, ReceiveId, EventId);
             if (sock == IntPtr.Zero)
             {
+                hwndWnd.Close();
                 return null;
             }
 
@@ -2543,8 +2551,8 @@ namespace Garlatix.Landerex
         private static void getMyEthernetAddress(ref byte[] addr)
         {
             // Adapters are taken in the order the platform returns them, and only the first one
-            // whose status is Up is used. Its address bytes are copied from offset 0, so an
-            // address longer than six bytes would overflow the six-byte buffer.
+            // whose status is Up is used. At most six of its address bytes are copied from
+            // offset 0; a longer address is cut to its first six bytes.
             foreach (var ni in NetworkInterface.GetAllNetworkInterfaces())
             {
                 // ネットワークアダプタが使用可能かどうかをチェック
@@ -2552,7 +2560,7 @@ namespace Garlatix.Landerex
                 {
                     // byte配列を取得
                     var nhw = ni.GetPhysicalAddress().GetAddressBytes();
-                    nhw.CopyTo(addr, 0);
+                    Array.Copy(nhw, addr, Math.Min(nhw.Length, addr.Length));
                     return;// ひとつで良し
                 }
             }
