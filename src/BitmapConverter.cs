@@ -39,9 +39,9 @@ namespace Garlatix
             ia.SetColorMatrix(cm);
 
             g.DrawImage(image, new System.Drawing.Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, System.Drawing.GraphicsUnit.Pixel, ia);
-            // The ImageAttributes object is not disposed here, and the caller owns the returned
-            // bitmap.
+            // The caller owns the returned bitmap.
             g.Dispose();
+            ia.Dispose();
 
             return bmp;
         }
@@ -77,9 +77,10 @@ namespace Garlatix
                 {
                     int i = x * bytesPerPixel + y * stride;
                     // The last byte of each pixel is left unchanged, which for a four-byte format
-                    // such as Bgra32 is alpha. With one byte per pixel the loop does nothing at
-                    // all.
-                    for (int k = 0; k < bytesPerPixel - 1; k++)
+                    // such as Bgra32 is alpha. A three-byte format such as Bgr24 has no alpha, so
+                    // all three bytes are adjusted. With one byte per pixel the loop does nothing
+                    // at all.
+                    for (int k = 0; k < (bytesPerPixel == 3 ? 3 : bytesPerPixel - 1); k++)
                     {
                         // delta is added on the 0..1 scale, so delta 0.2 raises a byte of 100 to
                         // about 151.
@@ -140,6 +141,7 @@ namespace Garlatix
 
             g.DrawImage(image, new System.Drawing.Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, System.Drawing.GraphicsUnit.Pixel, ia);
             g.Dispose();
+            ia.Dispose();
 
             return bmp;
         }

@@ -53,8 +53,9 @@ namespace Garlatix
         protected override void OnSourceInitialized(EventArgs e)
         {
             // This runs once the HWND exists and before the window is shown, so the ex-style
-            // change takes effect without a visible flicker. base.OnSourceInitialized is not
-            // called.
+            // change takes effect without a visible flicker. The base call raises
+            // SourceInitialized.
+            base.OnSourceInitialized(e);
             CaptionBoxesHelper.RemoveIcon(this);
         }
 

@@ -97,9 +97,9 @@ namespace Garlatix
             int maxValue = 255;     // 最大値 (RGB)
             int minValue = 0;       // 最小値 (RGB)
 
-            // Wraps hue back into 0..360. Exactly 360 is left as it is, which gives i=6; that case
-            // is not handled, so the result stays black.
-            while ((hue > (float)(360)) || (hue < 0))
+            // Wraps hue back into 0..360, exclusive of 360, so exactly 360 becomes 0 (red) and i
+            // stays within 0..5.
+            while ((hue >= (float)(360)) || (hue < 0))
             {
                 if (hue >= (float)(360)) { hue -= (float)(360); }
                 else if (hue < (float)(0)) { hue += (float)(360); }
