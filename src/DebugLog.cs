@@ -48,12 +48,18 @@ namespace Garlatix
 
             if (mode == DebugMode.None)
             {
+                // None stops the output of an earlier Start.
+                writer?.Dispose();
+                writer = null;
+                doTrace = false;
                 return false;
             }
 
-            // A writer left open by an earlier Start is replaced without being closed.
+            // A writer left open by an earlier Start is closed before the new one opens.
             if ((mode & DebugMode.File) == DebugMode.File)
             {
+                writer?.Dispose();
+                writer = null;
                 string logPath = null;
                 try
                 {
@@ -79,8 +85,9 @@ namespace Garlatix
                 doTrace = true;
             }
 
-
-            return true;
+            // False when no output is left, as when only the file was asked for and it failed to
+            // open.
+            return writer != null || doTrace;
         }
 
         public static void Output(string format, params object[] args)

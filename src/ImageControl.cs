@@ -41,16 +41,26 @@ namespace Garlatix
         public static ImageSource ToImageSource(this System.Drawing.Icon icon)
         {
             // GetHbitmap creates a GDI object that must be released manually, so it is deleted
-            // after the copy below.
-            IntPtr hBitmap = icon.ToBitmap().GetHbitmap();
+            // after the copy below, or when the copy throws.
+            using var bitmap = icon.ToBitmap();
+            IntPtr hBitmap = bitmap.GetHbitmap();
 
-            ImageSource imageSource =
-                Imaging.CreateBitmapSourceFromHBitmap(
-                    hBitmap,
-                    IntPtr.Zero,
-                    Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions()
-                );
+            ImageSource imageSource;
+            try
+            {
+                imageSource =
+                    Imaging.CreateBitmapSourceFromHBitmap(
+                        hBitmap,
+                        IntPtr.Zero,
+                        Int32Rect.Empty,
+                        BitmapSizeOptions.FromEmptyOptions()
+                    );
+            }
+            catch
+            {
+                NativeMethods.DeleteNativeObject(hBitmap);
+                throw;
+            }
 
             // If the delete fails, null is returned even though the conversion succeeded.
             if (NativeMethods.DeleteNativeObject(hBitmap) == false)
@@ -69,9 +79,9 @@ namespace Garlatix
         /// <returns></returns>
         private static ImageControl.ImageType GetImageType(this string path)
         {
-            // Only .bmp and .png are recognised, and the match is case-sensitive. Every other
-            // extension, including none, is treated as JPEG.
-            var ext = Path.GetExtension(path);
+            // Only .bmp and .png are recognised, in any letter case. Every other extension,
+            // including none, is treated as JPEG.
+            var ext = Path.GetExtension(path).ToLowerInvariant();
 
             if (ext.Contains(".bmp"))
             {

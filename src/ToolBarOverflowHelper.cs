@@ -31,13 +31,14 @@ namespace Garlatix
             var vis = (Visibility)e.NewValue;
 
             // Template parts only exist once the element is loaded, so the update is deferred
-            // until then. Each change made before loading adds another Loaded handler.
+            // until then. Each change made before loading adds another Loaded handler, which
+            // applies the property's value at each load, not the value captured here.
             if (!toolBar.IsLoaded)
             {
                 toolBar.Loaded +=
                     (sender, ea) =>
                     {
-                        updateStyle(vis, toolBar);
+                        updateStyle(GetGridVisibility(toolBar), toolBar);
                     };
             }
             else
