@@ -26,7 +26,7 @@ namespace Garlatix.Landerex
 		/// </summary>
 		public byte TagsIfIndex
 		{
-			get { return (byte)(_tagsData & (UInt32)0xFF); }
+			get { return (byte)(_tagsData & 0xFF); }
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace Garlatix.Landerex
 		/// </summary>
 		public UInt32 TagsId
 		{
-			get { return (UInt32)(_tagsData >> 8); }
+			get { return _tagsData >> 8; }
 		}
 
 		public LanderexTagsId(UInt32 tagsData)
