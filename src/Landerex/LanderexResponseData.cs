@@ -292,14 +292,14 @@ namespace Garlatix.Landerex
 
 			// The low 5 bits carry the command and the high 3 bits carry option flags, for example
 			// 0x33 gives command 0x13 GetResponse with HostEnc 0x20.
-			byte commandMask = (byte)(cmd & 0x1F);
-			byte optionMask = (byte)(cmd & 0xE0);
+			byte commandCode = (byte)(cmd & 0x1F);
+			byte optionBits = (byte)(cmd & 0xE0);
 
 			// IsDefined needs a byte here because Command's underlying type is byte; undefined
 			// codes become None.
-			if (Enum.IsDefined(typeof(LanderexDefines.Command), commandMask))
+			if (Enum.IsDefined(typeof(LanderexDefines.Command), commandCode))
 			{
-				this.Command = (LanderexDefines.Command)(Enum.Parse(typeof(LanderexDefines.Command), commandMask.ToString()));
+				this.Command = (LanderexDefines.Command)(Enum.Parse(typeof(LanderexDefines.Command), commandCode.ToString()));
 			}
 			else
 			{
@@ -308,9 +308,9 @@ namespace Garlatix.Landerex
 
 			// Only 0 and 0x20 are defined, so any other combination of the high bits falls back to
 			// Default.
-			if (Enum.IsDefined(typeof(LanderexDefines.OptionInfo), optionMask))
+			if (Enum.IsDefined(typeof(LanderexDefines.OptionInfo), optionBits))
 			{
-				this.OptionInfo = (LanderexDefines.OptionInfo)(Enum.Parse(typeof(LanderexDefines.OptionInfo), optionMask.ToString()));
+				this.OptionInfo = (LanderexDefines.OptionInfo)(Enum.Parse(typeof(LanderexDefines.OptionInfo), optionBits.ToString()));
 			}
 			else
 			{
