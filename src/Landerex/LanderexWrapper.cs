@@ -179,7 +179,7 @@ namespace Garlatix.Landerex
             /// </summary>
             /// <param name="stData">変換済みのレスポンスデータ</param>
             /// <returns>コールバック用に加工したデータ</returns>
-            private LanderexCommandResponseBase CreateReponseData(LanderexResponseDataStruct stData)
+            private LanderexCommandResponseBase CreateResponseData(LanderexResponseDataStruct stData)
             {
                 // 各データ
                 LanderexCommandResponseBase cmdRes = null;
@@ -312,24 +312,24 @@ namespace Garlatix.Landerex
                             {
                                 var stConfData = new LanderexConfResultStruct[st.wErrCnt];
                                 stConfData = LanderexHelper.IntPtrToArray(st.pData, stConfData);
-                                foreach (var stId in stConfData)
+                                foreach (var stResult in stConfData)
                                 {
                                     var stErr = new LanderexSetResponseData.LanderexConfErrorData()
                                     {
-                                        confId = new LanderexConfId(stId.bConfId)
+                                        confId = new LanderexConfId(stResult.bConfId)
                                     };
                                     // 定義済みエラーコードか？
-                                    if (Enum.IsDefined(typeof(LanderexDefines.ConfigErrorCode), stId.wCfgErrCode))
+                                    if (Enum.IsDefined(typeof(LanderexDefines.ConfigErrorCode), stResult.wCfgErrCode))
                                     {
                                         stErr.errCode =
                                             (LanderexDefines.ConfigErrorCode)
-                                                Enum.Parse(typeof(LanderexDefines.ConfigErrorCode), stId.wCfgErrCode.ToString());
+                                                Enum.Parse(typeof(LanderexDefines.ConfigErrorCode), stResult.wCfgErrCode.ToString());
                                     }
                                     else
                                     {
                                         // A configuration error code the enum does not define is
                                         // passed on with its raw value.
-                                        stErr.errCode = (LanderexDefines.ConfigErrorCode)stId.wCfgErrCode;
+                                        stErr.errCode = (LanderexDefines.ConfigErrorCode)stResult.wCfgErrCode;
                                     }
                                     errConf.Add(stErr);
                                 }
@@ -359,7 +359,7 @@ namespace Garlatix.Landerex
                     // structure and everything it points to are therefore copied into managed
                     // objects here, before the event is handed to a worker thread.
                     var resData = (LanderexResponseDataStruct)message.GetLParam(typeof(LanderexResponseDataStruct));
-                    var cmdRes = CreateReponseData(resData);
+                    var cmdRes = CreateResponseData(resData);
                     // The sending socket is found by comparing native handles. Responses on the
                     // default socket, or on a socket that is not in the map, carry a null socket.
                     var sock = _parent._socketMap.Keys.FirstOrDefault(s => s.SocketHandle == resData.hSock);
@@ -414,7 +414,7 @@ namespace Garlatix.Landerex
                     LanderexEventData evData = null;
                     if (code == LanderexDefines.EventCode.Progress)
                     {
-                        evData = new LanderexEventData(sock, code, resData.dwIp, resData.bHostId, cmd, (float)resData.fValue);
+                        evData = new LanderexEventData(sock, code, resData.dwIp, resData.bHostId, cmd, resData.fValue);
                     }
                     else
                     {
@@ -542,7 +542,7 @@ namespace Garlatix.Landerex
             {
                 // The bits above the low byte pick the tag type. For example, tag id 0x10120205
                 // shifted right by 8 gives 0x101202.
-                var bType = stResponse.stTagsId.dwTagsData >> 8;
+                var tagType = stResponse.stTagsId.dwTagsData >> 8;
                 // This copy is the raw payload that each typed tag keeps next to its parsed
                 // values.
                 var bData = stResponse.dwTagsDataSize > 0 ? new byte[stResponse.dwTagsDataSize] : null;
@@ -552,7 +552,7 @@ namespace Garlatix.Landerex
                 }
                 var tagsId = new LanderexTagsId(stResponse.stTagsId.dwTagsData);
 
-                switch (bType)
+                switch (tagType)
                 {
                     case 0x101202:
                     {// システム情報
@@ -601,7 +601,7 @@ namespace Garlatix.Landerex
                     default:
                         // Context and config tags are recognised by bits 9 to 11 of the shifted
                         // type. For example, 0x123A05 & 0xE00 gives 0xA00.
-                        switch (bType & 0xE00)
+                        switch (tagType & 0xE00)
                         {
                             case 0xA00: // コンテキスト
                             {
@@ -614,9 +614,8 @@ namespace Garlatix.Landerex
                                         // number of paths for the tag id.
                                         var stCtxData = new LanderexContextDataStruct[stCtx.dwCtxCnt];
                                         stCtxData = LanderexHelper.IntPtrToArray(stCtx.pCtxList, stCtxData);
-                                        foreach (var ctx in stCtxData)
+                                        foreach (var rawData in stCtxData)
                                         {
-                                            var rawData = ctx;
                                             LanderexContextData data = null;
                                             // The id is built from bytes 0, 3, 4 and 5. Bytes 1
                                             // and 2 of the config id are not used.
@@ -734,7 +733,7 @@ namespace Garlatix.Landerex
             /// <returns></returns>
             private LanderexTagBase AnalyzeControlResponse(LanderexCtrlResponseStruct stResponse)
             {
-                var bType = stResponse.stTagsId.dwTagsData >> 8;
+                var tagType = stResponse.stTagsId.dwTagsData >> 8;
                 var bData = stResponse.dwTagsDataSize > 0 ? new byte[stResponse.dwTagsDataSize] : null;
                 if (bData != null)
                 {
@@ -743,7 +742,7 @@ namespace Garlatix.Landerex
                 var tagsId = new LanderexTagsId(stResponse.stTagsId.dwTagsData);
                 // Only this one control tag type has a typed parser. Every other type returns
                 // null, so the caller falls back to the raw bytes.
-                if (bType == 0xE02003)
+                if (tagType == 0xE02003)
                 {
                     return AnalyzeControlData<LanderexMrtTestCtrlSt>(stResponse, 
                         stData => new LanderexTagMrtTestControlResult(tagsId, bData, stData.dwCapability, stData.wResultCode, 
