@@ -1861,15 +1861,15 @@ namespace Garlatix.Landerex
 
             // The host id goes into unmanaged memory because the native initializer takes a
             // pointer. This block is not freed inside the constructor.
-            var p = Marshal.AllocHGlobal(6 * sizeof(byte));
-            System.Runtime.InteropServices.Marshal.Copy(myHost, 0, p, 6);
-            var module = Assembly.GetEntryAssembly().GetModules();
-            _hInstance = Marshal.GetHINSTANCE(module[0]);
+            var hostIdPtr = Marshal.AllocHGlobal(6 * sizeof(byte));
+            System.Runtime.InteropServices.Marshal.Copy(myHost, 0, hostIdPtr, 6);
+            var modules = Assembly.GetEntryAssembly().GetModules();
+            _hInstance = Marshal.GetHINSTANCE(modules[0]);
             // The native library is given the six-byte host id, the message window handle and both
             // message numbers. When the default socket is not used, the handle passed is
             // IntPtr.Zero. If the call reports failure, the constructor throws, and the instance
             // getters catch that and return null.
-            if (!LanderexInitialize(p,
+            if (!LanderexInitialize(hostIdPtr,
                 hwnd,
                 ReceiveId,
                 EventId))
@@ -1968,7 +1968,7 @@ namespace Garlatix.Landerex
         /// <remarks>-#　使用しなくなったソケットは<see cref="CloseSocket"/>でクローズしてください</remarks>
         public LanderexSocket CreateSocket(bool asyncmode)
         {
-            var hwndWnd = new MessageWindow(this, ReceiveId, EventId)
+            var window = new MessageWindow(this, ReceiveId, EventId)
             {
                 Width = 0,
                 Height = 0,
@@ -1981,22 +1981,22 @@ namespace Garlatix.Landerex
             };
             // A socket window has to be shown so that it gets an HWND. It is made minimized, fully
             // transparent and sized zero so it stays out of sight.
-            hwndWnd.Show();
-            var hwnd = (PresentationSource.FromVisual(hwndWnd) as HwndSource).Handle;
+            window.Show();
+            var hwnd = (PresentationSource.FromVisual(window) as HwndSource).Handle;
             // The byte 1 selects TCP and 0 selects UDP. A zero handle means the open failed. The
             // window is closed in that case.
             var sock = LanderexSocketOpen((byte)(asyncmode ? 1 : 0), hwnd, ReceiveId, EventId);
             if (sock == IntPtr.Zero)
             {
-                hwndWnd.Close();
+                window.Close();
                 return null;
             }
 
             var socket = new LanderexSocket(sock);
-            hwndWnd.LanderexReceived += socket.OnReceived;
-            hwndWnd.LanderexEvent += socket.OnNotificated;
+            window.LanderexReceived += socket.OnReceived;
+            window.LanderexEvent += socket.OnNotificated;
             // The map keeps the window alive and lets responses be traced back to their socket.
-            _socketMap.Add(socket, hwndWnd);
+            _socketMap.Add(socket, window);
 
             return socket;
 
@@ -2381,18 +2381,18 @@ namespace Garlatix.Landerex
         /// 通信フィルタの設定を行います。
         /// </summary>
         /// <param name="socket"></param>
-        /// <param name="ipAddressm">送信先IPアドレス</param>
+        /// <param name="ipAddress">送信先IPアドレス</param>
         /// <param name="ifIndex">無線物理IF用のインターフェース番号</param>
         /// <param name="mode">固定の0(xx_IF_ALLOW_LIMITED)に設定する</param>
         /// <param name="targetAddress">通信対象のEthアドレス。00-00-00-00-00-00で解除</param>
         /// <param name="option">オプション</param>
         /// <returns>成否</returns>
-        public bool MeshFilterRoute(LanderexSocket socket, uint ipAddressm, byte ifIndex, byte mode, byte[] targetAddress, LanderexDefines.CommandOption option = LanderexDefines.CommandOption.None)
+        public bool MeshFilterRoute(LanderexSocket socket, uint ipAddress, byte ifIndex, byte mode, byte[] targetAddress, LanderexDefines.CommandOption option = LanderexDefines.CommandOption.None)
         {
             // targetAddress has to hold at least six bytes. Six zero bytes clear the filter.
             IntPtr hTargetAddress = Marshal.AllocHGlobal(6);
             Marshal.Copy(targetAddress, 0, hTargetAddress, 6);
-            bool ret = LanderexMeshFilterCommand(socket.SocketHandle, ipAddressm, ifIndex, mode, hTargetAddress, (ushort)option);
+            bool ret = LanderexMeshFilterCommand(socket.SocketHandle, ipAddress, ifIndex, mode, hTargetAddress, (ushort)option);
             Marshal.FreeHGlobal(hTargetAddress);
             return ret;
         }
@@ -2558,8 +2558,8 @@ namespace Garlatix.Landerex
                 if (ni.OperationalStatus == OperationalStatus.Up)
                 {
                     // byte配列を取得
-                    var nhw = ni.GetPhysicalAddress().GetAddressBytes();
-                    Array.Copy(nhw, addr, Math.Min(nhw.Length, addr.Length));
+                    var addressBytes = ni.GetPhysicalAddress().GetAddressBytes();
+                    Array.Copy(addressBytes, addr, Math.Min(addressBytes.Length, addr.Length));
                     return;// ひとつで良し
                 }
             }
