@@ -1237,7 +1237,7 @@ namespace Garlatix.Landerex
         {
             get
             {
-                // The first of Instance, InstanceEx or CreateInstanse that succeeds decides
+                // The first of Instance, InstanceEx or CreateInstance that succeeds decides
                 // whether the default socket is used. Later calls return that same instance,
                 // whatever they pass, until ReleaseLibrary. The check has no lock.
                 if (_instance == null)
@@ -1899,7 +1899,7 @@ namespace Garlatix.Landerex
         /// </summary>
         /// <returns>インスタンス</returns>
         /// <remarks>-# インスタンスを生成します。</remarks>
-        public static LanderexWrapper CreateInstanse(bool useDefaultSocket, byte[] hostId)
+        public static LanderexWrapper CreateInstance(bool useDefaultSocket, byte[] hostId)
         {
             if (_instance == null)
             {
