@@ -114,27 +114,18 @@ namespace Garlatix.MeshMonitor
 			_viewModel.ToolBarButtonClicked = new RelayCommand(OnToolBarButtonClicked, CanToolBarButtonClick);
 			_viewModel.FloorMapButtonClicked = new RelayCommand(OnFloorMapButtonClicked, CanFloorMapButtonClick);
 			_viewModel.ReloadButtonClicked = new RelayCommand(OnReloadButtonClicked, CanReloadButtonClick);
-			MainWindowModel viewModel = _viewModel;
 			// Handlers are combined onto the existing delegates rather than assigned, so any
 			// handler already attached by MainWindowModel is kept.
-			viewModel.FloorMapSelectedChanged = (EventHandler<TreeViewSelectedChangedEventArgs>)Delegate.Combine(viewModel.FloorMapSelectedChanged, new EventHandler<TreeViewSelectedChangedEventArgs>(OnFloorMapSelectedChanged));
-			MainWindowModel viewModel2 = _viewModel;
-			viewModel2.DeviceListRowClicked = (EventHandler<DeviceSelectedEventArgs>)Delegate.Combine(viewModel2.DeviceListRowClicked, new EventHandler<DeviceSelectedEventArgs>(OnDeviceListRowClicked));
-			MainWindowModel viewModel3 = _viewModel;
-			viewModel3.FloorMapClicked = (EventHandler<EventArgs>)Delegate.Combine(viewModel3.FloorMapClicked, new EventHandler<EventArgs>(OnFloorMapClicked));
+			_viewModel.FloorMapSelectedChanged += OnFloorMapSelectedChanged;
+			_viewModel.DeviceListRowClicked += OnDeviceListRowClicked;
+			_viewModel.FloorMapClicked += OnFloorMapClicked;
 			_viewModel.ViewerCloseButtonClicked = new RelayCommand(OnViewerCloseButtonClicked);
-			MainWindowModel viewModel4 = _viewModel;
-			viewModel4._MouseMove = (MouseEventHandler)Delegate.Combine(viewModel4._MouseMove, new MouseEventHandler(OnPreviewMouseMove));
-			MainWindowModel viewModel5 = _viewModel;
-			viewModel5._TouchMove = (EventHandler<TouchEventArgs>)Delegate.Combine(viewModel5._TouchMove, new EventHandler<TouchEventArgs>(OnPreviewMouseMove));
-			MainWindowModel viewModel6 = _viewModel;
-			viewModel6._MouseLeftButtonUp = (MouseButtonEventHandler)Delegate.Combine(viewModel6._MouseLeftButtonUp, new MouseButtonEventHandler(OnMouseLeftButtonUp));
-			MainWindowModel viewModel7 = _viewModel;
-			viewModel7._TouchUp = (EventHandler<TouchEventArgs>)Delegate.Combine(viewModel7._TouchUp, new EventHandler<TouchEventArgs>(OnMouseLeftButtonUp));
-			MainWindowModel viewModel8 = _viewModel;
-			viewModel8.LoopDetectedEvent = (EventHandler<LoopDetectedEventArgs>)Delegate.Combine(viewModel8.LoopDetectedEvent, new EventHandler<LoopDetectedEventArgs>(OnLoopDetected));
-			MainWindowModel viewModel9 = _viewModel;
-			viewModel9.FilterChangeRequest = (EventHandler<FilterChangeRequestEventArgs>)Delegate.Combine(viewModel9.FilterChangeRequest, new EventHandler<FilterChangeRequestEventArgs>(OnFilterChangeRequest));
+			_viewModel._MouseMove += OnPreviewMouseMove;
+			_viewModel._TouchMove += OnPreviewMouseMove;
+			_viewModel._MouseLeftButtonUp += OnMouseLeftButtonUp;
+			_viewModel._TouchUp += OnMouseLeftButtonUp;
+			_viewModel.LoopDetectedEvent += OnLoopDetected;
+			_viewModel.FilterChangeRequest += OnFilterChangeRequest;
 			_viewModel.IsRssiEnabled = ProgramSettings.MainWindowShowRssi;
 			_viewModel.IsSearhedListEnabled = ProgramSettings.MainWindowShowList;
 			_viewModel.IsDevicePropertyEnabled = ProgramSettings.MainWindowShowProperty;
