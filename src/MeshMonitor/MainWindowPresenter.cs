@@ -164,20 +164,20 @@ namespace Garlatix.MeshMonitor
 		private void LoadSettings()
 		{
 			// Defaults are derived from the window's minimum width. 8 is a splitter allowance, 220
-			// the property pane and 505 the floor map. With MinWidth 1000, for example, value =
-			// 1000 - 228 = 772 for the outer map area, and num3 = 772 - 513 = 259 for the device
-			// list.
-			double num = 8.0;
-			double doubleValue = 220.0;
-			double num2 = 505.0;
-			double value = _window.MinWidth - (doubleValue + num);
-			double num3 = value - (num2 + num);
+			// the property pane and 505 the floor map. With MinWidth 1000, for example,
+			// floorMapOuterWidth = 1000 - 228 = 772 for the outer map area, and searchListWidth =
+			// 772 - 513 = 259 for the device list.
+			double splitterWidth = 8.0;
+			double devicePropertyWidth = 220.0;
+			double floorMapWidth = 505.0;
+			double floorMapOuterWidth = _window.MinWidth - (devicePropertyWidth + splitterWidth);
+			double searchListWidth = floorMapOuterWidth - (floorMapWidth + splitterWidth);
 			_viewModel.FloorListHeight = new GridLength((ProgramSettings.MainWindowFloorListHeight > 0.0) ? ProgramSettings.MainWindowFloorListHeight : 150.0, GridUnitType.Star);
 			_viewModel.DevicePropertyHeight = new GridLength((ProgramSettings.MainWindowDeviceInfoHeight > 0.0) ? ProgramSettings.MainWindowDeviceInfoHeight : 300.0, GridUnitType.Star);
-			_viewModel.DevicePropertyWidth = new GridLength((ProgramSettings.MainWindowDeviceInfoWidth > 0.0) ? ProgramSettings.MainWindowDeviceInfoWidth : doubleValue, GridUnitType.Star);
-			_viewModel.FloorMapOuterWidth = new GridLength((ProgramSettings.MainWindowFloorMapOuterWidth > 0.0) ? ProgramSettings.MainWindowFloorMapOuterWidth : value, GridUnitType.Star);
-			_viewModel.FloorMapWidth = new GridLength((ProgramSettings.MainWindowFloorMapWidth > 0.0) ? ProgramSettings.MainWindowFloorMapWidth : num2, GridUnitType.Star);
-			_viewModel.SearchListWidth = new GridLength((ProgramSettings.MainWindowDeviceListWidth > 0.0) ? ProgramSettings.MainWindowDeviceListWidth : num3, GridUnitType.Star);
+			_viewModel.DevicePropertyWidth = new GridLength((ProgramSettings.MainWindowDeviceInfoWidth > 0.0) ? ProgramSettings.MainWindowDeviceInfoWidth : devicePropertyWidth, GridUnitType.Star);
+			_viewModel.FloorMapOuterWidth = new GridLength((ProgramSettings.MainWindowFloorMapOuterWidth > 0.0) ? ProgramSettings.MainWindowFloorMapOuterWidth : floorMapOuterWidth, GridUnitType.Star);
+			_viewModel.FloorMapWidth = new GridLength((ProgramSettings.MainWindowFloorMapWidth > 0.0) ? ProgramSettings.MainWindowFloorMapWidth : floorMapWidth, GridUnitType.Star);
+			_viewModel.SearchListWidth = new GridLength((ProgramSettings.MainWindowDeviceListWidth > 0.0) ? ProgramSettings.MainWindowDeviceListWidth : searchListWidth, GridUnitType.Star);
 			// Width and height both 0 means no bounds were ever saved. In that case the window
 			// opens at its minimum size with its default startup location.
 			if (ProgramSettings.MainWindowWidth == 0.0 && ProgramSettings.MainWindowHeight == 0.0)
@@ -248,7 +248,7 @@ namespace Garlatix.MeshMonitor
 		/// <summary>
 		/// Background loop that redraws mesh lines at most once per second. It wakes every 100 ms,
 		/// so a stop request is seen within about 100 ms, but lines are only rebuilt on every tenth
-		/// tick (num reaching 1000). _isWatcherWorking stops a second loop from starting while one
+		/// tick (elapsed reaching 1000). _isWatcherWorking stops a second loop from starting while one
 		/// is running.
 		/// </summary>
 		private void StartWatcher()
@@ -259,16 +259,16 @@ namespace Garlatix.MeshMonitor
 				_watcherStop = false;
 				Task.Run(delegate
 				{
-					int num = 0;
+					int elapsed = 0;
 					while (true)
 					{
 						if (_watcherStop)
 						{
 							break;
 						}
-						if (num >= 1000)
+						if (elapsed >= WatherWorkTime)
 						{
-							num = 0;
+							elapsed = 0;
 							// Redraw is skipped while a route filter change is in progress, so the
 							// lines are not rebuilt under the filter dialog. The updated flag
 							// stays set, so the redraw happens on the first tick after the change
@@ -277,12 +277,12 @@ namespace Garlatix.MeshMonitor
 							{
 								// The flag is cleared before UpdateLines, so an update arriving
 								// during the redraw sets it again and triggers one more pass.
-								SetMeshUpdatedStatus(flag: false);
+								SetMeshUpdatedStatus(isUpdated: false);
 								_viewModel.UpdateLines();
 							}
 						}
-						Thread.Sleep(100);
-						num += 100;
+						Thread.Sleep(WatherInterval);
+						elapsed += WatherInterval;
 					}
 					_isWatcherWorking = false;
 				});
@@ -351,9 +351,9 @@ namespace Garlatix.MeshMonitor
 		/// from the watcher task.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		private void SetMeshUpdatedStatus(bool flag)
+		private void SetMeshUpdatedStatus(bool isUpdated)
 		{
-			_isMeshUpdated = flag;
+			_isMeshUpdated = isUpdated;
 		}
 
 		private void SaveMapInfo()
@@ -440,8 +440,7 @@ namespace Garlatix.MeshMonitor
 				}
 				else
 				{
-					// 8 is MaxFloorNum.
-					if (_viewModel.MapInfoList.Count >= 8)
+					if (_viewModel.MapInfoList.Count >= MaxFloorNum)
 					{
 						MessageBox.Show(Garlatix.MeshMonitor.Properties.Resources.Message_MaxFloor, App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 						return;
@@ -497,7 +496,7 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void AddFloorMap()
 		{
-			if (_viewModel.MapInfoList.Count >= 8)
+			if (_viewModel.MapInfoList.Count >= MaxFloorNum)
 			{
 				MessageBox.Show(Garlatix.MeshMonitor.Properties.Resources.Message_MaxFloor, App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
@@ -660,7 +659,7 @@ namespace Garlatix.MeshMonitor
 			}
 			Node node = new Node(_draggingDevice);
 			node.Parent = _viewModel.CurrentMap.Name;
-			if (_viewModel.CurrentMap.NodeList.Count >= 32)
+			if (_viewModel.CurrentMap.NodeList.Count >= MaxDeviceNum)
 			{
 				MessageBox.Show(Garlatix.MeshMonitor.Properties.Resources.Message_MaxDevice, App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
@@ -1756,7 +1755,7 @@ namespace Garlatix.MeshMonitor
 					UpdateDeviceInfoHostName(ethernetAddress);
 				}
 			}
-			SetMeshUpdatedStatus(flag: true);
+			SetMeshUpdatedStatus(isUpdated: true);
 		}
 
 		/// <summary>
