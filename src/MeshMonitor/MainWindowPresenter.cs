@@ -333,10 +333,10 @@ namespace Garlatix.MeshMonitor
 			ObservableCollection<Node> nodeList = _viewModel.CurrentMap?.NodeList;
 			if (nodeList != null)
 			{
-				Node node = nodeList.FirstOrDefault((Node n) => StringHelper.IsSameValue(n.EthernetAddress, e.SelectedNodeAddr));
-				Node node2 = ((node == null) ? null : nodeList.FirstOrDefault((Node n) => StringHelper.IsSameValue(n.EthernetAddress, e.EndpointNodeAddr)));
-				_viewModel.SelectedNode = node;
-				_viewModel.SetEndpointNode(node2, MainWindowModel.SetEndpointRoot.Others);
+				Node selectedNode = nodeList.FirstOrDefault((Node n) => StringHelper.IsSameValue(n.EthernetAddress, e.SelectedNodeAddr));
+				Node endpointNode = ((selectedNode == null) ? null : nodeList.FirstOrDefault((Node n) => StringHelper.IsSameValue(n.EthernetAddress, e.EndpointNodeAddr)));
+				_viewModel.SelectedNode = selectedNode;
+				_viewModel.SetEndpointNode(endpointNode, MainWindowModel.SetEndpointRoot.Others);
 				ReloadDeviceInfo(rebuild: true);
 			}
 		}
@@ -450,11 +450,11 @@ namespace Garlatix.MeshMonitor
 					// covers an extension given with or without a leading dot, and a file without
 					// one keeps none. For example, id 3 with ".png" gives "3.png".
 					string fileName = ((extension.Length == 0 || extension[0] == '.') ? $"{mapInfo.MapId}{extension}" : $"{mapInfo.MapId}.{extension}");
-					string text = $"{Environment.GetEnvironmentVariable("APPDATA")}\\{DataManager.DataDir}\\{fileName}";
+					string filePath = $"{Environment.GetEnvironmentVariable("APPDATA")}\\{DataManager.DataDir}\\{fileName}";
 					// File.Move fails if the target already exists or the source is missing.
 					// Nothing here catches that.
-					File.Move(mapInfo.FilePath, text);
-					mapInfo.FilePath = text;
+					File.Move(mapInfo.FilePath, filePath);
+					mapInfo.FilePath = filePath;
 					_manager.AddMapInfo(mapInfo);
 					SaveMapInfo();
 				}
@@ -534,13 +534,13 @@ namespace Garlatix.MeshMonitor
 		{
 			if (map != null && MessageBox.Show(_window, Garlatix.MeshMonitor.Properties.Resources.Message_RemoveFloorMap, App.Title, MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) != MessageBoxResult.Cancel)
 			{
-				int num = _manager.GetIndex(map);
-				if (num >= 0)
+				int mapIndex = _manager.GetIndex(map);
+				if (mapIndex >= 0)
 				{
 					// Iterates backwards because RemoveFloorMapNode shrinks NodeList as it goes.
-					for (int num2 = map.NodeList.Count - 1; num2 >= 0; num2--)
+					for (int nodeIndex = map.NodeList.Count - 1; nodeIndex >= 0; nodeIndex--)
 					{
-						RemoveFloorMapNode(map.NodeList[num2]);
+						RemoveFloorMapNode(map.NodeList[nodeIndex]);
 					}
 					_manager.RemoveMapInfo(_viewModel.CurrentMap);
 					SaveMapInfo();
@@ -553,11 +553,11 @@ namespace Garlatix.MeshMonitor
 					{
 						// After removal, the map before the removed one is selected. When the
 						// first map was removed, index 0 selects the new first map.
-						if (num > 0)
+						if (mapIndex > 0)
 						{
-							num--;
+							mapIndex--;
 						}
-						SelectMap(num);
+						SelectMap(mapIndex);
 					}
 				}
 			}
@@ -668,12 +668,12 @@ namespace Garlatix.MeshMonitor
 			{
 				return;
 			}
-			Point point = canvas.TranslatePoint(new Point(0.0, 0.0), _window);
+			Point canvasOrigin = canvas.TranslatePoint(new Point(0.0, 0.0), _window);
 			// The position is the adorner offset, which is relative to the drag source, minus the
 			// canvas origin in window coordinates. Both are truncated to int separately. For
 			// example, offset 300.7 with origin 120.4 gives 300 - 120 = 180.
-			node.PosX = (int)_draggingAdorner.LeftOffset - (int)point.X;
-			node.PosY = (int)_draggingAdorner.TopOffset - (int)point.Y;
+			node.PosX = (int)_draggingAdorner.LeftOffset - (int)canvasOrigin.X;
+			node.PosY = (int)_draggingAdorner.TopOffset - (int)canvasOrigin.Y;
 			_viewModel.CurrentMap.AddNode(node);
 			_viewModel.DeviceImages.Add(new DeviceImage(node));
 			_viewModel.CurrentMap.SetSelectedNode(node);
@@ -761,9 +761,9 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void ShowDeviceSetting(Node node)
 		{
-			if (node.Device is MeshDevice node2 && CanDeviceSetting(node))
+			if (node.Device is MeshDevice meshDevice && CanDeviceSetting(node))
 			{
-				DeviceSettingDialogPresenter deviceSettingDialogPresenter = new DeviceSettingDialogPresenter(node2, _window);
+				DeviceSettingDialogPresenter deviceSettingDialogPresenter = new DeviceSettingDialogPresenter(meshDevice, _window);
 				deviceSettingDialogPresenter.SettingCompleteEvent += settingPresenter_SettingCompleteEvent;
 				_viewModel.RootEnable = false;
 				deviceSettingDialogPresenter.ShowDialog();
@@ -920,10 +920,10 @@ namespace Garlatix.MeshMonitor
 			}
 			lock (_viewModel.CollectionLock)
 			{
-				int num = _viewModel.DeviceList.IndexOf(device);
-				if (num >= 0)
+				int index = _viewModel.DeviceList.IndexOf(device);
+				if (index >= 0)
 				{
-					_viewModel.DeviceList[num] = device;
+					_viewModel.DeviceList[index] = device;
 					return;
 				}
 				_viewModel.DeviceList.Add(device);
@@ -934,10 +934,10 @@ namespace Garlatix.MeshMonitor
 		{
 			lock (_viewModel.CollectionLock)
 			{
-				int num = _viewModel.DeviceList.IndexOf(device);
-				if (num >= 0)
+				int index = _viewModel.DeviceList.IndexOf(device);
+				if (index >= 0)
 				{
-					_viewModel.DeviceList.RemoveAt(num);
+					_viewModel.DeviceList.RemoveAt(index);
 				}
 			}
 		}
@@ -949,10 +949,10 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void UpdateMapDevices()
 		{
-			MapDataManager instance = MapDataManager.Instance;
+			MapDataManager mapDataManager = MapDataManager.Instance;
 			foreach (MapInfo mapInfo in _viewModel.MapInfoList)
 			{
-				instance.UpdateMapInfo(mapInfo);
+				mapDataManager.UpdateMapInfo(mapInfo);
 			}
 			foreach (Device item in _manager.DeviceList.Values.ToList())
 			{
@@ -985,10 +985,10 @@ namespace Garlatix.MeshMonitor
 			_viewModel.ToolBarReloadButtonEnabled = false;
 			// The node list is copied, so changes to the map during the loop do not break the
 			// enumeration.
-			List<Node> list = _viewModel.CurrentMap.NodeList.ToList();
+			List<Node> nodes = _viewModel.CurrentMap.NodeList.ToList();
 			Dictionary<string, Device> deviceList = _manager.DeviceList;
-			bool flag = false;
-			foreach (Node node in list)
+			bool anyRequestSent = false;
+			foreach (Node node in nodes)
 			{
 				// A node is refreshed only if its device is still in the manager's list and
 				// currently found. Other nodes are skipped silently.
@@ -1009,13 +1009,13 @@ namespace Garlatix.MeshMonitor
 						_viewModel.ToolBarReloadButtonEnabled = true;
 						return;
 					}
-					flag = true;
+					anyRequestSent = true;
 				}
 			}
 			// When at least one request went out, the button stays disabled for 2 seconds to limit
 			// repeated requests. It is then re-enabled on the UI thread.
 			// InvalidateRequerySuggested makes WPF re-query CanExecute, so bound buttons update.
-			if (flag)
+			if (anyRequestSent)
 			{
 				ThreadPool.QueueUserWorkItem(delegate
 				{
@@ -1075,8 +1075,8 @@ namespace Garlatix.MeshMonitor
 				ReloadFloorMapSelectedStatus();
 				// The device image collection is replaced instead of filled item by item, which
 				// raises a single change for the whole map.
-				List<DeviceImage> list = mapInfo.NodeList.Select((Node node) => new DeviceImage(node)).ToList();
-				_viewModel.DeviceImages = new ObservableCollection<DeviceImage>(list);
+				List<DeviceImage> deviceImages = mapInfo.NodeList.Select((Node node) => new DeviceImage(node)).ToList();
+				_viewModel.DeviceImages = new ObservableCollection<DeviceImage>(deviceImages);
 				_viewModel.UpdateLines();
 			}
 			ReloadMapImage();
@@ -1511,12 +1511,12 @@ namespace Garlatix.MeshMonitor
 			string address5 = wdsDevice?.AMCMeshConnect_5?.Address.ToMacAddressString();
 			// An all-zero address means "no connection on this band" and is treated like a missing
 			// one.
-			string strB = "00:00:00:00:00:00";
-			if (string.Compare(address24, strB) == 0)
+			string zeroAddress = "00:00:00:00:00:00";
+			if (string.Compare(address24, zeroAddress) == 0)
 			{
 				address24 = null;
 			}
-			if (string.Compare(address5, strB) == 0)
+			if (string.Compare(address5, zeroAddress) == 0)
 			{
 				address5 = null;
 			}
@@ -1777,11 +1777,11 @@ namespace Garlatix.MeshMonitor
 					_viewModel.AmcMeshChildrenList = new List<AmcMeshChildrenInfo_Level1>();
 					return;
 				}
-				List<Node> list = _viewModel.CurrentMap.NodeList.ToList();
+				List<Node> nodes = _viewModel.CurrentMap.NodeList.ToList();
 				// The mesh map resolves peer addresses to nodes on the current map. It is built once
 				// and shared by all panes.
-				Dictionary<string, Node> meshMap = LineCreater.GetMeshMap(list, false);
-				ReloadBasicInfo(selectedNode, list, rebuild);
+				Dictionary<string, Node> meshMap = LineCreater.GetMeshMap(nodes, false);
+				ReloadBasicInfo(selectedNode, nodes, rebuild);
 				ReloadConnectionInfo(selectedNode, rebuild, meshMap);
 				ReloadRouteInfo(selectedNode, rebuild, meshMap);
 				ReloadAmcMeshConnectionInfo(selectedNode, meshMap, rebuild);
@@ -1886,8 +1886,8 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void OnMeshUpdated(byte[] ethAddr)
 		{
-			string text = string.Join(":", ethAddr.Select((byte b) => b.ToString("X2")));
-			AfterDeviceStatusUpdated(text);
+			string ethernetAddress = string.Join(":", ethAddr.Select((byte b) => b.ToString("X2")));
+			AfterDeviceStatusUpdated(ethernetAddress);
 		}
 
 		/// <summary>
@@ -2433,8 +2433,7 @@ namespace Garlatix.MeshMonitor
 		{
 			foreach (KeyValuePair<string, Node> target in e.TargetList)
 			{
-				Node value = target.Value;
-				_manager.UpdateMeshStatus(value.Device.EthernetAddress);
+				_manager.UpdateMeshStatus(target.Value.Device.EthernetAddress);
 			}
 		}
 
