@@ -1829,24 +1829,23 @@ namespace Garlatix.MeshMonitor
 				{
 					// The root AP row is refreshed only when the updated device is a root AP and
 					// its address matches the one shown.
-					DeviceInfoNameItem deviceInfoNameItem = _viewModel.BasicInfoList.FirstOrDefault((DeviceInfoDetailItem info) => info.Type == DeviceInfoType.Sys_RootAP) as DeviceInfoNameItem;
-					DeviceInfoNameItem deviceInfoNameItem2 = deviceInfoNameItem;
-					if (deviceInfoNameItem != null && string.Compare(deviceInfoNameItem2.Address, wdsDevice.EthernetAddress) == 0)
+					DeviceInfoNameItem rootApItem = _viewModel.BasicInfoList.FirstOrDefault((DeviceInfoDetailItem info) => info.Type == DeviceInfoType.Sys_RootAP) as DeviceInfoNameItem;
+					if (rootApItem != null && string.Compare(rootApItem.Address, wdsDevice.EthernetAddress) == 0)
 					{
-						deviceInfoNameItem2.HostName = wdsDevice.HostName;
+						rootApItem.HostName = wdsDevice.HostName;
 					}
 				}
-				AmcMeshConnectInfo_Level1 amcMeshConnectInfo_Level = _viewModel.AmcMeshConnectInfoList.FirstOrDefault((AmcMeshConnectInfo_Level1 info) => string.Compare(info.Address24, wdsDevice.VapAp24Address) == 0 || string.Compare(info.Address5, wdsDevice.VapAp5Address) == 0);
-				if (amcMeshConnectInfo_Level != null)
+				AmcMeshConnectInfo_Level1 deviceLevel = _viewModel.AmcMeshConnectInfoList.FirstOrDefault((AmcMeshConnectInfo_Level1 info) => string.Compare(info.Address24, wdsDevice.VapAp24Address) == 0 || string.Compare(info.Address5, wdsDevice.VapAp5Address) == 0);
+				if (deviceLevel != null)
 				{
-					amcMeshConnectInfo_Level.HostName = wdsDevice.HostName;
+					deviceLevel.HostName = wdsDevice.HostName;
 				}
-				foreach (AmcMeshChildrenInfo_Level1 amcMeshChildrenList in _viewModel.AmcMeshChildrenList)
+				foreach (AmcMeshChildrenInfo_Level1 bandLevel in _viewModel.AmcMeshChildrenList)
 				{
-					AmcMeshChildrenInfo_Level2 amcMeshChildrenInfo_Level = amcMeshChildrenList.List.FirstOrDefault((AmcMeshChildrenInfo_Level2 info) => (amcMeshChildrenList.BandType == AmcMeshBandType.Band24 && string.Compare(info.Address, wdsDevice.VapSta24Address) == 0) || (amcMeshChildrenList.BandType == AmcMeshBandType.Band5 && string.Compare(info.Address, wdsDevice.VapSta5Address) == 0));
-					if (amcMeshChildrenInfo_Level != null)
+					AmcMeshChildrenInfo_Level2 child = bandLevel.List.FirstOrDefault((AmcMeshChildrenInfo_Level2 info) => (bandLevel.BandType == AmcMeshBandType.Band24 && string.Compare(info.Address, wdsDevice.VapSta24Address) == 0) || (bandLevel.BandType == AmcMeshBandType.Band5 && string.Compare(info.Address, wdsDevice.VapSta5Address) == 0));
+					if (child != null)
 					{
-						amcMeshChildrenInfo_Level.HostName = wdsDevice.HostName;
+						child.HostName = wdsDevice.HostName;
 					}
 				}
 			}
@@ -2498,34 +2497,33 @@ namespace Garlatix.MeshMonitor
 			Node targetNode = filterIconInfo.TargetNode;
 			// The requested state is captured before any rollback can flip the icon.
 			bool isFiltering = filterIconInfo.IsFiltered;
-			if (!(sourceNode?.Device is MeshDevice meshDevice) || !(targetNode?.Device is MeshDevice meshDevice2))
+			if (!(sourceNode?.Device is MeshDevice sourceDevice) || !(targetNode?.Device is MeshDevice targetDevice))
 			{
 				return;
 			}
 			// Raised before any dialog so the watcher does not redraw lines, and reset icons,
 			// while the change is pending. Every exit path below clears it again.
 			_isSetFilterDoing = true;
-			Node node = null;
+			Node unsupportedNode = null;
 			// When neither device supports route filtering, the source node is the one named in
 			// the message.
-			if (!meshDevice.CanRouteFilter)
+			if (!sourceDevice.CanRouteFilter)
 			{
-				node = sourceNode;
+				unsupportedNode = sourceNode;
 			}
-			else if (!meshDevice2.CanRouteFilter)
+			else if (!targetDevice.CanRouteFilter)
 			{
-				node = targetNode;
+				unsupportedNode = targetNode;
 			}
-			if (node != null)
+			if (unsupportedNode != null)
 			{
-				MessageBox.Show(string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_RouteFilterNotSupport, node.Name), App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				MessageBox.Show(string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_RouteFilterNotSupport, unsupportedNode.Name), App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				filterIconInfo.IsFiltered = !filterIconInfo.IsFiltered;
 				_isSetFilterDoing = false;
 				return;
 			}
-			string empty = string.Empty;
-			empty = (isFiltering ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_SetRouteFilter, sourceNode.Name, targetNode.Name) : string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_ClearRouteFilter, sourceNode.Name, targetNode.Name));
-			if (MessageBox.Show(empty, App.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+			string message = (isFiltering ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_SetRouteFilter, sourceNode.Name, targetNode.Name) : string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_ClearRouteFilter, sourceNode.Name, targetNode.Name));
+			if (MessageBox.Show(message, App.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
 			{
 				filterIconInfo.IsFiltered = !filterIconInfo.IsFiltered;
 				_isSetFilterDoing = false;
