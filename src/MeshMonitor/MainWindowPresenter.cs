@@ -1139,15 +1139,15 @@ namespace Garlatix.MeshMonitor
 			{
 				// An all-zero root address is treated as "no root AP", and the device row keeps
 				// "---".
-				byte[] array = new byte[6];
+				byte[] zeroAddress = new byte[6];
 				byte[] rootAddress = wdsDevice.RootAPInfo?.RootAddress;
-				if (rootAddress != null && !rootAddress.SequenceEqual(array))
+				if (rootAddress != null && !rootAddress.SequenceEqual(zeroAddress))
 				{
 					// The address is formatted as upper-case hex pairs joined by colons. It is
 					// compared ordinally with node addresses, so both must use this form.
 					string address = string.Join(":", rootAddress.Select((byte b) => b.ToString("X2")));
-					Node node2 = nodeList.FirstOrDefault((Node n) => string.Compare(n.EthernetAddress, address) == 0);
-					string hostName = ((node2 != null) ? node2.Device.HostName : Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost);
+					Node rootNode = nodeList.FirstOrDefault((Node n) => string.Compare(n.EthernetAddress, address) == 0);
+					string hostName = ((rootNode != null) ? rootNode.Device.HostName : Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost);
 					deviceInfoNameItem.HostName = hostName;
 					deviceInfoNameItem.Address = address;
 				}
@@ -1158,35 +1158,35 @@ namespace Garlatix.MeshMonitor
 					deviceInfoDetailItem7.Value = hopCount.ToString();
 				}
 			}
-			string text = null;
+			string version = null;
 			if (deviceInfo != null)
 			{
-				text = deviceInfo.InfoMac.VersionString;
-				if (string.IsNullOrEmpty(text) && deviceInfo.InfoMac.Version.HasValue)
+				version = deviceInfo.InfoMac.VersionString;
+				if (string.IsNullOrEmpty(version) && deviceInfo.InfoMac.Version.HasValue)
 				{
 					byte[] bytes = BitConverter.GetBytes(deviceInfo.InfoMac.Version.Value);
-					for (int num = bytes.Count() - 1; num >= 0; num--)
+					for (int index = bytes.Count() - 1; index >= 0; index--)
 					{
-						text += bytes[num];
-						if (num <= 0)
+						version += bytes[index];
+						if (index <= 0)
 						{
 							continue;
 						}
-						if (num == 1 && bytes[0] == byte.MaxValue)
+						if (index == 1 && bytes[0] == byte.MaxValue)
 						{
 							break;
 						}
-						text += ".";
+						version += ".";
 					}
 				}
 			}
-			if (text == null)
+			if (version == null)
 			{
-				text = "";
+				version = "";
 			}
 			DeviceInfoDetailItem deviceInfoDetailItem8 = new DeviceInfoDetailItem(DeviceInfoType.Sys_Version);
 			deviceInfoDetailItem8.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_Version;
-			deviceInfoDetailItem8.Value = text;
+			deviceInfoDetailItem8.Value = version;
 			// Updating in place keeps the existing row objects, so the view does not rebuild the
 			// list on every status update.
 			if (_viewModel.BasicInfoList != null && _viewModel.BasicInfoList.Count > 0)
@@ -1256,18 +1256,15 @@ namespace Garlatix.MeshMonitor
 					{
 						if (dictionary.ContainsKey(deviceInfoDetailItem6.Type))
 						{
-							DeviceInfoDetailItem item = dictionary[deviceInfoDetailItem6.Type];
-							_viewModel.BasicInfoList.Remove(item);
+							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoDetailItem6.Type]);
 						}
 						if (dictionary.ContainsKey(deviceInfoNameItem.Type))
 						{
-							DeviceInfoDetailItem item2 = dictionary[deviceInfoNameItem.Type];
-							_viewModel.BasicInfoList.Remove(item2);
+							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoNameItem.Type]);
 						}
 						if (dictionary.ContainsKey(deviceInfoDetailItem7.Type))
 						{
-							DeviceInfoDetailItem item3 = dictionary[deviceInfoDetailItem7.Type];
-							_viewModel.BasicInfoList.Remove(item3);
+							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoDetailItem7.Type]);
 						}
 					}
 				}
@@ -1299,8 +1296,8 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void ReloadConnectionInfo(Node node, bool rebuild, Dictionary<string, Node> meshMap)
 		{
-			IList<LanderexMeshConnection> list = (node.Device as MeshDevice)?.MeshConnect?.ConnectionList;
-			if (list == null || node.Type == DeviceModeType.EmbStation)
+			IList<LanderexMeshConnection> connections = (node.Device as MeshDevice)?.MeshConnect?.ConnectionList;
+			if (connections == null || node.Type == DeviceModeType.EmbStation)
 			{
 				_viewModel.ConnectInfoList.Clear();
 				return;
@@ -1313,23 +1310,23 @@ namespace Garlatix.MeshMonitor
 			{
 				// Without rebuild, rows whose address is no longer among the connections are
 				// removed, walking backwards so the indexes stay valid.
-				for (int num = _viewModel.ConnectInfoList.Count - 1; num >= 0; num--)
+				for (int index = _viewModel.ConnectInfoList.Count - 1; index >= 0; index--)
 				{
-					string address = _viewModel.ConnectInfoList[num].Address;
-					if (list.ToList().Find((LanderexMeshConnection info) => string.Compare(info.Address.ToMacAddressString(), address) == 0) == null)
+					string address = _viewModel.ConnectInfoList[index].Address;
+					if (connections.ToList().Find((LanderexMeshConnection info) => string.Compare(info.Address.ToMacAddressString(), address) == 0) == null)
 					{
-						_viewModel.ConnectInfoList.RemoveAt(num);
+						_viewModel.ConnectInfoList.RemoveAt(index);
 					}
 				}
 			}
-			foreach (LanderexMeshConnection item in list)
+			foreach (LanderexMeshConnection item in connections)
 			{
-				string text = Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost;
+				string hostName = Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost;
 				string macAddressString = item.Address.ToMacAddressString();
 				// A peer not placed on the current map shows the unknown-host text.
 				if (meshMap.ContainsKey(macAddressString))
 				{
-					text = meshMap[macAddressString].Device.HostName;
+					hostName = meshMap[macAddressString].Device.HostName;
 				}
 				DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
 				deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
@@ -1359,7 +1356,7 @@ namespace Garlatix.MeshMonitor
 					DeviceConnectInfo deviceConnectInfo = _viewModel.ConnectInfoList.ToList().Find((DeviceConnectInfo info) => info.Address == macAddressString);
 					if (deviceConnectInfo != null)
 					{
-						deviceConnectInfo.HostName = text;
+						deviceConnectInfo.HostName = hostName;
 						dictionary = (from info in deviceConnectInfo.List
 							select info).ToDictionary((DeviceInfoDetailItem info) => info.Type);
 					}
@@ -1399,7 +1396,7 @@ namespace Garlatix.MeshMonitor
 					continue;
 				}
 				DeviceConnectInfo deviceConnectInfo2 = new DeviceConnectInfo(macAddressString);
-				deviceConnectInfo2.HostName = text;
+				deviceConnectInfo2.HostName = hostName;
 				deviceConnectInfo2.IsExpand = true;
 				deviceConnectInfo2.List.Add(deviceInfoDetailItem);
 				// Metrics and filter rows are added only when the node is a mesh device.
@@ -1422,8 +1419,8 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void ReloadRouteInfo(Node node, bool rebuild, Dictionary<string, Node> meshMap)
 		{
-			IList<LanderexMeshRouteInfo> list = (node?.Device as MeshDevice)?.MeshRoute?.RouteList;
-			if (list == null || node.Type == DeviceModeType.EmbStation)
+			IList<LanderexMeshRouteInfo> routes = (node?.Device as MeshDevice)?.MeshRoute?.RouteList;
+			if (routes == null || node.Type == DeviceModeType.EmbStation)
 			{
 				_viewModel.RouteInfoList.Clear();
 				return;
@@ -1434,22 +1431,22 @@ namespace Garlatix.MeshMonitor
 			}
 			else
 			{
-				for (int num = _viewModel.RouteInfoList.Count - 1; num >= 0; num--)
+				for (int index = _viewModel.RouteInfoList.Count - 1; index >= 0; index--)
 				{
-					string address = _viewModel.RouteInfoList[num].Address;
-					if (list.ToList().Find((LanderexMeshRouteInfo info) => string.Compare(info.TargetAddress.ToMacAddressString(), address) == 0) == null)
+					string address = _viewModel.RouteInfoList[index].Address;
+					if (routes.ToList().Find((LanderexMeshRouteInfo info) => string.Compare(info.TargetAddress.ToMacAddressString(), address) == 0) == null)
 					{
-						_viewModel.RouteInfoList.RemoveAt(num);
+						_viewModel.RouteInfoList.RemoveAt(index);
 					}
 				}
 			}
-			foreach (LanderexMeshRouteInfo item in list)
+			foreach (LanderexMeshRouteInfo item in routes)
 			{
-				string text = Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost;
+				string hostName = Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost;
 				string macAddressString = item.TargetAddress.ToMacAddressString();
 				if (meshMap.ContainsKey(macAddressString))
 				{
-					text = meshMap[macAddressString].Device.HostName;
+					hostName = meshMap[macAddressString].Device.HostName;
 				}
 				DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Rou_Metrics);
 				deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Route_Metrics;
@@ -1469,7 +1466,7 @@ namespace Garlatix.MeshMonitor
 					DeviceRouteInfo deviceRouteInfo = _viewModel.RouteInfoList.ToList().Find((DeviceRouteInfo info) => info.Address == macAddressString);
 					if (deviceRouteInfo != null)
 					{
-						deviceRouteInfo.HostName = text;
+						deviceRouteInfo.HostName = hostName;
 						dictionary = (from info in deviceRouteInfo.List
 							select info).ToDictionary((DeviceInfoDetailItem info) => info.Type);
 					}
@@ -1491,7 +1488,7 @@ namespace Garlatix.MeshMonitor
 					continue;
 				}
 				DeviceRouteInfo deviceRouteInfo2 = new DeviceRouteInfo(macAddressString);
-				deviceRouteInfo2.HostName = text;
+				deviceRouteInfo2.HostName = hostName;
 				deviceRouteInfo2.IsExpand = true;
 				deviceRouteInfo2.List.Add(deviceInfoDetailItem3);
 				deviceRouteInfo2.List.Add(deviceInfoDetailItem);
