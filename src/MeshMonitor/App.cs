@@ -154,38 +154,38 @@ namespace Garlatix.MeshMonitor {
 			if (version.Major < 6)
 				throw new Exception();
 			var cultureName = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
-			var resourceDictionary = new ResourceDictionary();
-			var resourceDictionary2 = new ResourceDictionary();
+			var themeDictionary = new ResourceDictionary();
+			var languageDictionary = new ResourceDictionary();
 			if ((version.Major == 6) && (version.Minor <= 1)) {
-				resourceDictionary.Source = new Uri("/PresentationFramework.Aero, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35, ProcessorArchitecture=MSIL;component/themes/Aero.NormalColor.xaml", UriKind.Relative);
+				themeDictionary.Source = new Uri("/PresentationFramework.Aero, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35, ProcessorArchitecture=MSIL;component/themes/Aero.NormalColor.xaml", UriKind.Relative);
 				if (cultureName == "ja-JP") {
-					resourceDictionary2.Source = new Uri("Resources/ResourceDictionary/win7_ja_jp.xaml", UriKind.Relative);
+					languageDictionary.Source = new Uri("Resources/ResourceDictionary/win7_ja_jp.xaml", UriKind.Relative);
 				}
 				else {
-					resourceDictionary2.Source = new Uri("Resources/ResourceDictionary/win7_en_us.xaml", UriKind.Relative);
+					languageDictionary.Source = new Uri("Resources/ResourceDictionary/win7_en_us.xaml", UriKind.Relative);
 				}
 			}
 			else {
-				resourceDictionary.Source = new Uri("/PresentationFramework.Aero2, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35;component/themes/aero2.normalcolor.xaml", UriKind.Relative);
+				themeDictionary.Source = new Uri("/PresentationFramework.Aero2, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35;component/themes/aero2.normalcolor.xaml", UriKind.Relative);
 				if (cultureName == "ja-JP") {
-					resourceDictionary2.Source = new Uri("Resources/ResourceDictionary/win8_ja_jp.xaml", UriKind.Relative);
+					languageDictionary.Source = new Uri("Resources/ResourceDictionary/win8_ja_jp.xaml", UriKind.Relative);
 				}
 				else {
-					resourceDictionary2.Source = new Uri("Resources/ResourceDictionary/win8_en_us.xaml", UriKind.Relative);
+					languageDictionary.Source = new Uri("Resources/ResourceDictionary/win8_en_us.xaml", UriKind.Relative);
 				}
 			}
-			Application.Current.Resources.MergedDictionaries.Add(resourceDictionary);
-			Application.Current.Resources.MergedDictionaries.Add(resourceDictionary2);
+			Application.Current.Resources.MergedDictionaries.Add(themeDictionary);
+			Application.Current.Resources.MergedDictionaries.Add(languageDictionary);
 			{
-				var resourceDictionary3 = new ResourceDictionary();
-				resourceDictionary3.Source = new Uri("Resources/ResourceDictionary/ColorStyle.xaml", UriKind.Relative);
-				Application.Current.Resources.MergedDictionaries.Add(resourceDictionary3);
-				var resourceDictionary4 = new ResourceDictionary();
-				resourceDictionary4.Source = new Uri("Resources/ResourceDictionary/DataGridStyle.xaml", UriKind.Relative);
-				Application.Current.Resources.MergedDictionaries.Add(resourceDictionary4);
-				var resourceDictionary5 = new ResourceDictionary();
-				resourceDictionary5.Source = new Uri("Resources/ResourceDictionary/TreeViewStyle.xaml", UriKind.Relative);
-				Application.Current.Resources.MergedDictionaries.Add(resourceDictionary5);
+				var colorStyleDictionary = new ResourceDictionary();
+				colorStyleDictionary.Source = new Uri("Resources/ResourceDictionary/ColorStyle.xaml", UriKind.Relative);
+				Application.Current.Resources.MergedDictionaries.Add(colorStyleDictionary);
+				var dataGridStyleDictionary = new ResourceDictionary();
+				dataGridStyleDictionary.Source = new Uri("Resources/ResourceDictionary/DataGridStyle.xaml", UriKind.Relative);
+				Application.Current.Resources.MergedDictionaries.Add(dataGridStyleDictionary);
+				var treeViewStyleDictionary = new ResourceDictionary();
+				treeViewStyleDictionary.Source = new Uri("Resources/ResourceDictionary/TreeViewStyle.xaml", UriKind.Relative);
+				Application.Current.Resources.MergedDictionaries.Add(treeViewStyleDictionary);
 			}
 		}
 
@@ -275,10 +275,10 @@ namespace Garlatix.MeshMonitor {
 		}
 
 		private void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e) {
-			string text = string.Format("An unhandled exception occurred: {0}\r\n{1}", e.Exception.Message, e.Exception.StackTrace);
-			DebugLog.Output("An unhandled exception occurred:{0}", new object[] { e.Exception.Message });
-			DebugLog.Output("place:{0}", new object[] { e.Exception.StackTrace });
-			MessageBox.Show(text, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+			string message = string.Format("An unhandled exception occurred: {0}\r\n{1}", e.Exception.Message, e.Exception.StackTrace);
+			DebugLog.Output("An unhandled exception occurred:{0}", e.Exception.Message);
+			DebugLog.Output("place:{0}", e.Exception.StackTrace);
+			MessageBox.Show(message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
 			e.Handled = true;
 			this.Shutdown(-1);
 		}
