@@ -1328,28 +1328,28 @@ namespace Garlatix.MeshMonitor
 				{
 					hostName = meshMap[macAddressString].Device.HostName;
 				}
-				DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
-				deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
+				DeviceInfoDetailItem rssiItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
+				rssiItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
 				// An RSSI or metrics value of 0 is shown as "---", the same as a missing value.
-				deviceInfoDetailItem.Value = ((item.Rssi.HasValue && item.Rssi.Value != 0) ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI_Format, item.Rssi) : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem2 = new DeviceInfoDetailItem(DeviceInfoType.Con_Metrics);
-				deviceInfoDetailItem2.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_Metrics;
-				deviceInfoDetailItem2.Value = ((item.Metrics.HasValue && item.Metrics.Value != 0) ? $"{item.Metrics.Value}" : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem3 = new DeviceInfoDetailItem(DeviceInfoType.Con_Filter);
-				deviceInfoDetailItem3.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_Filter;
-				deviceInfoDetailItem3.Value = string.Format("{0}", (item.IsFiltered == true) ? Garlatix.MeshMonitor.Properties.Resources.Connection_FilterEnable : Garlatix.MeshMonitor.Properties.Resources.Connection_FilterDisable);
-				DeviceInfoDetailItem deviceInfoDetailItem4 = new DeviceInfoDetailItem(DeviceInfoType.Con_TxRate);
-				deviceInfoDetailItem4.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxRate;
-				deviceInfoDetailItem4.Value = (item.TxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, item.TxRate) : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem5 = new DeviceInfoDetailItem(DeviceInfoType.Con_TxPacket);
-				deviceInfoDetailItem5.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxPacket;
-				deviceInfoDetailItem5.Value = (item.TxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, item.TxPacketSize) : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem6 = new DeviceInfoDetailItem(DeviceInfoType.Con_RxRate);
-				deviceInfoDetailItem6.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxRate;
-				deviceInfoDetailItem6.Value = (item.RxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, item.RxRate) : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem7 = new DeviceInfoDetailItem(DeviceInfoType.Con_RxPacket);
-				deviceInfoDetailItem7.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxPacket;
-				deviceInfoDetailItem7.Value = (item.RxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, item.RxPacketSize) : InvalidValueText);
+				rssiItem.Value = ((item.Rssi.HasValue && item.Rssi.Value != 0) ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI_Format, item.Rssi) : InvalidValueText);
+				DeviceInfoDetailItem metricsItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Metrics);
+				metricsItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_Metrics;
+				metricsItem.Value = ((item.Metrics.HasValue && item.Metrics.Value != 0) ? $"{item.Metrics.Value}" : InvalidValueText);
+				DeviceInfoDetailItem filterItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Filter);
+				filterItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_Filter;
+				filterItem.Value = string.Format("{0}", (item.IsFiltered == true) ? Garlatix.MeshMonitor.Properties.Resources.Connection_FilterEnable : Garlatix.MeshMonitor.Properties.Resources.Connection_FilterDisable);
+				DeviceInfoDetailItem txRateItem = new DeviceInfoDetailItem(DeviceInfoType.Con_TxRate);
+				txRateItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxRate;
+				txRateItem.Value = (item.TxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, item.TxRate) : InvalidValueText);
+				DeviceInfoDetailItem txPacketItem = new DeviceInfoDetailItem(DeviceInfoType.Con_TxPacket);
+				txPacketItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxPacket;
+				txPacketItem.Value = (item.TxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, item.TxPacketSize) : InvalidValueText);
+				DeviceInfoDetailItem rxRateItem = new DeviceInfoDetailItem(DeviceInfoType.Con_RxRate);
+				rxRateItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxRate;
+				rxRateItem.Value = (item.RxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, item.RxRate) : InvalidValueText);
+				DeviceInfoDetailItem rxPacketItem = new DeviceInfoDetailItem(DeviceInfoType.Con_RxPacket);
+				rxPacketItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxPacket;
+				rxPacketItem.Value = (item.RxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, item.RxPacketSize) : InvalidValueText);
 				Dictionary<DeviceInfoType, DeviceInfoDetailItem> dictionary = null;
 				if (_viewModel.ConnectInfoList.Count > 0)
 				{
@@ -1365,51 +1365,51 @@ namespace Garlatix.MeshMonitor
 				// already present are touched, so a row's set of items never grows here.
 				if (dictionary != null && dictionary.Count > 0)
 				{
-					if (dictionary.ContainsKey(deviceInfoDetailItem.Type))
+					if (dictionary.ContainsKey(rssiItem.Type))
 					{
-						dictionary[deviceInfoDetailItem.Type].Value = deviceInfoDetailItem.Value;
+						dictionary[rssiItem.Type].Value = rssiItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem2.Type))
+					if (dictionary.ContainsKey(metricsItem.Type))
 					{
-						dictionary[deviceInfoDetailItem2.Type].Value = deviceInfoDetailItem2.Value;
+						dictionary[metricsItem.Type].Value = metricsItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem3.Type))
+					if (dictionary.ContainsKey(filterItem.Type))
 					{
-						dictionary[deviceInfoDetailItem3.Type].Value = deviceInfoDetailItem3.Value;
+						dictionary[filterItem.Type].Value = filterItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem4.Type))
+					if (dictionary.ContainsKey(txRateItem.Type))
 					{
-						dictionary[deviceInfoDetailItem4.Type].Value = deviceInfoDetailItem4.Value;
+						dictionary[txRateItem.Type].Value = txRateItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem5.Type))
+					if (dictionary.ContainsKey(txPacketItem.Type))
 					{
-						dictionary[deviceInfoDetailItem5.Type].Value = deviceInfoDetailItem5.Value;
+						dictionary[txPacketItem.Type].Value = txPacketItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem6.Type))
+					if (dictionary.ContainsKey(rxRateItem.Type))
 					{
-						dictionary[deviceInfoDetailItem6.Type].Value = deviceInfoDetailItem6.Value;
+						dictionary[rxRateItem.Type].Value = rxRateItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem7.Type))
+					if (dictionary.ContainsKey(rxPacketItem.Type))
 					{
-						dictionary[deviceInfoDetailItem7.Type].Value = deviceInfoDetailItem7.Value;
+						dictionary[rxPacketItem.Type].Value = rxPacketItem.Value;
 					}
 					continue;
 				}
-				DeviceConnectInfo deviceConnectInfo2 = new DeviceConnectInfo(macAddressString);
-				deviceConnectInfo2.HostName = hostName;
-				deviceConnectInfo2.IsExpand = true;
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem);
+				DeviceConnectInfo newConnectInfo = new DeviceConnectInfo(macAddressString);
+				newConnectInfo.HostName = hostName;
+				newConnectInfo.IsExpand = true;
+				newConnectInfo.List.Add(rssiItem);
 				// Metrics and filter rows are added only when the node is a mesh device.
 				if (node.IsMeshDevice)
 				{
-					deviceConnectInfo2.List.Add(deviceInfoDetailItem2);
-					deviceConnectInfo2.List.Add(deviceInfoDetailItem3);
+					newConnectInfo.List.Add(metricsItem);
+					newConnectInfo.List.Add(filterItem);
 				}
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem4);
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem5);
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem6);
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem7);
-				_viewModel.ConnectInfoList.Add(deviceConnectInfo2);
+				newConnectInfo.List.Add(txRateItem);
+				newConnectInfo.List.Add(txPacketItem);
+				newConnectInfo.List.Add(rxRateItem);
+				newConnectInfo.List.Add(rxPacketItem);
+				_viewModel.ConnectInfoList.Add(newConnectInfo);
 			}
 		}
 
@@ -1683,43 +1683,43 @@ namespace Garlatix.MeshMonitor
 					{
 						hostName = meshMap[address].Device.HostName;
 					}
-					DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
-					deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
-					deviceInfoDetailItem.Value = (child.Rssi.HasValue && child.Rssi.Value != 0) ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI_Format, child.Rssi) : InvalidValueText;
-					DeviceInfoDetailItem deviceInfoDetailItem2 = new DeviceInfoDetailItem(DeviceInfoType.Con_TxRate);
-					deviceInfoDetailItem2.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxRate;
-					deviceInfoDetailItem2.Value = (child.TxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, child.TxRate) : InvalidValueText);
-					DeviceInfoDetailItem deviceInfoDetailItem3 = new DeviceInfoDetailItem(DeviceInfoType.Con_TxPacket);
-					deviceInfoDetailItem3.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxPacket;
-					deviceInfoDetailItem3.Value = (child.TxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, child.TxPacketSize) : InvalidValueText);
-					DeviceInfoDetailItem deviceInfoDetailItem4 = new DeviceInfoDetailItem(DeviceInfoType.Con_RxRate);
-					deviceInfoDetailItem4.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxRate;
-					deviceInfoDetailItem4.Value = (child.RxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, child.RxRate) : InvalidValueText);
-					DeviceInfoDetailItem deviceInfoDetailItem5 = new DeviceInfoDetailItem(DeviceInfoType.Con_RxPacket);
-					deviceInfoDetailItem5.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxPacket;
-					deviceInfoDetailItem5.Value = (child.RxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, child.RxPacketSize) : InvalidValueText);
-					AmcMeshChildrenInfo_Level2 device2 = deviceLevel.List.FirstOrDefault((AmcMeshChildrenInfo_Level2 bt) => string.Compare(bt.Address, address) == 0);
-					if (device2 == null)
+					DeviceInfoDetailItem rssiItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
+					rssiItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
+					rssiItem.Value = (child.Rssi.HasValue && child.Rssi.Value != 0) ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI_Format, child.Rssi) : InvalidValueText;
+					DeviceInfoDetailItem txRateItem = new DeviceInfoDetailItem(DeviceInfoType.Con_TxRate);
+					txRateItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxRate;
+					txRateItem.Value = (child.TxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, child.TxRate) : InvalidValueText);
+					DeviceInfoDetailItem txPacketItem = new DeviceInfoDetailItem(DeviceInfoType.Con_TxPacket);
+					txPacketItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxPacket;
+					txPacketItem.Value = (child.TxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, child.TxPacketSize) : InvalidValueText);
+					DeviceInfoDetailItem rxRateItem = new DeviceInfoDetailItem(DeviceInfoType.Con_RxRate);
+					rxRateItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxRate;
+					rxRateItem.Value = (child.RxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, child.RxRate) : InvalidValueText);
+					DeviceInfoDetailItem rxPacketItem = new DeviceInfoDetailItem(DeviceInfoType.Con_RxPacket);
+					rxPacketItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxPacket;
+					rxPacketItem.Value = (child.RxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, child.RxPacketSize) : InvalidValueText);
+					AmcMeshChildrenInfo_Level2 device = deviceLevel.List.FirstOrDefault((AmcMeshChildrenInfo_Level2 bt) => string.Compare(bt.Address, address) == 0);
+					if (device == null)
 					{
-						device2 = new AmcMeshChildrenInfo_Level2(address);
-						device2.IsExpand = true;
-						deviceLevel.List.Add(device2);
-						device2.List.Add(deviceInfoDetailItem);
-						device2.List.Add(deviceInfoDetailItem2);
-						device2.List.Add(deviceInfoDetailItem3);
-						device2.List.Add(deviceInfoDetailItem4);
-						device2.List.Add(deviceInfoDetailItem5);
+						device = new AmcMeshChildrenInfo_Level2(address);
+						device.IsExpand = true;
+						deviceLevel.List.Add(device);
+						device.List.Add(rssiItem);
+						device.List.Add(txRateItem);
+						device.List.Add(txPacketItem);
+						device.List.Add(rxRateItem);
+						device.List.Add(rxPacketItem);
 					}
 					else
 					{
-						Dictionary<DeviceInfoType, DeviceInfoDetailItem> dictionary = device2.List.ToDictionary((DeviceInfoDetailItem status) => status.Type);
-						dictionary[deviceInfoDetailItem.Type].Value = deviceInfoDetailItem.Value;
-						dictionary[deviceInfoDetailItem2.Type].Value = deviceInfoDetailItem2.Value;
-						dictionary[deviceInfoDetailItem3.Type].Value = deviceInfoDetailItem3.Value;
-						dictionary[deviceInfoDetailItem4.Type].Value = deviceInfoDetailItem4.Value;
-						dictionary[deviceInfoDetailItem5.Type].Value = deviceInfoDetailItem5.Value;
+						Dictionary<DeviceInfoType, DeviceInfoDetailItem> dictionary = device.List.ToDictionary((DeviceInfoDetailItem status) => status.Type);
+						dictionary[rssiItem.Type].Value = rssiItem.Value;
+						dictionary[txRateItem.Type].Value = txRateItem.Value;
+						dictionary[txPacketItem.Type].Value = txPacketItem.Value;
+						dictionary[rxRateItem.Type].Value = rxRateItem.Value;
+						dictionary[rxPacketItem.Type].Value = rxPacketItem.Value;
 					}
-					device2.HostName = hostName;
+					device.HostName = hostName;
 				}
 			}
 			// Without rebuild, the previous band entries are reused so their expansion state and
