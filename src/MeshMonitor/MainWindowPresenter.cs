@@ -114,27 +114,18 @@ namespace Garlatix.MeshMonitor
 			_viewModel.ToolBarButtonClicked = new RelayCommand(OnToolBarButtonClicked, CanToolBarButtonClick);
 			_viewModel.FloorMapButtonClicked = new RelayCommand(OnFloorMapButtonClicked, CanFloorMapButtonClick);
 			_viewModel.ReloadButtonClicked = new RelayCommand(OnReloadButtonClicked, CanReloadButtonClick);
-			MainWindowModel viewModel = _viewModel;
 			// Handlers are combined onto the existing delegates rather than assigned, so any
 			// handler already attached by MainWindowModel is kept.
-			viewModel.FloorMapSelectedChanged = (EventHandler<TreeViewSelectedChangedEventArgs>)Delegate.Combine(viewModel.FloorMapSelectedChanged, new EventHandler<TreeViewSelectedChangedEventArgs>(OnFloorMapSelectedChanged));
-			MainWindowModel viewModel2 = _viewModel;
-			viewModel2.DeviceListRowClicked = (EventHandler<DeviceSelectedEventArgs>)Delegate.Combine(viewModel2.DeviceListRowClicked, new EventHandler<DeviceSelectedEventArgs>(OnDeviceListRowClicked));
-			MainWindowModel viewModel3 = _viewModel;
-			viewModel3.FloorMapClicked = (EventHandler<EventArgs>)Delegate.Combine(viewModel3.FloorMapClicked, new EventHandler<EventArgs>(OnFloorMapClicked));
+			_viewModel.FloorMapSelectedChanged += OnFloorMapSelectedChanged;
+			_viewModel.DeviceListRowClicked += OnDeviceListRowClicked;
+			_viewModel.FloorMapClicked += OnFloorMapClicked;
 			_viewModel.ViewerCloseButtonClicked = new RelayCommand(OnViewerCloseButtonClicked);
-			MainWindowModel viewModel4 = _viewModel;
-			viewModel4._MouseMove = (MouseEventHandler)Delegate.Combine(viewModel4._MouseMove, new MouseEventHandler(OnPreviewMouseMove));
-			MainWindowModel viewModel5 = _viewModel;
-			viewModel5._TouchMove = (EventHandler<TouchEventArgs>)Delegate.Combine(viewModel5._TouchMove, new EventHandler<TouchEventArgs>(OnPreviewMouseMove));
-			MainWindowModel viewModel6 = _viewModel;
-			viewModel6._MouseLeftButtonUp = (MouseButtonEventHandler)Delegate.Combine(viewModel6._MouseLeftButtonUp, new MouseButtonEventHandler(OnMouseLeftButtonUp));
-			MainWindowModel viewModel7 = _viewModel;
-			viewModel7._TouchUp = (EventHandler<TouchEventArgs>)Delegate.Combine(viewModel7._TouchUp, new EventHandler<TouchEventArgs>(OnMouseLeftButtonUp));
-			MainWindowModel viewModel8 = _viewModel;
-			viewModel8.LoopDetectedEvent = (EventHandler<LoopDetectedEventArgs>)Delegate.Combine(viewModel8.LoopDetectedEvent, new EventHandler<LoopDetectedEventArgs>(OnLoopDetected));
-			MainWindowModel viewModel9 = _viewModel;
-			viewModel9.FilterChangeRequest = (EventHandler<FilterChangeRequestEventArgs>)Delegate.Combine(viewModel9.FilterChangeRequest, new EventHandler<FilterChangeRequestEventArgs>(OnFilterChangeRequest));
+			_viewModel._MouseMove += OnPreviewMouseMove;
+			_viewModel._TouchMove += OnPreviewMouseMove;
+			_viewModel._MouseLeftButtonUp += OnMouseLeftButtonUp;
+			_viewModel._TouchUp += OnMouseLeftButtonUp;
+			_viewModel.LoopDetectedEvent += OnLoopDetected;
+			_viewModel.FilterChangeRequest += OnFilterChangeRequest;
 			_viewModel.IsRssiEnabled = ProgramSettings.MainWindowShowRssi;
 			_viewModel.IsSearhedListEnabled = ProgramSettings.MainWindowShowList;
 			_viewModel.IsDevicePropertyEnabled = ProgramSettings.MainWindowShowProperty;
@@ -173,20 +164,20 @@ namespace Garlatix.MeshMonitor
 		private void LoadSettings()
 		{
 			// Defaults are derived from the window's minimum width. 8 is a splitter allowance, 220
-			// the property pane and 505 the floor map. With MinWidth 1000, for example, value =
-			// 1000 - 228 = 772 for the outer map area, and num3 = 772 - 513 = 259 for the device
-			// list.
-			double num = 8.0;
-			double doubleValue = 220.0;
-			double num2 = 505.0;
-			double value = _window.MinWidth - (doubleValue + num);
-			double num3 = value - (num2 + num);
+			// the property pane and 505 the floor map. With MinWidth 1000, for example,
+			// floorMapOuterWidth = 1000 - 228 = 772 for the outer map area, and searchListWidth =
+			// 772 - 513 = 259 for the device list.
+			double splitterWidth = 8.0;
+			double devicePropertyWidth = 220.0;
+			double floorMapWidth = 505.0;
+			double floorMapOuterWidth = _window.MinWidth - (devicePropertyWidth + splitterWidth);
+			double searchListWidth = floorMapOuterWidth - (floorMapWidth + splitterWidth);
 			_viewModel.FloorListHeight = new GridLength((ProgramSettings.MainWindowFloorListHeight > 0.0) ? ProgramSettings.MainWindowFloorListHeight : 150.0, GridUnitType.Star);
 			_viewModel.DevicePropertyHeight = new GridLength((ProgramSettings.MainWindowDeviceInfoHeight > 0.0) ? ProgramSettings.MainWindowDeviceInfoHeight : 300.0, GridUnitType.Star);
-			_viewModel.DevicePropertyWidth = new GridLength((ProgramSettings.MainWindowDeviceInfoWidth > 0.0) ? ProgramSettings.MainWindowDeviceInfoWidth : doubleValue, GridUnitType.Star);
-			_viewModel.FloorMapOuterWidth = new GridLength((ProgramSettings.MainWindowFloorMapOuterWidth > 0.0) ? ProgramSettings.MainWindowFloorMapOuterWidth : value, GridUnitType.Star);
-			_viewModel.FloorMapWidth = new GridLength((ProgramSettings.MainWindowFloorMapWidth > 0.0) ? ProgramSettings.MainWindowFloorMapWidth : num2, GridUnitType.Star);
-			_viewModel.SearchListWidth = new GridLength((ProgramSettings.MainWindowDeviceListWidth > 0.0) ? ProgramSettings.MainWindowDeviceListWidth : num3, GridUnitType.Star);
+			_viewModel.DevicePropertyWidth = new GridLength((ProgramSettings.MainWindowDeviceInfoWidth > 0.0) ? ProgramSettings.MainWindowDeviceInfoWidth : devicePropertyWidth, GridUnitType.Star);
+			_viewModel.FloorMapOuterWidth = new GridLength((ProgramSettings.MainWindowFloorMapOuterWidth > 0.0) ? ProgramSettings.MainWindowFloorMapOuterWidth : floorMapOuterWidth, GridUnitType.Star);
+			_viewModel.FloorMapWidth = new GridLength((ProgramSettings.MainWindowFloorMapWidth > 0.0) ? ProgramSettings.MainWindowFloorMapWidth : floorMapWidth, GridUnitType.Star);
+			_viewModel.SearchListWidth = new GridLength((ProgramSettings.MainWindowDeviceListWidth > 0.0) ? ProgramSettings.MainWindowDeviceListWidth : searchListWidth, GridUnitType.Star);
 			// Width and height both 0 means no bounds were ever saved. In that case the window
 			// opens at its minimum size with its default startup location.
 			if (ProgramSettings.MainWindowWidth == 0.0 && ProgramSettings.MainWindowHeight == 0.0)
@@ -257,7 +248,7 @@ namespace Garlatix.MeshMonitor
 		/// <summary>
 		/// Background loop that redraws mesh lines at most once per second. It wakes every 100 ms,
 		/// so a stop request is seen within about 100 ms, but lines are only rebuilt on every tenth
-		/// tick (num reaching 1000). _isWatcherWorking stops a second loop from starting while one
+		/// tick (elapsed reaching 1000). _isWatcherWorking stops a second loop from starting while one
 		/// is running.
 		/// </summary>
 		private void StartWatcher()
@@ -268,16 +259,16 @@ namespace Garlatix.MeshMonitor
 				_watcherStop = false;
 				Task.Run(delegate
 				{
-					int num = 0;
+					int elapsed = 0;
 					while (true)
 					{
 						if (_watcherStop)
 						{
 							break;
 						}
-						if (num >= 1000)
+						if (elapsed >= WatherWorkTime)
 						{
-							num = 0;
+							elapsed = 0;
 							// Redraw is skipped while a route filter change is in progress, so the
 							// lines are not rebuilt under the filter dialog. The updated flag
 							// stays set, so the redraw happens on the first tick after the change
@@ -286,12 +277,12 @@ namespace Garlatix.MeshMonitor
 							{
 								// The flag is cleared before UpdateLines, so an update arriving
 								// during the redraw sets it again and triggers one more pass.
-								SetMeshUpdatedStatus(flag: false);
+								SetMeshUpdatedStatus(isUpdated: false);
 								_viewModel.UpdateLines();
 							}
 						}
-						Thread.Sleep(100);
-						num += 100;
+						Thread.Sleep(WatherInterval);
+						elapsed += WatherInterval;
 					}
 					_isWatcherWorking = false;
 				});
@@ -342,10 +333,10 @@ namespace Garlatix.MeshMonitor
 			ObservableCollection<Node> nodeList = _viewModel.CurrentMap?.NodeList;
 			if (nodeList != null)
 			{
-				Node node = nodeList.FirstOrDefault((Node n) => StringHelper.IsSameValue(n.EthernetAddress, e.SelectedNodeAddr));
-				Node node2 = ((node == null) ? null : nodeList.FirstOrDefault((Node n) => StringHelper.IsSameValue(n.EthernetAddress, e.EndpointNodeAddr)));
-				_viewModel.SelectedNode = node;
-				_viewModel.SetEndpointNode(node2, MainWindowModel.SetEndpointRoot.Others);
+				Node selectedNode = nodeList.FirstOrDefault((Node n) => StringHelper.IsSameValue(n.EthernetAddress, e.SelectedNodeAddr));
+				Node endpointNode = ((selectedNode == null) ? null : nodeList.FirstOrDefault((Node n) => StringHelper.IsSameValue(n.EthernetAddress, e.EndpointNodeAddr)));
+				_viewModel.SelectedNode = selectedNode;
+				_viewModel.SetEndpointNode(endpointNode, MainWindowModel.SetEndpointRoot.Others);
 				ReloadDeviceInfo(rebuild: true);
 			}
 		}
@@ -360,9 +351,9 @@ namespace Garlatix.MeshMonitor
 		/// from the watcher task.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		private void SetMeshUpdatedStatus(bool flag)
+		private void SetMeshUpdatedStatus(bool isUpdated)
 		{
-			_isMeshUpdated = flag;
+			_isMeshUpdated = isUpdated;
 		}
 
 		private void SaveMapInfo()
@@ -449,8 +440,7 @@ namespace Garlatix.MeshMonitor
 				}
 				else
 				{
-					// 8 is MaxFloorNum.
-					if (_viewModel.MapInfoList.Count >= 8)
+					if (_viewModel.MapInfoList.Count >= MaxFloorNum)
 					{
 						MessageBox.Show(Garlatix.MeshMonitor.Properties.Resources.Message_MaxFloor, App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 						return;
@@ -460,11 +450,11 @@ namespace Garlatix.MeshMonitor
 					// covers an extension given with or without a leading dot, and a file without
 					// one keeps none. For example, id 3 with ".png" gives "3.png".
 					string fileName = ((extension.Length == 0 || extension[0] == '.') ? $"{mapInfo.MapId}{extension}" : $"{mapInfo.MapId}.{extension}");
-					string text = $"{Environment.GetEnvironmentVariable("APPDATA")}\\{DataManager.DataDir}\\{fileName}";
+					string filePath = $"{Environment.GetEnvironmentVariable("APPDATA")}\\{DataManager.DataDir}\\{fileName}";
 					// File.Move fails if the target already exists or the source is missing.
 					// Nothing here catches that.
-					File.Move(mapInfo.FilePath, text);
-					mapInfo.FilePath = text;
+					File.Move(mapInfo.FilePath, filePath);
+					mapInfo.FilePath = filePath;
 					_manager.AddMapInfo(mapInfo);
 					SaveMapInfo();
 				}
@@ -506,7 +496,7 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void AddFloorMap()
 		{
-			if (_viewModel.MapInfoList.Count >= 8)
+			if (_viewModel.MapInfoList.Count >= MaxFloorNum)
 			{
 				MessageBox.Show(Garlatix.MeshMonitor.Properties.Resources.Message_MaxFloor, App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
@@ -544,13 +534,13 @@ namespace Garlatix.MeshMonitor
 		{
 			if (map != null && MessageBox.Show(_window, Garlatix.MeshMonitor.Properties.Resources.Message_RemoveFloorMap, App.Title, MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) != MessageBoxResult.Cancel)
 			{
-				int num = _manager.GetIndex(map);
-				if (num >= 0)
+				int mapIndex = _manager.GetIndex(map);
+				if (mapIndex >= 0)
 				{
 					// Iterates backwards because RemoveFloorMapNode shrinks NodeList as it goes.
-					for (int num2 = map.NodeList.Count - 1; num2 >= 0; num2--)
+					for (int nodeIndex = map.NodeList.Count - 1; nodeIndex >= 0; nodeIndex--)
 					{
-						RemoveFloorMapNode(map.NodeList[num2]);
+						RemoveFloorMapNode(map.NodeList[nodeIndex]);
 					}
 					_manager.RemoveMapInfo(_viewModel.CurrentMap);
 					SaveMapInfo();
@@ -563,11 +553,11 @@ namespace Garlatix.MeshMonitor
 					{
 						// After removal, the map before the removed one is selected. When the
 						// first map was removed, index 0 selects the new first map.
-						if (num > 0)
+						if (mapIndex > 0)
 						{
-							num--;
+							mapIndex--;
 						}
-						SelectMap(num);
+						SelectMap(mapIndex);
 					}
 				}
 			}
@@ -669,7 +659,7 @@ namespace Garlatix.MeshMonitor
 			}
 			Node node = new Node(_draggingDevice);
 			node.Parent = _viewModel.CurrentMap.Name;
-			if (_viewModel.CurrentMap.NodeList.Count >= 32)
+			if (_viewModel.CurrentMap.NodeList.Count >= MaxDeviceNum)
 			{
 				MessageBox.Show(Garlatix.MeshMonitor.Properties.Resources.Message_MaxDevice, App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
@@ -678,12 +668,12 @@ namespace Garlatix.MeshMonitor
 			{
 				return;
 			}
-			Point point = canvas.TranslatePoint(new Point(0.0, 0.0), _window);
+			Point canvasOrigin = canvas.TranslatePoint(new Point(0.0, 0.0), _window);
 			// The position is the adorner offset, which is relative to the drag source, minus the
 			// canvas origin in window coordinates. Both are truncated to int separately. For
 			// example, offset 300.7 with origin 120.4 gives 300 - 120 = 180.
-			node.PosX = (int)_draggingAdorner.LeftOffset - (int)point.X;
-			node.PosY = (int)_draggingAdorner.TopOffset - (int)point.Y;
+			node.PosX = (int)_draggingAdorner.LeftOffset - (int)canvasOrigin.X;
+			node.PosY = (int)_draggingAdorner.TopOffset - (int)canvasOrigin.Y;
 			_viewModel.CurrentMap.AddNode(node);
 			_viewModel.DeviceImages.Add(new DeviceImage(node));
 			_viewModel.CurrentMap.SetSelectedNode(node);
@@ -771,9 +761,9 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void ShowDeviceSetting(Node node)
 		{
-			if (node.Device is MeshDevice node2 && CanDeviceSetting(node))
+			if (node.Device is MeshDevice meshDevice && CanDeviceSetting(node))
 			{
-				DeviceSettingDialogPresenter deviceSettingDialogPresenter = new DeviceSettingDialogPresenter(node2, _window);
+				DeviceSettingDialogPresenter deviceSettingDialogPresenter = new DeviceSettingDialogPresenter(meshDevice, _window);
 				deviceSettingDialogPresenter.SettingCompleteEvent += settingPresenter_SettingCompleteEvent;
 				_viewModel.RootEnable = false;
 				deviceSettingDialogPresenter.ShowDialog();
@@ -930,10 +920,10 @@ namespace Garlatix.MeshMonitor
 			}
 			lock (_viewModel.CollectionLock)
 			{
-				int num = _viewModel.DeviceList.IndexOf(device);
-				if (num >= 0)
+				int index = _viewModel.DeviceList.IndexOf(device);
+				if (index >= 0)
 				{
-					_viewModel.DeviceList[num] = device;
+					_viewModel.DeviceList[index] = device;
 					return;
 				}
 				_viewModel.DeviceList.Add(device);
@@ -944,10 +934,10 @@ namespace Garlatix.MeshMonitor
 		{
 			lock (_viewModel.CollectionLock)
 			{
-				int num = _viewModel.DeviceList.IndexOf(device);
-				if (num >= 0)
+				int index = _viewModel.DeviceList.IndexOf(device);
+				if (index >= 0)
 				{
-					_viewModel.DeviceList.RemoveAt(num);
+					_viewModel.DeviceList.RemoveAt(index);
 				}
 			}
 		}
@@ -959,10 +949,10 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void UpdateMapDevices()
 		{
-			MapDataManager instance = MapDataManager.Instance;
+			MapDataManager mapDataManager = MapDataManager.Instance;
 			foreach (MapInfo mapInfo in _viewModel.MapInfoList)
 			{
-				instance.UpdateMapInfo(mapInfo);
+				mapDataManager.UpdateMapInfo(mapInfo);
 			}
 			foreach (Device item in _manager.DeviceList.Values.ToList())
 			{
@@ -995,10 +985,10 @@ namespace Garlatix.MeshMonitor
 			_viewModel.ToolBarReloadButtonEnabled = false;
 			// The node list is copied, so changes to the map during the loop do not break the
 			// enumeration.
-			List<Node> list = _viewModel.CurrentMap.NodeList.ToList();
+			List<Node> nodes = _viewModel.CurrentMap.NodeList.ToList();
 			Dictionary<string, Device> deviceList = _manager.DeviceList;
-			bool flag = false;
-			foreach (Node node in list)
+			bool anyRequestSent = false;
+			foreach (Node node in nodes)
 			{
 				// A node is refreshed only if its device is still in the manager's list and
 				// currently found. Other nodes are skipped silently.
@@ -1019,13 +1009,13 @@ namespace Garlatix.MeshMonitor
 						_viewModel.ToolBarReloadButtonEnabled = true;
 						return;
 					}
-					flag = true;
+					anyRequestSent = true;
 				}
 			}
 			// When at least one request went out, the button stays disabled for 2 seconds to limit
 			// repeated requests. It is then re-enabled on the UI thread.
 			// InvalidateRequerySuggested makes WPF re-query CanExecute, so bound buttons update.
-			if (flag)
+			if (anyRequestSent)
 			{
 				ThreadPool.QueueUserWorkItem(delegate
 				{
@@ -1085,8 +1075,8 @@ namespace Garlatix.MeshMonitor
 				ReloadFloorMapSelectedStatus();
 				// The device image collection is replaced instead of filled item by item, which
 				// raises a single change for the whole map.
-				List<DeviceImage> list = mapInfo.NodeList.Select((Node node) => new DeviceImage(node)).ToList();
-				_viewModel.DeviceImages = new ObservableCollection<DeviceImage>(list);
+				List<DeviceImage> deviceImages = mapInfo.NodeList.Select((Node node) => new DeviceImage(node)).ToList();
+				_viewModel.DeviceImages = new ObservableCollection<DeviceImage>(deviceImages);
 				_viewModel.UpdateLines();
 			}
 			ReloadMapImage();
@@ -1149,15 +1139,15 @@ namespace Garlatix.MeshMonitor
 			{
 				// An all-zero root address is treated as "no root AP", and the device row keeps
 				// "---".
-				byte[] array = new byte[6];
+				byte[] zeroAddress = new byte[6];
 				byte[] rootAddress = wdsDevice.RootAPInfo?.RootAddress;
-				if (rootAddress != null && !rootAddress.SequenceEqual(array))
+				if (rootAddress != null && !rootAddress.SequenceEqual(zeroAddress))
 				{
 					// The address is formatted as upper-case hex pairs joined by colons. It is
 					// compared ordinally with node addresses, so both must use this form.
 					string address = string.Join(":", rootAddress.Select((byte b) => b.ToString("X2")));
-					Node node2 = nodeList.FirstOrDefault((Node n) => string.Compare(n.EthernetAddress, address) == 0);
-					string hostName = ((node2 != null) ? node2.Device.HostName : Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost);
+					Node rootNode = nodeList.FirstOrDefault((Node n) => string.Compare(n.EthernetAddress, address) == 0);
+					string hostName = ((rootNode != null) ? rootNode.Device.HostName : Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost);
 					deviceInfoNameItem.HostName = hostName;
 					deviceInfoNameItem.Address = address;
 				}
@@ -1168,35 +1158,35 @@ namespace Garlatix.MeshMonitor
 					deviceInfoDetailItem7.Value = hopCount.ToString();
 				}
 			}
-			string text = null;
+			string version = null;
 			if (deviceInfo != null)
 			{
-				text = deviceInfo.InfoMac.VersionString;
-				if (string.IsNullOrEmpty(text) && deviceInfo.InfoMac.Version.HasValue)
+				version = deviceInfo.InfoMac.VersionString;
+				if (string.IsNullOrEmpty(version) && deviceInfo.InfoMac.Version.HasValue)
 				{
 					byte[] bytes = BitConverter.GetBytes(deviceInfo.InfoMac.Version.Value);
-					for (int num = bytes.Count() - 1; num >= 0; num--)
+					for (int index = bytes.Count() - 1; index >= 0; index--)
 					{
-						text += bytes[num];
-						if (num <= 0)
+						version += bytes[index];
+						if (index <= 0)
 						{
 							continue;
 						}
-						if (num == 1 && bytes[0] == byte.MaxValue)
+						if (index == 1 && bytes[0] == byte.MaxValue)
 						{
 							break;
 						}
-						text += ".";
+						version += ".";
 					}
 				}
 			}
-			if (text == null)
+			if (version == null)
 			{
-				text = "";
+				version = "";
 			}
 			DeviceInfoDetailItem deviceInfoDetailItem8 = new DeviceInfoDetailItem(DeviceInfoType.Sys_Version);
 			deviceInfoDetailItem8.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_Version;
-			deviceInfoDetailItem8.Value = text;
+			deviceInfoDetailItem8.Value = version;
 			// Updating in place keeps the existing row objects, so the view does not rebuild the
 			// list on every status update.
 			if (_viewModel.BasicInfoList != null && _viewModel.BasicInfoList.Count > 0)
@@ -1266,18 +1256,15 @@ namespace Garlatix.MeshMonitor
 					{
 						if (dictionary.ContainsKey(deviceInfoDetailItem6.Type))
 						{
-							DeviceInfoDetailItem item = dictionary[deviceInfoDetailItem6.Type];
-							_viewModel.BasicInfoList.Remove(item);
+							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoDetailItem6.Type]);
 						}
 						if (dictionary.ContainsKey(deviceInfoNameItem.Type))
 						{
-							DeviceInfoDetailItem item2 = dictionary[deviceInfoNameItem.Type];
-							_viewModel.BasicInfoList.Remove(item2);
+							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoNameItem.Type]);
 						}
 						if (dictionary.ContainsKey(deviceInfoDetailItem7.Type))
 						{
-							DeviceInfoDetailItem item3 = dictionary[deviceInfoDetailItem7.Type];
-							_viewModel.BasicInfoList.Remove(item3);
+							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoDetailItem7.Type]);
 						}
 					}
 				}
@@ -1309,8 +1296,8 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void ReloadConnectionInfo(Node node, bool rebuild, Dictionary<string, Node> meshMap)
 		{
-			IList<LanderexMeshConnection> list = (node.Device as MeshDevice)?.MeshConnect?.ConnectionList;
-			if (list == null || node.Type == DeviceModeType.EmbStation)
+			IList<LanderexMeshConnection> connections = (node.Device as MeshDevice)?.MeshConnect?.ConnectionList;
+			if (connections == null || node.Type == DeviceModeType.EmbStation)
 			{
 				_viewModel.ConnectInfoList.Clear();
 				return;
@@ -1323,53 +1310,53 @@ namespace Garlatix.MeshMonitor
 			{
 				// Without rebuild, rows whose address is no longer among the connections are
 				// removed, walking backwards so the indexes stay valid.
-				for (int num = _viewModel.ConnectInfoList.Count - 1; num >= 0; num--)
+				for (int index = _viewModel.ConnectInfoList.Count - 1; index >= 0; index--)
 				{
-					string address = _viewModel.ConnectInfoList[num].Address;
-					if (list.ToList().Find((LanderexMeshConnection info) => string.Compare(info.Address.ToMacAddressString(), address) == 0) == null)
+					string address = _viewModel.ConnectInfoList[index].Address;
+					if (connections.ToList().Find((LanderexMeshConnection info) => string.Compare(info.Address.ToMacAddressString(), address) == 0) == null)
 					{
-						_viewModel.ConnectInfoList.RemoveAt(num);
+						_viewModel.ConnectInfoList.RemoveAt(index);
 					}
 				}
 			}
-			foreach (LanderexMeshConnection item in list)
+			foreach (LanderexMeshConnection item in connections)
 			{
-				string text = Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost;
+				string hostName = Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost;
 				string macAddressString = item.Address.ToMacAddressString();
 				// A peer not placed on the current map shows the unknown-host text.
 				if (meshMap.ContainsKey(macAddressString))
 				{
-					text = meshMap[macAddressString].Device.HostName;
+					hostName = meshMap[macAddressString].Device.HostName;
 				}
-				DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
-				deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
+				DeviceInfoDetailItem rssiItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
+				rssiItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
 				// An RSSI or metrics value of 0 is shown as "---", the same as a missing value.
-				deviceInfoDetailItem.Value = ((item.Rssi.HasValue && item.Rssi.Value != 0) ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI_Format, item.Rssi) : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem2 = new DeviceInfoDetailItem(DeviceInfoType.Con_Metrics);
-				deviceInfoDetailItem2.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_Metrics;
-				deviceInfoDetailItem2.Value = ((item.Metrics.HasValue && item.Metrics.Value != 0) ? $"{item.Metrics.Value}" : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem3 = new DeviceInfoDetailItem(DeviceInfoType.Con_Filter);
-				deviceInfoDetailItem3.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_Filter;
-				deviceInfoDetailItem3.Value = string.Format("{0}", (item.IsFiltered == true) ? Garlatix.MeshMonitor.Properties.Resources.Connection_FilterEnable : Garlatix.MeshMonitor.Properties.Resources.Connection_FilterDisable);
-				DeviceInfoDetailItem deviceInfoDetailItem4 = new DeviceInfoDetailItem(DeviceInfoType.Con_TxRate);
-				deviceInfoDetailItem4.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxRate;
-				deviceInfoDetailItem4.Value = (item.TxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, item.TxRate) : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem5 = new DeviceInfoDetailItem(DeviceInfoType.Con_TxPacket);
-				deviceInfoDetailItem5.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxPacket;
-				deviceInfoDetailItem5.Value = (item.TxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, item.TxPacketSize) : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem6 = new DeviceInfoDetailItem(DeviceInfoType.Con_RxRate);
-				deviceInfoDetailItem6.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxRate;
-				deviceInfoDetailItem6.Value = (item.RxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, item.RxRate) : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem7 = new DeviceInfoDetailItem(DeviceInfoType.Con_RxPacket);
-				deviceInfoDetailItem7.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxPacket;
-				deviceInfoDetailItem7.Value = (item.RxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, item.RxPacketSize) : InvalidValueText);
+				rssiItem.Value = ((item.Rssi.HasValue && item.Rssi.Value != 0) ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI_Format, item.Rssi) : InvalidValueText);
+				DeviceInfoDetailItem metricsItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Metrics);
+				metricsItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_Metrics;
+				metricsItem.Value = ((item.Metrics.HasValue && item.Metrics.Value != 0) ? $"{item.Metrics.Value}" : InvalidValueText);
+				DeviceInfoDetailItem filterItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Filter);
+				filterItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_Filter;
+				filterItem.Value = string.Format("{0}", (item.IsFiltered == true) ? Garlatix.MeshMonitor.Properties.Resources.Connection_FilterEnable : Garlatix.MeshMonitor.Properties.Resources.Connection_FilterDisable);
+				DeviceInfoDetailItem txRateItem = new DeviceInfoDetailItem(DeviceInfoType.Con_TxRate);
+				txRateItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxRate;
+				txRateItem.Value = (item.TxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, item.TxRate) : InvalidValueText);
+				DeviceInfoDetailItem txPacketItem = new DeviceInfoDetailItem(DeviceInfoType.Con_TxPacket);
+				txPacketItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxPacket;
+				txPacketItem.Value = (item.TxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, item.TxPacketSize) : InvalidValueText);
+				DeviceInfoDetailItem rxRateItem = new DeviceInfoDetailItem(DeviceInfoType.Con_RxRate);
+				rxRateItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxRate;
+				rxRateItem.Value = (item.RxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, item.RxRate) : InvalidValueText);
+				DeviceInfoDetailItem rxPacketItem = new DeviceInfoDetailItem(DeviceInfoType.Con_RxPacket);
+				rxPacketItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxPacket;
+				rxPacketItem.Value = (item.RxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, item.RxPacketSize) : InvalidValueText);
 				Dictionary<DeviceInfoType, DeviceInfoDetailItem> dictionary = null;
 				if (_viewModel.ConnectInfoList.Count > 0)
 				{
 					DeviceConnectInfo deviceConnectInfo = _viewModel.ConnectInfoList.ToList().Find((DeviceConnectInfo info) => info.Address == macAddressString);
 					if (deviceConnectInfo != null)
 					{
-						deviceConnectInfo.HostName = text;
+						deviceConnectInfo.HostName = hostName;
 						dictionary = (from info in deviceConnectInfo.List
 							select info).ToDictionary((DeviceInfoDetailItem info) => info.Type);
 					}
@@ -1378,51 +1365,51 @@ namespace Garlatix.MeshMonitor
 				// already present are touched, so a row's set of items never grows here.
 				if (dictionary != null && dictionary.Count > 0)
 				{
-					if (dictionary.ContainsKey(deviceInfoDetailItem.Type))
+					if (dictionary.ContainsKey(rssiItem.Type))
 					{
-						dictionary[deviceInfoDetailItem.Type].Value = deviceInfoDetailItem.Value;
+						dictionary[rssiItem.Type].Value = rssiItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem2.Type))
+					if (dictionary.ContainsKey(metricsItem.Type))
 					{
-						dictionary[deviceInfoDetailItem2.Type].Value = deviceInfoDetailItem2.Value;
+						dictionary[metricsItem.Type].Value = metricsItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem3.Type))
+					if (dictionary.ContainsKey(filterItem.Type))
 					{
-						dictionary[deviceInfoDetailItem3.Type].Value = deviceInfoDetailItem3.Value;
+						dictionary[filterItem.Type].Value = filterItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem4.Type))
+					if (dictionary.ContainsKey(txRateItem.Type))
 					{
-						dictionary[deviceInfoDetailItem4.Type].Value = deviceInfoDetailItem4.Value;
+						dictionary[txRateItem.Type].Value = txRateItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem5.Type))
+					if (dictionary.ContainsKey(txPacketItem.Type))
 					{
-						dictionary[deviceInfoDetailItem5.Type].Value = deviceInfoDetailItem5.Value;
+						dictionary[txPacketItem.Type].Value = txPacketItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem6.Type))
+					if (dictionary.ContainsKey(rxRateItem.Type))
 					{
-						dictionary[deviceInfoDetailItem6.Type].Value = deviceInfoDetailItem6.Value;
+						dictionary[rxRateItem.Type].Value = rxRateItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem7.Type))
+					if (dictionary.ContainsKey(rxPacketItem.Type))
 					{
-						dictionary[deviceInfoDetailItem7.Type].Value = deviceInfoDetailItem7.Value;
+						dictionary[rxPacketItem.Type].Value = rxPacketItem.Value;
 					}
 					continue;
 				}
-				DeviceConnectInfo deviceConnectInfo2 = new DeviceConnectInfo(macAddressString);
-				deviceConnectInfo2.HostName = text;
-				deviceConnectInfo2.IsExpand = true;
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem);
+				DeviceConnectInfo newConnectInfo = new DeviceConnectInfo(macAddressString);
+				newConnectInfo.HostName = hostName;
+				newConnectInfo.IsExpand = true;
+				newConnectInfo.List.Add(rssiItem);
 				// Metrics and filter rows are added only when the node is a mesh device.
 				if (node.IsMeshDevice)
 				{
-					deviceConnectInfo2.List.Add(deviceInfoDetailItem2);
-					deviceConnectInfo2.List.Add(deviceInfoDetailItem3);
+					newConnectInfo.List.Add(metricsItem);
+					newConnectInfo.List.Add(filterItem);
 				}
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem4);
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem5);
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem6);
-				deviceConnectInfo2.List.Add(deviceInfoDetailItem7);
-				_viewModel.ConnectInfoList.Add(deviceConnectInfo2);
+				newConnectInfo.List.Add(txRateItem);
+				newConnectInfo.List.Add(txPacketItem);
+				newConnectInfo.List.Add(rxRateItem);
+				newConnectInfo.List.Add(rxPacketItem);
+				_viewModel.ConnectInfoList.Add(newConnectInfo);
 			}
 		}
 
@@ -1432,8 +1419,8 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void ReloadRouteInfo(Node node, bool rebuild, Dictionary<string, Node> meshMap)
 		{
-			IList<LanderexMeshRouteInfo> list = (node?.Device as MeshDevice)?.MeshRoute?.RouteList;
-			if (list == null || node.Type == DeviceModeType.EmbStation)
+			IList<LanderexMeshRouteInfo> routes = (node?.Device as MeshDevice)?.MeshRoute?.RouteList;
+			if (routes == null || node.Type == DeviceModeType.EmbStation)
 			{
 				_viewModel.RouteInfoList.Clear();
 				return;
@@ -1444,22 +1431,22 @@ namespace Garlatix.MeshMonitor
 			}
 			else
 			{
-				for (int num = _viewModel.RouteInfoList.Count - 1; num >= 0; num--)
+				for (int index = _viewModel.RouteInfoList.Count - 1; index >= 0; index--)
 				{
-					string address = _viewModel.RouteInfoList[num].Address;
-					if (list.ToList().Find((LanderexMeshRouteInfo info) => string.Compare(info.TargetAddress.ToMacAddressString(), address) == 0) == null)
+					string address = _viewModel.RouteInfoList[index].Address;
+					if (routes.ToList().Find((LanderexMeshRouteInfo info) => string.Compare(info.TargetAddress.ToMacAddressString(), address) == 0) == null)
 					{
-						_viewModel.RouteInfoList.RemoveAt(num);
+						_viewModel.RouteInfoList.RemoveAt(index);
 					}
 				}
 			}
-			foreach (LanderexMeshRouteInfo item in list)
+			foreach (LanderexMeshRouteInfo item in routes)
 			{
-				string text = Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost;
+				string hostName = Garlatix.MeshMonitor.Properties.Resources.TroubleShoot_UnknownHost;
 				string macAddressString = item.TargetAddress.ToMacAddressString();
 				if (meshMap.ContainsKey(macAddressString))
 				{
-					text = meshMap[macAddressString].Device.HostName;
+					hostName = meshMap[macAddressString].Device.HostName;
 				}
 				DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Rou_Metrics);
 				deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Route_Metrics;
@@ -1479,7 +1466,7 @@ namespace Garlatix.MeshMonitor
 					DeviceRouteInfo deviceRouteInfo = _viewModel.RouteInfoList.ToList().Find((DeviceRouteInfo info) => info.Address == macAddressString);
 					if (deviceRouteInfo != null)
 					{
-						deviceRouteInfo.HostName = text;
+						deviceRouteInfo.HostName = hostName;
 						dictionary = (from info in deviceRouteInfo.List
 							select info).ToDictionary((DeviceInfoDetailItem info) => info.Type);
 					}
@@ -1501,7 +1488,7 @@ namespace Garlatix.MeshMonitor
 					continue;
 				}
 				DeviceRouteInfo deviceRouteInfo2 = new DeviceRouteInfo(macAddressString);
-				deviceRouteInfo2.HostName = text;
+				deviceRouteInfo2.HostName = hostName;
 				deviceRouteInfo2.IsExpand = true;
 				deviceRouteInfo2.List.Add(deviceInfoDetailItem3);
 				deviceRouteInfo2.List.Add(deviceInfoDetailItem);
@@ -1521,12 +1508,12 @@ namespace Garlatix.MeshMonitor
 			string address5 = wdsDevice?.AMCMeshConnect_5?.Address.ToMacAddressString();
 			// An all-zero address means "no connection on this band" and is treated like a missing
 			// one.
-			string strB = "00:00:00:00:00:00";
-			if (string.Compare(address24, strB) == 0)
+			string zeroAddress = "00:00:00:00:00:00";
+			if (string.Compare(address24, zeroAddress) == 0)
 			{
 				address24 = null;
 			}
-			if (string.Compare(address5, strB) == 0)
+			if (string.Compare(address5, zeroAddress) == 0)
 			{
 				address5 = null;
 			}
@@ -1696,43 +1683,43 @@ namespace Garlatix.MeshMonitor
 					{
 						hostName = meshMap[address].Device.HostName;
 					}
-					DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
-					deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
-					deviceInfoDetailItem.Value = (child.Rssi.HasValue && child.Rssi.Value != 0) ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI_Format, child.Rssi) : InvalidValueText;
-					DeviceInfoDetailItem deviceInfoDetailItem2 = new DeviceInfoDetailItem(DeviceInfoType.Con_TxRate);
-					deviceInfoDetailItem2.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxRate;
-					deviceInfoDetailItem2.Value = (child.TxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, child.TxRate) : InvalidValueText);
-					DeviceInfoDetailItem deviceInfoDetailItem3 = new DeviceInfoDetailItem(DeviceInfoType.Con_TxPacket);
-					deviceInfoDetailItem3.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxPacket;
-					deviceInfoDetailItem3.Value = (child.TxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, child.TxPacketSize) : InvalidValueText);
-					DeviceInfoDetailItem deviceInfoDetailItem4 = new DeviceInfoDetailItem(DeviceInfoType.Con_RxRate);
-					deviceInfoDetailItem4.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxRate;
-					deviceInfoDetailItem4.Value = (child.RxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, child.RxRate) : InvalidValueText);
-					DeviceInfoDetailItem deviceInfoDetailItem5 = new DeviceInfoDetailItem(DeviceInfoType.Con_RxPacket);
-					deviceInfoDetailItem5.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxPacket;
-					deviceInfoDetailItem5.Value = (child.RxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, child.RxPacketSize) : InvalidValueText);
-					AmcMeshChildrenInfo_Level2 device2 = deviceLevel.List.FirstOrDefault((AmcMeshChildrenInfo_Level2 bt) => string.Compare(bt.Address, address) == 0);
-					if (device2 == null)
+					DeviceInfoDetailItem rssiItem = new DeviceInfoDetailItem(DeviceInfoType.Con_Rssi);
+					rssiItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI;
+					rssiItem.Value = (child.Rssi.HasValue && child.Rssi.Value != 0) ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_RSSI_Format, child.Rssi) : InvalidValueText;
+					DeviceInfoDetailItem txRateItem = new DeviceInfoDetailItem(DeviceInfoType.Con_TxRate);
+					txRateItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxRate;
+					txRateItem.Value = (child.TxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, child.TxRate) : InvalidValueText);
+					DeviceInfoDetailItem txPacketItem = new DeviceInfoDetailItem(DeviceInfoType.Con_TxPacket);
+					txPacketItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_TxPacket;
+					txPacketItem.Value = (child.TxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, child.TxPacketSize) : InvalidValueText);
+					DeviceInfoDetailItem rxRateItem = new DeviceInfoDetailItem(DeviceInfoType.Con_RxRate);
+					rxRateItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxRate;
+					rxRateItem.Value = (child.RxRate.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Rate_Format, child.RxRate) : InvalidValueText);
+					DeviceInfoDetailItem rxPacketItem = new DeviceInfoDetailItem(DeviceInfoType.Con_RxPacket);
+					rxPacketItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Connection_RxPacket;
+					rxPacketItem.Value = (child.RxPacketSize.HasValue ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Connection_Packet_Format, child.RxPacketSize) : InvalidValueText);
+					AmcMeshChildrenInfo_Level2 device = deviceLevel.List.FirstOrDefault((AmcMeshChildrenInfo_Level2 bt) => string.Compare(bt.Address, address) == 0);
+					if (device == null)
 					{
-						device2 = new AmcMeshChildrenInfo_Level2(address);
-						device2.IsExpand = true;
-						deviceLevel.List.Add(device2);
-						device2.List.Add(deviceInfoDetailItem);
-						device2.List.Add(deviceInfoDetailItem2);
-						device2.List.Add(deviceInfoDetailItem3);
-						device2.List.Add(deviceInfoDetailItem4);
-						device2.List.Add(deviceInfoDetailItem5);
+						device = new AmcMeshChildrenInfo_Level2(address);
+						device.IsExpand = true;
+						deviceLevel.List.Add(device);
+						device.List.Add(rssiItem);
+						device.List.Add(txRateItem);
+						device.List.Add(txPacketItem);
+						device.List.Add(rxRateItem);
+						device.List.Add(rxPacketItem);
 					}
 					else
 					{
-						Dictionary<DeviceInfoType, DeviceInfoDetailItem> dictionary = device2.List.ToDictionary((DeviceInfoDetailItem status) => status.Type);
-						dictionary[deviceInfoDetailItem.Type].Value = deviceInfoDetailItem.Value;
-						dictionary[deviceInfoDetailItem2.Type].Value = deviceInfoDetailItem2.Value;
-						dictionary[deviceInfoDetailItem3.Type].Value = deviceInfoDetailItem3.Value;
-						dictionary[deviceInfoDetailItem4.Type].Value = deviceInfoDetailItem4.Value;
-						dictionary[deviceInfoDetailItem5.Type].Value = deviceInfoDetailItem5.Value;
+						Dictionary<DeviceInfoType, DeviceInfoDetailItem> dictionary = device.List.ToDictionary((DeviceInfoDetailItem status) => status.Type);
+						dictionary[rssiItem.Type].Value = rssiItem.Value;
+						dictionary[txRateItem.Type].Value = txRateItem.Value;
+						dictionary[txPacketItem.Type].Value = txPacketItem.Value;
+						dictionary[rxRateItem.Type].Value = rxRateItem.Value;
+						dictionary[rxPacketItem.Type].Value = rxPacketItem.Value;
 					}
-					device2.HostName = hostName;
+					device.HostName = hostName;
 				}
 			}
 			// Without rebuild, the previous band entries are reused so their expansion state and
@@ -1765,7 +1752,7 @@ namespace Garlatix.MeshMonitor
 					UpdateDeviceInfoHostName(ethernetAddress);
 				}
 			}
-			SetMeshUpdatedStatus(flag: true);
+			SetMeshUpdatedStatus(isUpdated: true);
 		}
 
 		/// <summary>
@@ -1787,11 +1774,11 @@ namespace Garlatix.MeshMonitor
 					_viewModel.AmcMeshChildrenList = new List<AmcMeshChildrenInfo_Level1>();
 					return;
 				}
-				List<Node> list = _viewModel.CurrentMap.NodeList.ToList();
+				List<Node> nodes = _viewModel.CurrentMap.NodeList.ToList();
 				// The mesh map resolves peer addresses to nodes on the current map. It is built once
 				// and shared by all panes.
-				Dictionary<string, Node> meshMap = LineCreater.GetMeshMap(list, false);
-				ReloadBasicInfo(selectedNode, list, rebuild);
+				Dictionary<string, Node> meshMap = LineCreater.GetMeshMap(nodes, false);
+				ReloadBasicInfo(selectedNode, nodes, rebuild);
 				ReloadConnectionInfo(selectedNode, rebuild, meshMap);
 				ReloadRouteInfo(selectedNode, rebuild, meshMap);
 				ReloadAmcMeshConnectionInfo(selectedNode, meshMap, rebuild);
@@ -1839,24 +1826,23 @@ namespace Garlatix.MeshMonitor
 				{
 					// The root AP row is refreshed only when the updated device is a root AP and
 					// its address matches the one shown.
-					DeviceInfoNameItem deviceInfoNameItem = _viewModel.BasicInfoList.FirstOrDefault((DeviceInfoDetailItem info) => info.Type == DeviceInfoType.Sys_RootAP) as DeviceInfoNameItem;
-					DeviceInfoNameItem deviceInfoNameItem2 = deviceInfoNameItem;
-					if (deviceInfoNameItem != null && string.Compare(deviceInfoNameItem2.Address, wdsDevice.EthernetAddress) == 0)
+					DeviceInfoNameItem rootApItem = _viewModel.BasicInfoList.FirstOrDefault((DeviceInfoDetailItem info) => info.Type == DeviceInfoType.Sys_RootAP) as DeviceInfoNameItem;
+					if (rootApItem != null && string.Compare(rootApItem.Address, wdsDevice.EthernetAddress) == 0)
 					{
-						deviceInfoNameItem2.HostName = wdsDevice.HostName;
+						rootApItem.HostName = wdsDevice.HostName;
 					}
 				}
-				AmcMeshConnectInfo_Level1 amcMeshConnectInfo_Level = _viewModel.AmcMeshConnectInfoList.FirstOrDefault((AmcMeshConnectInfo_Level1 info) => string.Compare(info.Address24, wdsDevice.VapAp24Address) == 0 || string.Compare(info.Address5, wdsDevice.VapAp5Address) == 0);
-				if (amcMeshConnectInfo_Level != null)
+				AmcMeshConnectInfo_Level1 deviceLevel = _viewModel.AmcMeshConnectInfoList.FirstOrDefault((AmcMeshConnectInfo_Level1 info) => string.Compare(info.Address24, wdsDevice.VapAp24Address) == 0 || string.Compare(info.Address5, wdsDevice.VapAp5Address) == 0);
+				if (deviceLevel != null)
 				{
-					amcMeshConnectInfo_Level.HostName = wdsDevice.HostName;
+					deviceLevel.HostName = wdsDevice.HostName;
 				}
-				foreach (AmcMeshChildrenInfo_Level1 amcMeshChildrenList in _viewModel.AmcMeshChildrenList)
+				foreach (AmcMeshChildrenInfo_Level1 bandLevel in _viewModel.AmcMeshChildrenList)
 				{
-					AmcMeshChildrenInfo_Level2 amcMeshChildrenInfo_Level = amcMeshChildrenList.List.FirstOrDefault((AmcMeshChildrenInfo_Level2 info) => (amcMeshChildrenList.BandType == AmcMeshBandType.Band24 && string.Compare(info.Address, wdsDevice.VapSta24Address) == 0) || (amcMeshChildrenList.BandType == AmcMeshBandType.Band5 && string.Compare(info.Address, wdsDevice.VapSta5Address) == 0));
-					if (amcMeshChildrenInfo_Level != null)
+					AmcMeshChildrenInfo_Level2 child = bandLevel.List.FirstOrDefault((AmcMeshChildrenInfo_Level2 info) => (bandLevel.BandType == AmcMeshBandType.Band24 && string.Compare(info.Address, wdsDevice.VapSta24Address) == 0) || (bandLevel.BandType == AmcMeshBandType.Band5 && string.Compare(info.Address, wdsDevice.VapSta5Address) == 0));
+					if (child != null)
 					{
-						amcMeshChildrenInfo_Level.HostName = wdsDevice.HostName;
+						child.HostName = wdsDevice.HostName;
 					}
 				}
 			}
@@ -1896,8 +1882,8 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void OnMeshUpdated(byte[] ethAddr)
 		{
-			string text = string.Join(":", ethAddr.Select((byte b) => b.ToString("X2")));
-			AfterDeviceStatusUpdated(text);
+			string ethernetAddress = string.Join(":", ethAddr.Select((byte b) => b.ToString("X2")));
+			AfterDeviceStatusUpdated(ethernetAddress);
 		}
 
 		/// <summary>
@@ -2443,8 +2429,7 @@ namespace Garlatix.MeshMonitor
 		{
 			foreach (KeyValuePair<string, Node> target in e.TargetList)
 			{
-				Node value = target.Value;
-				_manager.UpdateMeshStatus(value.Device.EthernetAddress);
+				_manager.UpdateMeshStatus(target.Value.Device.EthernetAddress);
 			}
 		}
 
@@ -2509,34 +2494,33 @@ namespace Garlatix.MeshMonitor
 			Node targetNode = filterIconInfo.TargetNode;
 			// The requested state is captured before any rollback can flip the icon.
 			bool isFiltering = filterIconInfo.IsFiltered;
-			if (!(sourceNode?.Device is MeshDevice meshDevice) || !(targetNode?.Device is MeshDevice meshDevice2))
+			if (!(sourceNode?.Device is MeshDevice sourceDevice) || !(targetNode?.Device is MeshDevice targetDevice))
 			{
 				return;
 			}
 			// Raised before any dialog so the watcher does not redraw lines, and reset icons,
 			// while the change is pending. Every exit path below clears it again.
 			_isSetFilterDoing = true;
-			Node node = null;
+			Node unsupportedNode = null;
 			// When neither device supports route filtering, the source node is the one named in
 			// the message.
-			if (!meshDevice.CanRouteFilter)
+			if (!sourceDevice.CanRouteFilter)
 			{
-				node = sourceNode;
+				unsupportedNode = sourceNode;
 			}
-			else if (!meshDevice2.CanRouteFilter)
+			else if (!targetDevice.CanRouteFilter)
 			{
-				node = targetNode;
+				unsupportedNode = targetNode;
 			}
-			if (node != null)
+			if (unsupportedNode != null)
 			{
-				MessageBox.Show(string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_RouteFilterNotSupport, node.Name), App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				MessageBox.Show(string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_RouteFilterNotSupport, unsupportedNode.Name), App.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				filterIconInfo.IsFiltered = !filterIconInfo.IsFiltered;
 				_isSetFilterDoing = false;
 				return;
 			}
-			string empty = string.Empty;
-			empty = (isFiltering ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_SetRouteFilter, sourceNode.Name, targetNode.Name) : string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_ClearRouteFilter, sourceNode.Name, targetNode.Name));
-			if (MessageBox.Show(empty, App.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+			string message = (isFiltering ? string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_SetRouteFilter, sourceNode.Name, targetNode.Name) : string.Format(Garlatix.MeshMonitor.Properties.Resources.Message_ClearRouteFilter, sourceNode.Name, targetNode.Name));
+			if (MessageBox.Show(message, App.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
 			{
 				filterIconInfo.IsFiltered = !filterIconInfo.IsFiltered;
 				_isSetFilterDoing = false;
