@@ -124,8 +124,8 @@ namespace Garlatix.MeshMonitor
           {
             var wds = node?.Device as WdsDevice;
             // The order matters: 5 GHz is added first, so it wins over 2.4 GHz for the same pair.
-            var info1 = wds?.AMCMeshConnect_5; if (info1 != null) _AddLine(node, info1.Address, null, null, info1.Rssi, DeviceConnectType.WDS_5GHz);
-            var info2 = wds?.AMCMeshConnect_24; if (info2 != null) _AddLine(node, info2.Address, null, null, info2.Rssi, DeviceConnectType.WDS_24GHz);
+            var info5 = wds?.AMCMeshConnect_5; if (info5 != null) _AddLine(node, info5.Address, null, null, info5.Rssi, DeviceConnectType.WDS_5GHz);
+            var info24 = wds?.AMCMeshConnect_24; if (info24 != null) _AddLine(node, info24.Address, null, null, info24.Rssi, DeviceConnectType.WDS_24GHz);
           }
         }
       }
@@ -282,12 +282,12 @@ namespace Garlatix.MeshMonitor
         //与えられたアドレスから装置を確定する。
         if (!meshMap.ContainsKey(addr))
           return;
-        var targetDevice = meshMap[addr];
+        var targetNode = meshMap[addr];
 
         //メッシュモードの場合
         if (connectType == DeviceConnectType.Mesh)
         {
-          if (!(targetDevice.Device is MeshDevice meshDevice) ||
+          if (!(targetNode.Device is MeshDevice meshDevice) ||
               meshDevice?.MeshConnect?.ConnectionList?.ToList()
             .Find(connectInfo => string.Compare(srcAddress, string.Join(":", connectInfo.Address.Select(t => t.ToString("X2")))) == 0) == null)
           {
@@ -298,12 +298,12 @@ namespace Garlatix.MeshMonitor
         //WDSモードの場合
         if (connectType == DeviceConnectType.WDS_24GHz || connectType == DeviceConnectType.WDS_5GHz)
         {
-          if (!(targetDevice.Device is WdsDevice targetWds))
+          if (!(targetNode.Device is WdsDevice targetWds))
           {
             return;
           }
 
-          if (connectType == DeviceConnectType.WDS_24GHz && rssiList.FirstOrDefault(r => r.CompareDevice(selectedNode, targetDevice)) != null)
+          if (connectType == DeviceConnectType.WDS_24GHz && rssiList.FirstOrDefault(r => r.CompareDevice(selectedNode, targetNode)) != null)
           {
             return;
           }
@@ -319,9 +319,9 @@ namespace Garlatix.MeshMonitor
         if (rssi.HasValue && rssi.Value != 0)
         {
           // With an endpoint set, only the label toward that endpoint is kept.
-          if (endPointNode == null || endPointNode.Equals(targetDevice))
+          if (endPointNode == null || endPointNode.Equals(targetNode))
           {
-            rssiList.Add(new RSSIInfo(selectedNode, targetDevice, rssi));
+            rssiList.Add(new RSSIInfo(selectedNode, targetNode, rssi));
           }
         }
 
@@ -454,11 +454,11 @@ namespace Garlatix.MeshMonitor
             continue;
 
           //メッシュ線を接続線から探す。
-          var connectedlines = connectionLines.Find(info => info.SourceNode.Equals(sourceNode) && info.TargetNode.Equals(viaNode));
+          var connectedLine = connectionLines.Find(info => info.SourceNode.Equals(sourceNode) && info.TargetNode.Equals(viaNode));
           //接続線がある場合は線を作る
-          if (IsMeshLine(connectedlines))
+          if (IsMeshLine(connectedLine))
           {
-            MeshLine newLine = new MeshLine(sourceNode, viaNode, (connectedlines as MeshLine).Metrics, LineMode.TargetLine);
+            MeshLine newLine = new MeshLine(sourceNode, viaNode, (connectedLine as MeshLine).Metrics, LineMode.TargetLine);
             //登録する線が先に登録されている線よりも悪い場合は登録しない。
             if (lineList.FirstOrDefault(line => line.CompareDevice(newLine)) is MeshLine registeredLine)
             {
@@ -535,7 +535,7 @@ namespace Garlatix.MeshMonitor
     private static void CreateRouteLine(List<Node> nodeList, List<LineInfo> connectionLines, Node selectedNode, string sourceAddress, string targetAddress, ref List<LineInfo> lineList, ref Dictionary<string, Node> workedList, Dictionary<string, Node> loopNodes)
     {
       //渡された情報をチェック
-      if (!(selectedNode?.Device is MeshDevice endMeshDevice) ||
+      if (!(selectedNode?.Device is MeshDevice selectedDevice) ||
           nodeList == null ||
           string.IsNullOrEmpty(sourceAddress) ||
           string.IsNullOrEmpty(targetAddress))
@@ -812,7 +812,7 @@ namespace Garlatix.MeshMonitor
       if(historyList.Find(history => string.Compare(history.Device.EthernetAddress, selectedNode.Device.EthernetAddress) == 0) is MeshDeviceHistory srcHistory)
       { 
         //ルート情報から経路情報を抜き取る
-        var list = (srcHistory as MeshDeviceHistory).Route?.RouteList;
+        var list = srcHistory.Route?.RouteList;
         if (list != null)
         {
           foreach (var routeInfo in list)
@@ -855,7 +855,7 @@ namespace Garlatix.MeshMonitor
       if (historyList.Find(history => string.Compare(history.Device.EthernetAddress, selectedNode.Device.EthernetAddress) == 0) is MeshDeviceHistory srcHistory)
       {
         //ルート情報から経路情報を抜き取る
-        var list = (srcHistory as MeshDeviceHistory).Route?.RouteList;
+        var list = srcHistory.Route?.RouteList;
         if (list == null)
         {
           return;
@@ -985,11 +985,11 @@ namespace Garlatix.MeshMonitor
           }
 
           //メッシュ線を接続線から探す。
-          var connectedlines = connectionLines.Find(info => info.SourceNode.Equals(sourceNode) && info.TargetNode.Equals(viaNode));
+          var connectedLine = connectionLines.Find(info => info.SourceNode.Equals(sourceNode) && info.TargetNode.Equals(viaNode));
           //指定した装置がなければ線を作らない
-          if (IsMeshLine(connectedlines))
+          if (IsMeshLine(connectedLine))
           {
-            MeshLine newLine = new MeshLine(sourceNode, viaNode, (connectedlines as MeshLine).Metrics, GetWirelessMode(srcHistory.Hal), LineMode.TargetLine);
+            MeshLine newLine = new MeshLine(sourceNode, viaNode, (connectedLine as MeshLine).Metrics, GetWirelessMode(srcHistory.Hal), LineMode.TargetLine);
             //登録する線が先に登録されている線よりも悪い場合は登録しない。
             if (lineList.FirstOrDefault(line => line.CompareDevice(newLine)) is MeshLine registeredLine)
             {
