@@ -770,13 +770,13 @@ namespace Garlatix.MeshMonitor
 			foreach (var img in images)
 			{
 				// 画像のものを置き換える
-				Point pos1 = img.Position;
+				Point position = img.Position;
 				// Positions are multiplied by the new-to-old ratio: going from 100 to 150 moves
 				// (200, 80) to (300, 120). An old scale of 0 divides by zero and gives infinite or
 				// NaN positions.
-				pos1.X *= newMag / oldMag;
-				pos1.Y *= newMag / oldMag;
-				img.Position = pos1;
+				position.X *= newMag / oldMag;
+				position.Y *= newMag / oldMag;
+				img.Position = position;
 			}
 		}
 
@@ -903,10 +903,10 @@ namespace Garlatix.MeshMonitor
 			// list saved with another column layout is ignored.
 			if (ProgramSettings.DeviceListColumnWidthList != null && ProgramSettings.DeviceListColumnWidthList.Length == this._columns.Count)
 			{
-				var arrays = ProgramSettings.DeviceListColumnWidthList;
+				var widths = ProgramSettings.DeviceListColumnWidthList;
 				for (int i = 0; i < this._columns.Count; i++)
 				{
-					this._columns[i].Width = arrays[i];
+					this._columns[i].Width = widths[i];
 				}
 			}
 		}
