@@ -468,9 +468,8 @@ namespace Garlatix.MeshMonitor
             {
                 for (int i = DeviceImages.Count - 1; i >= 0; --i)
                 {
-                    object obj;
                     DeviceImage image = DeviceImages[i];
-                    if ((obj = nodeList.FirstOrDefault((node) => node.CompareEthernetAddr(image.Node))) == null)
+                    if (nodeList.FirstOrDefault((node) => node.CompareEthernetAddr(image.Node)) == null)
                     {
                         DeviceImages.RemoveAt(i);
                     }
