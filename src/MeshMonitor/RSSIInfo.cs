@@ -39,8 +39,7 @@ namespace Garlatix.MeshMonitor
         {
             get
             {
-                Point p = AdjustPoint();
-                return p.Y;
+                return AdjustPoint().Y;
             }
         }
 
@@ -51,8 +50,7 @@ namespace Garlatix.MeshMonitor
         {
             get
             {
-                Point p = AdjustPoint();
-                return p.X;
+                return AdjustPoint().X;
             }
         }
 
@@ -95,10 +93,10 @@ namespace Garlatix.MeshMonitor
         {
             // Both ends are shifted by the same ImagePoint offset, so the calculation works
             // between the icon anchor points rather than the node origins.
-            double y1 = (double)_sourceNode.PosY + DeviceImage.ImagePoint.Y;
-            double y2 = (double)_targetNode.PosY + DeviceImage.ImagePoint.Y;
-            double x1 = (double)_sourceNode.PosX + DeviceImage.ImagePoint.X;
-            double x2 = (double)_targetNode.PosX + DeviceImage.ImagePoint.X;
+            double y1 = _sourceNode.PosY + DeviceImage.ImagePoint.Y;
+            double y2 = _targetNode.PosY + DeviceImage.ImagePoint.Y;
+            double x1 = _sourceNode.PosX + DeviceImage.ImagePoint.X;
+            double x2 = _targetNode.PosX + DeviceImage.ImagePoint.X;
 
             double hx = 0;
             double hy = 0;
