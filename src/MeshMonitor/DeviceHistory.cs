@@ -114,14 +114,14 @@ namespace Garlatix.MeshMonitor
 
                 // A match needs exactly the same ticks. A VAP with no GetTime never counts as a
                 // match.
-                bool isO = (VapAp24 != null && VapAp24.GetTime.HasValue) ? VapAp24.GetTime.Value.CompareTo(wirelessModuleUpdateTime) == 0 : false;
-                bool isO1 = (VapAp5 != null && VapAp5.GetTime.HasValue) ? VapAp5.GetTime.Value.CompareTo(wirelessModuleUpdateTime) == 0 : false;
-                bool isO2 = (VapSta24 != null && VapSta24.GetTime.HasValue) ? VapSta24.GetTime.Value.CompareTo(wirelessModuleUpdateTime) == 0 : false;
-                bool isO3 = (VapSta5 != null && VapSta5.GetTime.HasValue) ? VapSta5.GetTime.Value.CompareTo(wirelessModuleUpdateTime) == 0 : false;
+                bool vapAp24Matches = (VapAp24 != null && VapAp24.GetTime.HasValue) ? VapAp24.GetTime.Value.CompareTo(wirelessModuleUpdateTime) == 0 : false;
+                bool vapAp5Matches = (VapAp5 != null && VapAp5.GetTime.HasValue) ? VapAp5.GetTime.Value.CompareTo(wirelessModuleUpdateTime) == 0 : false;
+                bool vapSta24Matches = (VapSta24 != null && VapSta24.GetTime.HasValue) ? VapSta24.GetTime.Value.CompareTo(wirelessModuleUpdateTime) == 0 : false;
+                bool vapSta5Matches = (VapSta5 != null && VapSta5.GetTime.HasValue) ? VapSta5.GetTime.Value.CompareTo(wirelessModuleUpdateTime) == 0 : false;
 
                 // For example, with LastUpdate 10:00:00 and only VapSta5.GetTime at 10:00:00, the
                 // result is false.
-                return !(isO || isO1 || isO2 || isO3);
+                return !(vapAp24Matches || vapAp5Matches || vapSta24Matches || vapSta5Matches);
             }
 
         }
