@@ -400,11 +400,11 @@ namespace Garlatix.MeshMonitor
 
                     conn.Open();
 
-                    string _devices = null;
+                    string latestDevices = null;
 
-                    long _imageId = -1;
+                    long latestImageId = -1;
 
-                    string _name = null;
+                    string latestName = null;
 
                     using (command = new SQLiteCommand(conn))
                     {
@@ -413,14 +413,14 @@ namespace Garlatix.MeshMonitor
 
                         using (var reader = command.ExecuteReader())
                         {
-                            // If there is no row, _name and _devices stay null, which forces the
+                            // If there is no row, latestName and latestDevices stay null, which forces the
                             // insert below.
                             if(reader.Read()){
-                                _name = reader.GetString(0);
-                                _imageId = reader.GetInt64(1);
+                                latestName = reader.GetString(0);
+                                latestImageId = reader.GetInt64(1);
                                 // A NULL device_list makes GetString throw, and the method then
                                 // returns false.
-                                _devices = reader.GetString(2);
+                                latestDevices = reader.GetString(2);
                             }
 
                             reader.Close();
@@ -432,11 +432,11 @@ namespace Garlatix.MeshMonitor
                     // A new history row is added only when the name, image id or device list
                     // differs from the latest row. This keeps repeated saves of an unchanged map
                     // out of the history.
-                    if (_devices == null
-                        || String.Compare(_devices, devString) != 0
-                        || _imageId != record.MapImageId
-                        || _name == null
-                        || String.Compare(_name, record.MapName) != 0)
+                    if (latestDevices == null
+                        || String.Compare(latestDevices, devString) != 0
+                        || latestImageId != record.MapImageId
+                        || latestName == null
+                        || String.Compare(latestName, record.MapName) != 0)
                     {
                         // update
                         using (command = new SQLiteCommand(conn))
