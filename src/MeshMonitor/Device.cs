@@ -550,7 +550,7 @@ namespace Garlatix.MeshMonitor
                         // A mode of 0 is Unknown. After that, ac is tested first. Then a, which
                         // becomes NAN when n is also set. Then n alone, as NG. Anything else is
                         // Legacy. For example, a|n at HT20 gives NAN_20.
-                        if ((UInt16)mode == 0)
+                        if (mode == LanderexDefines.IEEE80211ModeType.Unknwon)
                         {
                             WirelessMode = DeviceWirelessMode.Unknown;
                         }
