@@ -12,7 +12,7 @@ namespace Garlatix.MeshMonitor
         /// caller and this object share the same list instances.
         /// </summary>
         private Device _device;
-        private List<DeviceInfo> _deviceList;
+        private List<DeviceInfo> _deviceInfoList;
         private List<LanderexTagNetMeshConnect> _connectList;
         private List<LanderexTagNetMeshRoute> _routeList;
         private List<WirelessLanInfo> _meshinfoList;
@@ -30,7 +30,7 @@ namespace Garlatix.MeshMonitor
         {
             // Each getter returns the stored list itself, so a caller can change its contents. A
             // null passed to the constructor comes back as null.
-            get { return _deviceList; }
+            get { return _deviceInfoList; }
         }
 
         /// <summary>取得した コネクション の一覧</summary>
@@ -67,11 +67,11 @@ namespace Garlatix.MeshMonitor
         /// DeviceHistoryList クラスのインスタンスを生成します。
         /// </summary>
         /// <param name="device">対象のデバイスです。</param>
-        public DeviceHistoryList(Device device, List<DeviceInfo> deviceList, List<LanderexTagNetMeshConnect> connectList, List<LanderexTagNetMeshRoute> routeList, List<WirelessLanInfo> meshinfoList, List<WirelessLanInfo> wlanList, List<WirelessModuleInfo> halList)
+        public DeviceHistoryList(Device device, List<DeviceInfo> deviceInfoList, List<LanderexTagNetMeshConnect> connectList, List<LanderexTagNetMeshRoute> routeList, List<WirelessLanInfo> meshinfoList, List<WirelessLanInfo> wlanList, List<WirelessModuleInfo> halList)
         {
             // No argument is checked, so any of these may be null.
             this._device = device;
-            this._deviceList = deviceList;
+            this._deviceInfoList = deviceInfoList;
             this._connectList = connectList;
             this._routeList = routeList;
             this._meshinfoList = meshinfoList;
