@@ -85,19 +85,19 @@ namespace Garlatix.MeshMonitor
                 // overwrites an earlier one, so for each address the outermost ancestor of a
                 // matching type wins. An address stays null when no level on the path has that
                 // type.
-                object retval = item.DataContext;
+                object dataContext = item.DataContext;
                 // EP/SelectedNode判断用の情報を取得して、親要素へ
                 while (true)
                 {
-                    if (retval is TargetDeviceInfo targetDeviceInfo)
+                    if (dataContext is TargetDeviceInfo targetDeviceInfo)
                     {
                         selectedlog = targetDeviceInfo.EthernetAddress;
                     }
-                    else if (retval is AmcMeshChildrenInfo amcMeshChildren)
+                    else if (dataContext is AmcMeshChildrenInfo amcMeshChildren)
                     {
                         selectedlog = amcMeshChildren.EthernetAddress;
                     }
-                    else if (retval is DeviceLog endptLog)
+                    else if (dataContext is DeviceLog endptLog)
                     {
                         endptlog = endptLog.EthernetAddress;
                     }
@@ -107,7 +107,7 @@ namespace Garlatix.MeshMonitor
                     }
                     item = parentItem;
                     parentItem = ItemsControl.ItemsControlFromItemContainer(item) as TreeViewItem;
-                    retval = item.DataContext;
+                    dataContext = item.DataContext;
                 }
             }
 
@@ -408,7 +408,7 @@ namespace Garlatix.MeshMonitor
 
             TimeSpan diff = errorTime - logTime;
             // エラーアイコン位置＝（移動可能範囲幅/タイマースライダー最大値）×経過秒数ーマージン/2
-            double timeMoveWidth = ((double)moveWidth  / sliderMaximum) * diff.TotalSeconds;
+            double timeMoveWidth = (moveWidth  / sliderMaximum) * diff.TotalSeconds;
             // Subtracting half the icon width centres the icon on its time point instead of
             // left-aligning it.
             retval = timeMoveWidth - margin / 2;
