@@ -573,10 +573,10 @@ namespace Garlatix.MeshMonitor
 		{
 			get { return _lostAmcChildrenMap; }
 		}
-		private Dictionary<string, LostAmcMeshConnection> _lostAmcConnectionList;
-		public Dictionary<string, LostAmcMeshConnection> LostAmcConnectionList
+		private Dictionary<string, LostAmcMeshConnection> _lostAmcConnectionMap;
+		public Dictionary<string, LostAmcMeshConnection> LostAmcConnectionMap
 		{
-			get { return _lostAmcConnectionList; }
+			get { return _lostAmcConnectionMap; }
 		}
 
 
@@ -585,7 +585,7 @@ namespace Garlatix.MeshMonitor
 			this._time = time;
 			_lostDeviceList = new List<string>();
 			_lostConnectionMap = new Dictionary<string, List<LostConnectionInfo>>();
-			_lostAmcConnectionList = new Dictionary<string, LostAmcMeshConnection>();
+			_lostAmcConnectionMap = new Dictionary<string, LostAmcMeshConnection>();
 			_lostAmcChildrenMap = new Dictionary<string, List<LostAmcMeshChildConnection>>();
 		}
 		public void AddLostDevice(string deviceAddress)
@@ -602,7 +602,7 @@ namespace Garlatix.MeshMonitor
 		}
 		public void AddLostAmcConnection(LostAmcMeshConnection connection)
 		{
-			_lostAmcConnectionList.Add(connection.DeviceAddress, connection);
+			_lostAmcConnectionMap.Add(connection.DeviceAddress, connection);
 		}
 		public void AddLostAmcMeshChildren(LostAmcMeshChildConnection info)
 		{
