@@ -24,7 +24,7 @@ namespace Garlatix.MeshMonitor
         /// This is matched against Path.GetExtension, so it includes the leading dot. It is
         /// case-insensitive through the option used at construction.
         /// </summary>
-        private static string _imageIgnore = @"\.(bmp|png|jpeg|jpg|jpe)$";
+        private static string _imageExtensionPattern = @"\.(bmp|png|jpeg|jpg|jpe)$";
         /// <summary>
         /// Built on first use and shared by all presenters.
         /// </summary>
@@ -205,7 +205,7 @@ namespace Garlatix.MeshMonitor
 
             if (_extentionReg == null)
             {//ファイル拡張子の判定
-                _extentionReg = new Regex(_imageIgnore, RegexOptions.IgnoreCase);
+                _extentionReg = new Regex(_imageExtensionPattern, RegexOptions.IgnoreCase);
             }
             // This looks at the name only. The content is checked in the next steps.
             if (_extentionReg.IsMatch(Path.GetExtension(filePath)) == false)
