@@ -51,8 +51,8 @@ namespace Garlatix.MeshMonitor
 		{
 			// Opacity is the absolute value over 100, so -40 and 40 both give 0.4. Values outside
 			// -100 to 100 are not clamped and give opacity above 1.
-			var temp = this.Brightness < 0 ? this.Brightness * -1 : this.Brightness;
-			return temp / 100D;
+			var absoluteBrightness = this.Brightness < 0 ? this.Brightness * -1 : this.Brightness;
+			return absoluteBrightness / 100D;
 		}
 	}
 }
