@@ -227,8 +227,8 @@ namespace Garlatix.MeshMonitor
 			var meshMap = LineCreater.GetMeshMap(nodes, true);
 			string HostName(byte[] address)
 			{
-				var text = address.ToMacAddressString();
-				return (text != null && meshMap.ContainsKey(text)) ? meshMap[text].Name : Res.TroubleShoot_UnknownHost;
+				var macAddress = address.ToMacAddressString();
+				return (macAddress != null && meshMap.ContainsKey(macAddress)) ? meshMap[macAddress].Name : Res.TroubleShoot_UnknownHost;
 			}
 			var logs = new List<DeviceLog>();
 			foreach (var node in nodes)
@@ -239,11 +239,11 @@ namespace Garlatix.MeshMonitor
 				{
 					TargetDeviceInfo Target(byte[] address)
 					{
-						var text = address.ToMacAddressString();
-						var target = log.TargetDeviceLog.FirstOrDefault(t => t.EthernetAddress == text);
+						var macAddress = address.ToMacAddressString();
+						var target = log.TargetDeviceLog.FirstOrDefault(t => t.EthernetAddress == macAddress);
 						if (target == null)
 						{
-							log.TargetDeviceLog.Add(target = new TargetDeviceInfo(text, HostName(address)));
+							log.TargetDeviceLog.Add(target = new TargetDeviceInfo(macAddress, HostName(address)));
 						}
 						return target;
 					}
