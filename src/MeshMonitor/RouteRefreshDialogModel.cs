@@ -119,9 +119,9 @@ namespace Garlatix.MeshMonitor
         public void WatchTimerCallBack(object stateInfo)
         {
             
-                _elapsedTime += 1000;
+                _elapsedTime += TCPManager.CheckInterval;
 
-                if (90000 <= _elapsedTime)
+                if (TCPManager.Timeout <= _elapsedTime)
                 {
                     TimerStop();
                     Finished(true, false);
@@ -137,7 +137,7 @@ namespace Garlatix.MeshMonitor
 
             // Resetting the count gives each start a fresh 90-second window.
             _elapsedTime = 0;
-            _watchTimer.Change(0, 1000);
+            _watchTimer.Change(0, TCPManager.CheckInterval);
         }
 
         private void TimerStop()
@@ -231,7 +231,7 @@ namespace Garlatix.MeshMonitor
 
                 // The handlers are attached before connecting so that the TcpConnected event
                 // cannot be missed.
-                _tcpManager.Socket.Received += SocketRecieved;
+                _tcpManager.Socket.Received += SocketReceived;
                 _tcpManager.Socket.Notificated += SocketNotificated;
 
                 // 接続開始(非同期)
@@ -280,7 +280,7 @@ namespace Garlatix.MeshMonitor
         /// <summary>
         /// 更新を開始
         /// </summary>
-        private void SendRouteRegresh()
+        private void SendRouteRefresh()
         {
             // The address is parsed before the MeshInfo check, so it is parsed even when the
             // refresh is abandoned.
@@ -310,7 +310,7 @@ namespace Garlatix.MeshMonitor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="args"></param>
-        private void SocketRecieved(object sender, LanderexReceiveEventArgs args)
+        private void SocketReceived(object sender, LanderexReceiveEventArgs args)
         {
 
             //制御コマンドのレスポンス以外は無視する
@@ -340,7 +340,7 @@ namespace Garlatix.MeshMonitor
             TimerStop();
 
             // Response code 0 means success, and any other code means failure.
-            if(resp.ControlResponse.ResponseCode == 0)
+            if(resp.ControlResponse.ResponseCode == LanderexDefines.ResponseErrorCode.Success)
             {
                 Finished(false, true);
             }else
@@ -364,10 +364,10 @@ namespace Garlatix.MeshMonitor
 
                     System.Console.WriteLine("TCP connected");
 
-                    // Stops the connection-phase timer. SendRouteRegresh starts it again.
+                    // Stops the connection-phase timer. SendRouteRefresh starts it again.
                     TimerStop();
 
-                    SendRouteRegresh();
+                    SendRouteRefresh();
 
                     break;
 
