@@ -307,7 +307,7 @@ namespace Garlatix.MeshMonitor
             _tcpManager = new TCPManager(_device);
             if (_tcpManager.CreateSocket())
             {
-                _tcpManager.Socket.Received += SocketRecieved;
+                _tcpManager.Socket.Received += SocketReceived;
                 _tcpManager.Socket.Notificated += SocketNotificated;
                 if (_tcpManager.Connect())
                 {
@@ -353,11 +353,11 @@ namespace Garlatix.MeshMonitor
         /// </summary>
         public void WatchTimerCallBack(object stateInfo)
         {
-            _elapsedTime += 1000;
-            if (_elapsedTime >= 90 * 1000)
+            _elapsedTime += TCPManager.CheckInterval;
+            if (_elapsedTime >= TCPManager.Timeout)
             {
                 TimerStop();
-                _tcpManager.Socket.Received -= SocketRecieved;
+                _tcpManager.Socket.Received -= SocketReceived;
                 _tcpManager.Socket.Notificated -= SocketNotificated;
                 _owner.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -381,13 +381,13 @@ namespace Garlatix.MeshMonitor
             _elapsedTime = 0;
             // A due time of 0 fires the first tick at once. Ticks at 0, 1, …, 89 s reach 90000 ms,
             // so the timeout lands after about 89 s.
-            _watchTimer.Change(0, 1000);
+            _watchTimer.Change(0, TCPManager.CheckInterval);
         }
 
         private void TimerStop()
         {
             // Disables the timer without disposing it, so TimerStart can reuse the same instance.
-            _watchTimer.Change(-1, -1);
+            _watchTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
         #endregion [socket]
 
@@ -480,9 +480,9 @@ namespace Garlatix.MeshMonitor
             var ip = IPAddressV4.Parse(_device.IpAddress);
 
             var option = LanderexDefines.CommandOption.Encrypted;
-            var d = _tcpManager.Device;
+            var device = _tcpManager.Device;
             // EncWithHost is added only when bit 0x00000010 of the device's Properties is set.
-            if (d != null && d.DeviceInfo != null && (d.DeviceInfo.Properties & 0x00000010) > 0)
+            if (device != null && device.DeviceInfo != null && (device.DeviceInfo.Properties & 0x00000010) > 0)
             {
                 option |= LanderexDefines.CommandOption.EncWithHost;
             }
@@ -496,7 +496,7 @@ namespace Garlatix.MeshMonitor
             wrapper.RootPasswordAuth(_tcpManager.Socket, ip.Address, isSignin, password, option);
         }
 
-        void SocketRecieved(object sender, LanderexReceiveEventArgs args)
+        void SocketReceived(object sender, LanderexReceiveEventArgs args)
         {
             string hostid = null;
             switch (_currentProcess)
@@ -509,15 +509,15 @@ namespace Garlatix.MeshMonitor
                         break;
                     }
 
-                    var _auth = args.Response;
+                    var auth = args.Response;
                     // Host id bytes become colon-separated uppercase hex, e.g. {0x00,0x1A,0xFF} →
                     // "00:1A:FF". string.Compare is case-sensitive, so EthernetAddress must match
                     // exactly.
-                    hostid = string.Join(":", _auth.HostId.Select(id => id.ToString("X2")).ToArray());
+                    hostid = string.Join(":", auth.HostId.Select(id => id.ToString("X2")).ToArray());
                     if (string.Compare(_device.EthernetAddress, hostid) == 0)
                     {
                         TimerStop();
-                        if (_auth.AuthResponse.ResponseCode == LanderexDefines.ResponseErrorCode.Success)
+                        if (auth.AuthResponse.ResponseCode == LanderexDefines.ResponseErrorCode.Success)
                         {
                             if (!string.IsNullOrEmpty(_currentPassword))
                             {
@@ -562,13 +562,13 @@ namespace Garlatix.MeshMonitor
                         {
                             if (!_isMobileFirstEnd)
                             {
-                                LanderexGetData info = data.GetResponse.TagsDataList.FirstOrDefault(data2 => data2.TagData is LanderexTagNetMeshProfileInfo);
+                                LanderexGetData info = data.GetResponse.TagsDataList.FirstOrDefault(tag => tag.TagData is LanderexTagNetMeshProfileInfo);
                                 if (info != null)
                                 {
                                     _profileInfo = info.TagData as LanderexTagNetMeshProfileInfo;
                                 }
 
-                                LanderexGetData conf = data.GetResponse.TagsDataList.FirstOrDefault(data2 => data2.TagsId.TagsId == 0x30AC02 && data2.TagsId.TagsIfIndex == 0x00);
+                                LanderexGetData conf = data.GetResponse.TagsDataList.FirstOrDefault(tag => tag.TagsId.TagsId == 0x30AC02 && tag.TagsId.TagsIfIndex == 0x00);
                                 if (conf != null)
                                 {
                                     AnalyzeConfig_MeshProfile(conf);
@@ -665,7 +665,7 @@ namespace Garlatix.MeshMonitor
 
             _currentProcess = ProcessType.Get;
             TimerStart();
-            wrapper.GetCommand(_tcpManager.Socket, ip.Address, 0x00, from, to, request, (LanderexDefines.CommandOption)0x10);
+            wrapper.GetCommand(_tcpManager.Socket, ip.Address, 0x00, from, to, request, LanderexDefines.CommandOption.EncryptRes);
         }
 
 
@@ -682,7 +682,7 @@ namespace Garlatix.MeshMonitor
 
             _currentProcess = ProcessType.Get;
             TimerStart();
-            wrapper.GetCommand(_tcpManager.Socket, ip.Address, 0x00, from, to, request, (LanderexDefines.CommandOption)0x10);
+            wrapper.GetCommand(_tcpManager.Socket, ip.Address, 0x00, from, to, request, LanderexDefines.CommandOption.EncryptRes);
         }
 
         /// <summary>
