@@ -12,7 +12,7 @@ namespace Garlatix.MeshMonitor {
   /// </summary>
   public class DeviceSettingProgressDialogPresenter {
     /// <summary>
-    /// Decides which reply SocketRecieved accepts. Replies for any other command are ignored.
+    /// Decides which reply SocketReceived accepts. Replies for any other command are ignored.
     /// </summary>
     private enum ProcessType {
       None,
@@ -70,7 +70,7 @@ namespace Garlatix.MeshMonitor {
       _viewModel.IsRunning = true;
 
       // 受信イベント登録
-      _socket.Received += SocketRecieved;
+      _socket.Received += SocketReceived;
       // Handlers are attached before the Set command is sent, so an early reply is not missed.
       // They are detached only after the dialog has closed.
       _socket.Notificated += SocketNotificated;
@@ -89,7 +89,7 @@ namespace Garlatix.MeshMonitor {
       _watchTimer.Dispose();
 
       // 受信イベント登録解除
-      _socket.Received -= SocketRecieved;
+      _socket.Received -= SocketReceived;
       _socket.Notificated -= SocketNotificated;
     }
 
@@ -146,14 +146,14 @@ namespace Garlatix.MeshMonitor {
     private void TimerStop() {
       // Infinite (-1) for both values pauses the timer without disposing it, so TimerStart can
       // reuse it. ShowDialog disposes it when the dialog closes.
-      _watchTimer.Change(TimeSpan.FromMilliseconds(-1), TimeSpan.FromMilliseconds(-1));
+      _watchTimer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
     }
 
     /// <summary>
     /// 処理完了の結果を報告する
     /// </summary>
     private void Finished(bool isFailed, bool isCompleted) {
-      // Only the first result is reported. Clearing the step makes SocketRecieved ignore a reply
+      // Only the first result is reported. Clearing the step makes SocketReceived ignore a reply
       // that arrives while the message box is open, and a second timeout tick returns here.
       if (_processType == ProcessType.None) {
         return;
@@ -219,7 +219,7 @@ namespace Garlatix.MeshMonitor {
                             LanderexDefines.CommandOption.Encrypted);
     }
 
-    private void SocketRecieved(object sender, LanderexReceiveEventArgs args) {
+    private void SocketReceived(object sender, LanderexReceiveEventArgs args) {
       if (_processType == ProcessType.Set) {
         if (args.Command != LanderexDefines.Command.Set) {
           return;
@@ -234,7 +234,7 @@ namespace Garlatix.MeshMonitor {
 
           // A response code of 0 means the settings were accepted. The device is reported as
           // configured before the reboot is sent.
-          if (response.SetResponse.ResponseCode == 0) {
+          if (response.SetResponse.ResponseCode == LanderexDefines.ResponseErrorCode.Success) {
             DataManager.Instance.NotifyDeviceConfigured(_device);
             SendRebootCommand();
           }
@@ -257,7 +257,7 @@ namespace Garlatix.MeshMonitor {
           TimerStop();
 
           // The reboot acknowledgement is the final step, and code 0 counts as success.
-          if (response.ControlResponse.ResponseCode == 0) {
+          if (response.ControlResponse.ResponseCode == LanderexDefines.ResponseErrorCode.Success) {
             Finished(false, true);
           }
           else {
