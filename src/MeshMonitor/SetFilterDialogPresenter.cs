@@ -39,12 +39,12 @@ namespace Garlatix.MeshMonitor
 		/// <summary>
 		/// Milliseconds the watcher sleeps per loop.
 		/// </summary>
-		const int WatherInterval = 10;
+		const int WatcherInterval = 10;
 		/// <summary>
 		/// The watcher checks job states once this many milliseconds of sleep have built up: 20 /
 		/// 10 = every second loop.
 		/// </summary>
-		const int WatherWorkTime = 20;
+		const int WatcherWorkTime = 20;
 
 		System.Windows.Window _owner = null;
 		SetFilterDialog _dialog = null;
@@ -177,7 +177,7 @@ namespace Garlatix.MeshMonitor
 						break;
 					}
 
-					if(workedTime >= WatherWorkTime)
+					if(workedTime >= WatcherWorkTime)
 					{
 						workedTime = 0;
 
@@ -218,8 +218,8 @@ namespace Garlatix.MeshMonitor
 						}
 					}
 
-					Thread.Sleep(WatherInterval);
-					workedTime += WatherInterval;
+					Thread.Sleep(WatcherInterval);
+					workedTime += WatcherInterval;
 				}
 
 				Console.WriteLine("Stop routeFilter wathcer", DateTime.Now);
@@ -240,7 +240,7 @@ namespace Garlatix.MeshMonitor
 		{
 			_sourceJob.WorkingTime += ConnectTryWait;
 
-			if(_sourceJob.WorkingTime >= 90000)
+			if(_sourceJob.WorkingTime >= TCPManager.Timeout)
 			{
 				Console.WriteLine("{0} process timeout", _sourceJob.Node.EthernetAddress);
 				TimerStop(_sourceJob);
@@ -252,7 +252,7 @@ namespace Garlatix.MeshMonitor
 		{
 			_targetJob.WorkingTime += ConnectTryWait;
 
-			if(_targetJob.WorkingTime >= 90000)
+			if(_targetJob.WorkingTime >= TCPManager.Timeout)
 			{
 				Console.WriteLine("{0} process timeout", _targetJob.Node.EthernetAddress);
 				TimerStop(_targetJob);
@@ -300,7 +300,7 @@ namespace Garlatix.MeshMonitor
 
 			if(info.TCPManager.CreateSocket())
 			{
-				info.TCPManager.Socket.Received += SocketRecieved;
+				info.TCPManager.Socket.Received += SocketReceived;
 				info.TCPManager.Socket.Notificated += SocketNotificated;
 
 				if(!info.TCPManager.Connect())
@@ -336,9 +336,9 @@ namespace Garlatix.MeshMonitor
 		/// </summary>
 		private void SendMeshFilter(FilterJobInfo info)
 		{
-			var meshInfo = info.TargetNode.Device as MeshDevice;
+			var targetDevice = info.TargetNode.Device as MeshDevice;
 
-			if(meshInfo == null)
+			if(targetDevice == null)
 			{
 				_hasError = true;
 				return;
@@ -348,7 +348,7 @@ namespace Garlatix.MeshMonitor
 				LanderexWrapper landerex = LanderexWrapper.InstanceEx;
 				IPAddressV4 ipAddress = IPAddressV4.Parse(info.Node.Device.IpAddress);
 
-				landerex.MeshFilterRoute(info.TCPManager.Socket, ipAddress.Address, meshInfo.MeshInfo.TagsId.TagsIfIndex, _isFiltering ? (byte)1 : (byte)0, meshInfo.WlanModuleInfo.HalInfo.EthernetAddress, LanderexDefines.CommandOption.None);
+				landerex.MeshFilterRoute(info.TCPManager.Socket, ipAddress.Address, targetDevice.MeshInfo.TagsId.TagsIfIndex, _isFiltering ? (byte)1 : (byte)0, targetDevice.WlanModuleInfo.HalInfo.EthernetAddress, LanderexDefines.CommandOption.None);
 				TimerStart(info);
 			}
 		}
@@ -370,7 +370,7 @@ namespace Garlatix.MeshMonitor
 		/// EthernetAddress. Only Control responses count, a MAC that matches neither node is
 		/// ignored, and any non-success code fails the whole run.
 		/// </summary>
-		private void SocketRecieved(object sender, LanderexReceiveEventArgs args)
+		private void SocketReceived(object sender, LanderexReceiveEventArgs args)
 		{
 			string macAddress = null;
 			string sourceMac = _sourceJob.Node.EthernetAddress;
