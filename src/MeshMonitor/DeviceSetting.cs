@@ -178,10 +178,10 @@ namespace Garlatix.MeshMonitor
 			}
 			else
 			{
-				byte[] data2 = new byte[data.Length];
-				data.CopyTo(data2, 0);
-				Array.Reverse(data2);
-				return (int)(BitConverter.ToInt32(data2, 0));
+				byte[] reversed = new byte[data.Length];
+				data.CopyTo(reversed, 0);
+				Array.Reverse(reversed);
+				return BitConverter.ToInt32(reversed, 0);
 			}
 		}
 	}
