@@ -107,11 +107,11 @@ namespace Garlatix
             // Requires a created window; before the source is initialised the handle is zero.
             var hwnd = helper.Handle;
 
-            var val = GetWindowLong(hwnd, GWL_STYLE);
-            var val2 = updateFlags(hwnd, cb, val);
+            var style = GetWindowLong(hwnd, GWL_STYLE);
+            var newStyle = updateFlags(hwnd, cb, style);
             // The new style is written unconditionally, even when nothing changed, and no
             // SetWindowPos is issued, so the frame is not repainted.
-            SetWindowLong(hwnd, GWL_STYLE, val2);
+            SetWindowLong(hwnd, GWL_STYLE, newStyle);
         }
 
         /// <summary>
