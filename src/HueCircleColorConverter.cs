@@ -99,10 +99,10 @@ namespace Garlatix
 
             // Wraps hue back into 0..360, exclusive of 360, so exactly 360 becomes 0 (red) and i
             // stays within 0..5.
-            while ((hue >= (float)(360)) || (hue < 0))
+            while ((hue >= 360) || (hue < 0))
             {
-                if (hue >= (float)(360)) { hue -= (float)(360); }
-                else if (hue < (float)(0)) { hue += (float)(360); }
+                if (hue >= 360) { hue -= 360; }
+                else if (hue < 0) { hue += 360; }
             }
 
             // i is the 60-degree sextant (0..5) and f is the fraction within it. For example, hue
@@ -148,7 +148,7 @@ namespace Garlatix
                     break;
             }
 
-            return Color.FromArgb((byte)(255), (byte)(red), (byte)(green), (byte)(blue));
+            return Color.FromArgb(255, (byte)(red), (byte)(green), (byte)(blue));
         }
 
         /// <summary>
