@@ -84,18 +84,18 @@ namespace Garlatix
                     {
                         // delta is added on the 0..1 scale, so delta 0.2 raises a byte of 100 to
                         // about 151.
-                        float a = delta + pixels[i + k] / 255.0f;
-                        if (a > 1.0f)
+                        float level = delta + pixels[i + k] / 255.0f;
+                        if (level > 1.0f)
                         {
-                            a = 1.0f;
+                            level = 1.0f;
                         }
-                        if (a < 0.0f)
+                        if (level < 0.0f)
                         {
-                            a = 0.0f;
+                            level = 0.0f;
                         }
-                        // The clamp keeps a between 0 and 1, so this cast can never wrap. The
+                        // The clamp keeps level between 0 and 1, so this cast can never wrap. The
                         // result is truncated, not rounded.
-                        pixels[i + k] = (byte)(a * 255.0f);
+                        pixels[i + k] = (byte)(level * 255.0f);
                     }
                 }
             }
