@@ -140,17 +140,17 @@ namespace Garlatix
             try
             {
                 // read file to stream
-                var fs = new MemoryStream(File.ReadAllBytes(filePath));
+                var stream = new MemoryStream(File.ReadAllBytes(filePath));
 
                 // Wrapping the frame in a WriteableBitmap copies the pixels, which makes closing
                 // the stream afterwards safe.
                 bitmap = new WriteableBitmap(
-                    BitmapFrame.Create(fs,
+                    BitmapFrame.Create(stream,
                         BitmapCreateOptions.IgnoreColorProfile,
                         BitmapCacheOption.Default)
                     );
 
-                fs.Close();
+                stream.Close();
                 ret = true;
             }
             catch (Exception e)
