@@ -24,10 +24,10 @@ namespace Garlatix.MeshMonitor
 			{
 				this._interval = value;
 
-				int tempval = 0;
-				if(int.TryParse(value, out tempval) && tempval != this._viewSet.IntervalTime)
+				int interval = 0;
+				if(int.TryParse(value, out interval) && interval != this._viewSet.IntervalTime)
 				{
-					this._viewSet.IntervalTime = tempval;
+					this._viewSet.IntervalTime = interval;
 					this.OnPropertyChanged("IntervalTime");
 					this.OnPropertyChanged("IntervalTimeValue");
 				}
