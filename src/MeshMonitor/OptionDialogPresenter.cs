@@ -71,10 +71,10 @@ namespace Garlatix.MeshMonitor
 					case "Up":
 						// The 30 to 3600 limits match CheckEntries. The arrows disable at the
 						// bounds, but typed values are checked only on save.
-						return !(this._viewModel.IntervalTimeValue >= 3600);
+						return !(this._viewModel.IntervalTimeValue >= ProgramSettings.SettingData.OptionSettingData.MAX_INTERVAL);
 
 					case "Down":
-						return !(this._viewModel.IntervalTimeValue <= 30);
+						return !(this._viewModel.IntervalTimeValue <= ProgramSettings.SettingData.OptionSettingData.MIN_INTERVAL);
 					}
 
 					return true;
@@ -130,7 +130,7 @@ namespace Garlatix.MeshMonitor
 
 		private bool CheckEntries()
 		{
-			if(this._viewModel.IntervalTimeValue < 30 || this._viewModel.IntervalTimeValue > 3600)
+			if(this._viewModel.IntervalTimeValue < ProgramSettings.SettingData.OptionSettingData.MIN_INTERVAL || this._viewModel.IntervalTimeValue > ProgramSettings.SettingData.OptionSettingData.MAX_INTERVAL)
 			{
 				MessageBox.Show(this._dialog, Properties.Resources.OptionDialog_IntervalError, App.Title, MessageBoxButton.OK, MessageBoxImage.Warning);
 				return false;
