@@ -60,7 +60,7 @@ namespace Garlatix
         extern static IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
 
         [DllImport("User32")]
-        extern static int GetMenuItemCount(IntPtr hWnd);
+        extern static int GetMenuItemCount(IntPtr hMenu);
 
         #endregion // DllImport
 
