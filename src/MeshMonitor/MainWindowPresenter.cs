@@ -1110,30 +1110,30 @@ namespace Garlatix.MeshMonitor
 				return;
 			}
 			DeviceInfo deviceInfo = node.Device.DeviceInfo;
-			DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_DeviceName);
-			deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_DeviceName;
-			deviceInfoDetailItem.Value = ((deviceInfo != null) ? deviceInfo.InfoMac.ProductName : "");
-			DeviceInfoDetailItem deviceInfoDetailItem2 = new DeviceInfoDetailItem(DeviceInfoType.Sys_HostName);
-			deviceInfoDetailItem2.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_HostName;
-			deviceInfoDetailItem2.Value = ((deviceInfo != null) ? deviceInfo.InfoMac.HostName : ((node.Name != null) ? node.Name : ""));
-			DeviceInfoDetailItem deviceInfoDetailItem3 = new DeviceInfoDetailItem(DeviceInfoType.Sys_IPAddr);
-			deviceInfoDetailItem3.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_IPAddr;
-			deviceInfoDetailItem3.Value = node.Device.IpAddress;
-			DeviceInfoDetailItem deviceInfoDetailItem4 = new DeviceInfoDetailItem(DeviceInfoType.Sys_EtherAddr);
-			deviceInfoDetailItem4.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_EthernetAddr;
-			deviceInfoDetailItem4.Value = node.EthernetAddress;
-			DeviceInfoDetailItem deviceInfoDetailItem5 = new DeviceInfoDetailItem(DeviceInfoType.Sys_WlanAddr);
-			deviceInfoDetailItem5.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_WlanAddr;
-			deviceInfoDetailItem5.Value = node.WlanEthernetAddress;
-			DeviceInfoDetailItem deviceInfoDetailItem6 = new DeviceInfoDetailItem(DeviceInfoType.Sys_RootAP_Title);
-			deviceInfoDetailItem6.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_RootAPInfo;
-			deviceInfoDetailItem6.Value = string.Empty;
+			DeviceInfoDetailItem deviceNameItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_DeviceName);
+			deviceNameItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_DeviceName;
+			deviceNameItem.Value = ((deviceInfo != null) ? deviceInfo.InfoMac.ProductName : "");
+			DeviceInfoDetailItem hostNameItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_HostName);
+			hostNameItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_HostName;
+			hostNameItem.Value = ((deviceInfo != null) ? deviceInfo.InfoMac.HostName : ((node.Name != null) ? node.Name : ""));
+			DeviceInfoDetailItem ipAddressItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_IPAddr);
+			ipAddressItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_IPAddr;
+			ipAddressItem.Value = node.Device.IpAddress;
+			DeviceInfoDetailItem ethernetAddressItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_EtherAddr);
+			ethernetAddressItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_EthernetAddr;
+			ethernetAddressItem.Value = node.EthernetAddress;
+			DeviceInfoDetailItem wlanAddressItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_WlanAddr);
+			wlanAddressItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_WlanAddr;
+			wlanAddressItem.Value = node.WlanEthernetAddress;
+			DeviceInfoDetailItem rootApTitleItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_RootAP_Title);
+			rootApTitleItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_RootAPInfo;
+			rootApTitleItem.Value = string.Empty;
 			DeviceInfoNameItem deviceInfoNameItem = new DeviceInfoNameItem(DeviceInfoType.Sys_RootAP);
 			deviceInfoNameItem.ItemName = "  " + Garlatix.MeshMonitor.Properties.Resources.System_Device;
 			deviceInfoNameItem.Value = InvalidValueText;
-			DeviceInfoDetailItem deviceInfoDetailItem7 = new DeviceInfoDetailItem(DeviceInfoType.Sys_HopCount);
-			deviceInfoDetailItem7.ItemName = "  " + Garlatix.MeshMonitor.Properties.Resources.System_HopCount;
-			deviceInfoDetailItem7.Value = InvalidValueText;
+			DeviceInfoDetailItem hopCountItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_HopCount);
+			hopCountItem.ItemName = "  " + Garlatix.MeshMonitor.Properties.Resources.System_HopCount;
+			hopCountItem.Value = InvalidValueText;
 			// Root AP rows are filled only for a WDS repeater. Otherwise they keep "---".
 			if (node.Device is WdsDevice wdsDevice && node.Type == DeviceModeType.Repeater)
 			{
@@ -1155,7 +1155,7 @@ namespace Garlatix.MeshMonitor
 				// A hop count of 0 is shown as "---", the same as a missing value.
 				if (hopCount.HasValue && hopCount != 0)
 				{
-					deviceInfoDetailItem7.Value = hopCount.ToString();
+					hopCountItem.Value = hopCount.ToString();
 				}
 			}
 			string version = null;
@@ -1184,40 +1184,40 @@ namespace Garlatix.MeshMonitor
 			{
 				version = "";
 			}
-			DeviceInfoDetailItem deviceInfoDetailItem8 = new DeviceInfoDetailItem(DeviceInfoType.Sys_Version);
-			deviceInfoDetailItem8.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_Version;
-			deviceInfoDetailItem8.Value = version;
+			DeviceInfoDetailItem versionItem = new DeviceInfoDetailItem(DeviceInfoType.Sys_Version);
+			versionItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.System_Version;
+			versionItem.Value = version;
 			// Updating in place keeps the existing row objects, so the view does not rebuild the
 			// list on every status update.
 			if (_viewModel.BasicInfoList != null && _viewModel.BasicInfoList.Count > 0)
 			{
 				Dictionary<DeviceInfoType, DeviceInfoDetailItem> dictionary = (from info in _viewModel.BasicInfoList
 					select info).ToDictionary((DeviceInfoDetailItem info) => info.Type);
-				if (dictionary.ContainsKey(deviceInfoDetailItem.Type))
+				if (dictionary.ContainsKey(deviceNameItem.Type))
 				{
-					dictionary[deviceInfoDetailItem.Type].Value = deviceInfoDetailItem.Value;
+					dictionary[deviceNameItem.Type].Value = deviceNameItem.Value;
 				}
-				if (dictionary.ContainsKey(deviceInfoDetailItem2.Type))
+				if (dictionary.ContainsKey(hostNameItem.Type))
 				{
-					dictionary[deviceInfoDetailItem2.Type].Value = deviceInfoDetailItem2.Value;
+					dictionary[hostNameItem.Type].Value = hostNameItem.Value;
 				}
-				if (dictionary.ContainsKey(deviceInfoDetailItem3.Type))
+				if (dictionary.ContainsKey(ipAddressItem.Type))
 				{
-					dictionary[deviceInfoDetailItem3.Type].Value = deviceInfoDetailItem3.Value;
+					dictionary[ipAddressItem.Type].Value = ipAddressItem.Value;
 				}
-				if (dictionary.ContainsKey(deviceInfoDetailItem4.Type))
+				if (dictionary.ContainsKey(ethernetAddressItem.Type))
 				{
-					dictionary[deviceInfoDetailItem4.Type].Value = deviceInfoDetailItem4.Value;
+					dictionary[ethernetAddressItem.Type].Value = ethernetAddressItem.Value;
 				}
 				// The WLAN address row exists only for mesh devices. The check uses the selected
 				// node, not the node argument.
-				if (_viewModel.SelectedNode.IsMeshDevice && dictionary.ContainsKey(deviceInfoDetailItem5.Type))
+				if (_viewModel.SelectedNode.IsMeshDevice && dictionary.ContainsKey(wlanAddressItem.Type))
 				{
-					dictionary[deviceInfoDetailItem5.Type].Value = deviceInfoDetailItem5.Value;
+					dictionary[wlanAddressItem.Type].Value = wlanAddressItem.Value;
 				}
-				if (dictionary.ContainsKey(deviceInfoDetailItem8.Type))
+				if (dictionary.ContainsKey(versionItem.Type))
 				{
-					dictionary[deviceInfoDetailItem8.Type].Value = deviceInfoDetailItem8.Value;
+					dictionary[versionItem.Type].Value = versionItem.Value;
 				}
 				if (node.IsAmcMeshDevice)
 				{
@@ -1226,9 +1226,9 @@ namespace Garlatix.MeshMonitor
 					// edits, a row added here is not seen again until the next call.
 					if (node.Type == DeviceModeType.Repeater)
 					{
-						if (!dictionary.ContainsKey(deviceInfoDetailItem6.Type))
+						if (!dictionary.ContainsKey(rootApTitleItem.Type))
 						{
-							_viewModel.BasicInfoList.Add(deviceInfoDetailItem6);
+							_viewModel.BasicInfoList.Add(rootApTitleItem);
 						}
 						if (dictionary.ContainsKey(deviceInfoNameItem.Type))
 						{
@@ -1243,28 +1243,28 @@ namespace Garlatix.MeshMonitor
 						{
 							_viewModel.BasicInfoList.Add(deviceInfoNameItem);
 						}
-						if (dictionary.ContainsKey(deviceInfoDetailItem7.Type))
+						if (dictionary.ContainsKey(hopCountItem.Type))
 						{
-							dictionary[deviceInfoDetailItem7.Type].Value = deviceInfoDetailItem7.Value;
+							dictionary[hopCountItem.Type].Value = hopCountItem.Value;
 						}
 						else
 						{
-							_viewModel.BasicInfoList.Add(deviceInfoDetailItem7);
+							_viewModel.BasicInfoList.Add(hopCountItem);
 						}
 					}
 					else
 					{
-						if (dictionary.ContainsKey(deviceInfoDetailItem6.Type))
+						if (dictionary.ContainsKey(rootApTitleItem.Type))
 						{
-							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoDetailItem6.Type]);
+							_viewModel.BasicInfoList.Remove(dictionary[rootApTitleItem.Type]);
 						}
 						if (dictionary.ContainsKey(deviceInfoNameItem.Type))
 						{
 							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoNameItem.Type]);
 						}
-						if (dictionary.ContainsKey(deviceInfoDetailItem7.Type))
+						if (dictionary.ContainsKey(hopCountItem.Type))
 						{
-							_viewModel.BasicInfoList.Remove(dictionary[deviceInfoDetailItem7.Type]);
+							_viewModel.BasicInfoList.Remove(dictionary[hopCountItem.Type]);
 						}
 					}
 				}
@@ -1273,20 +1273,20 @@ namespace Garlatix.MeshMonitor
 			// Rows are added in this order: name, host, IP, Ethernet address, optional WLAN
 			// address, version, then the root AP rows for an AMC mesh repeater.
 			_viewModel.BasicInfoList.Clear();
-			_viewModel.BasicInfoList.Add(deviceInfoDetailItem);
-			_viewModel.BasicInfoList.Add(deviceInfoDetailItem2);
-			_viewModel.BasicInfoList.Add(deviceInfoDetailItem3);
-			_viewModel.BasicInfoList.Add(deviceInfoDetailItem4);
+			_viewModel.BasicInfoList.Add(deviceNameItem);
+			_viewModel.BasicInfoList.Add(hostNameItem);
+			_viewModel.BasicInfoList.Add(ipAddressItem);
+			_viewModel.BasicInfoList.Add(ethernetAddressItem);
 			if (_viewModel.SelectedNode.IsMeshDevice)
 			{
-				_viewModel.BasicInfoList.Add(deviceInfoDetailItem5);
+				_viewModel.BasicInfoList.Add(wlanAddressItem);
 			}
-			_viewModel.BasicInfoList.Add(deviceInfoDetailItem8);
+			_viewModel.BasicInfoList.Add(versionItem);
 			if (node.IsAmcMeshDevice && node.Type == DeviceModeType.Repeater)
 			{
-				_viewModel.BasicInfoList.Add(deviceInfoDetailItem6);
+				_viewModel.BasicInfoList.Add(rootApTitleItem);
 				_viewModel.BasicInfoList.Add(deviceInfoNameItem);
-				_viewModel.BasicInfoList.Add(deviceInfoDetailItem7);
+				_viewModel.BasicInfoList.Add(hopCountItem);
 			}
 		}
 
@@ -1448,17 +1448,17 @@ namespace Garlatix.MeshMonitor
 				{
 					hostName = meshMap[macAddressString].Device.HostName;
 				}
-				DeviceInfoDetailItem deviceInfoDetailItem = new DeviceInfoDetailItem(DeviceInfoType.Rou_Metrics);
-				deviceInfoDetailItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Route_Metrics;
-				deviceInfoDetailItem.Value = ((item.Metrics.HasValue && item.Metrics.Value != 0) ? $"{item.Metrics}" : InvalidValueText);
-				DeviceInfoDetailItem deviceInfoDetailItem2 = new DeviceInfoDetailItem(DeviceInfoType.Rou_HopCount);
-				deviceInfoDetailItem2.ItemName = Garlatix.MeshMonitor.Properties.Resources.Route_HopCount;
+				DeviceInfoDetailItem metricsItem = new DeviceInfoDetailItem(DeviceInfoType.Rou_Metrics);
+				metricsItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Route_Metrics;
+				metricsItem.Value = ((item.Metrics.HasValue && item.Metrics.Value != 0) ? $"{item.Metrics}" : InvalidValueText);
+				DeviceInfoDetailItem hopCountItem = new DeviceInfoDetailItem(DeviceInfoType.Rou_HopCount);
+				hopCountItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Route_HopCount;
 				// A missing hop count is shown as 0 rather than "---".
-				deviceInfoDetailItem2.Value = $"{((item.HopCount.HasValue) ? item.HopCount : ((byte?)0))}";
-				DeviceInfoDetailItem deviceInfoDetailItem3 = new DeviceInfoDetailItem(DeviceInfoType.Rou_ViaAddr);
-				deviceInfoDetailItem3.ItemName = Garlatix.MeshMonitor.Properties.Resources.Route_ViaAddress;
+				hopCountItem.Value = $"{((item.HopCount.HasValue) ? item.HopCount : ((byte?)0))}";
+				DeviceInfoDetailItem viaAddressItem = new DeviceInfoDetailItem(DeviceInfoType.Rou_ViaAddr);
+				viaAddressItem.ItemName = Garlatix.MeshMonitor.Properties.Resources.Route_ViaAddress;
 				// A missing via address is shown as an empty string.
-				deviceInfoDetailItem3.Value = $"{((item.ViaAddress == null) ? "" : string.Join(":", from b in item.ViaAddress
+				viaAddressItem.Value = $"{((item.ViaAddress == null) ? "" : string.Join(":", from b in item.ViaAddress
 					select b.ToString("X2")))}";
 				Dictionary<DeviceInfoType, DeviceInfoDetailItem> dictionary = null;
 				if (_viewModel.RouteInfoList.Count > 0)
@@ -1473,27 +1473,27 @@ namespace Garlatix.MeshMonitor
 				}
 				if (dictionary != null && dictionary.Count > 0)
 				{
-					if (dictionary.ContainsKey(deviceInfoDetailItem3.Type))
+					if (dictionary.ContainsKey(viaAddressItem.Type))
 					{
-						dictionary[deviceInfoDetailItem3.Type].Value = deviceInfoDetailItem3.Value;
+						dictionary[viaAddressItem.Type].Value = viaAddressItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem.Type))
+					if (dictionary.ContainsKey(metricsItem.Type))
 					{
-						dictionary[deviceInfoDetailItem.Type].Value = deviceInfoDetailItem.Value;
+						dictionary[metricsItem.Type].Value = metricsItem.Value;
 					}
-					if (dictionary.ContainsKey(deviceInfoDetailItem2.Type))
+					if (dictionary.ContainsKey(hopCountItem.Type))
 					{
-						dictionary[deviceInfoDetailItem2.Type].Value = deviceInfoDetailItem2.Value;
+						dictionary[hopCountItem.Type].Value = hopCountItem.Value;
 					}
 					continue;
 				}
-				DeviceRouteInfo deviceRouteInfo2 = new DeviceRouteInfo(macAddressString);
-				deviceRouteInfo2.HostName = hostName;
-				deviceRouteInfo2.IsExpand = true;
-				deviceRouteInfo2.List.Add(deviceInfoDetailItem3);
-				deviceRouteInfo2.List.Add(deviceInfoDetailItem);
-				deviceRouteInfo2.List.Add(deviceInfoDetailItem2);
-				_viewModel.RouteInfoList.Add(deviceRouteInfo2);
+				DeviceRouteInfo newRouteInfo = new DeviceRouteInfo(macAddressString);
+				newRouteInfo.HostName = hostName;
+				newRouteInfo.IsExpand = true;
+				newRouteInfo.List.Add(viaAddressItem);
+				newRouteInfo.List.Add(metricsItem);
+				newRouteInfo.List.Add(hopCountItem);
+				_viewModel.RouteInfoList.Add(newRouteInfo);
 			}
 		}
 
