@@ -367,7 +367,7 @@ namespace Garlatix.Landerex
 			/// <summary>
 			/// 不明.
 			/// </summary>
-			Unknwon		= 0,
+			Unknown		= 0,
 			/// <summary>
 			/// IEEE802.11bの動作モード.
 			/// </summary>
@@ -394,12 +394,12 @@ namespace Garlatix.Landerex
 		/// IEEE802.11規格の帯域タイプ定義.
 		/// </summary>
 		[Flags]
-		public enum ChannelWidhtType : ushort
+		public enum ChannelWidthType : ushort
 		{
 			/// <summary>
 			/// 不明.
 			/// </summary>
-			Unknwon		= 0,
+			Unknown		= 0,
 			/// <summary>
 			/// 通常動作.
 			/// </summary>
@@ -439,7 +439,7 @@ namespace Garlatix.Landerex
 			/// <summary>
 			/// 不明。Responceのみ.
 			/// </summary>
-			Unknwon		= 0,
+			Unknown		= 0,
 			/// <summary>
 			/// アクセスポイント.
 			/// </summary>
@@ -543,7 +543,7 @@ namespace Garlatix.Landerex
 			/// <summary>
 			/// 不明.
 			/// </summary>
-			Unknwon		= 0,
+			Unknown		= 0,
 			/// <summary>
 			/// プリントサーバ.
 			/// </summary>

@@ -30,7 +30,7 @@ namespace Garlatix.Landerex
 			string countryCode, string statusInfo, string bootVersion, string urlSuffix)
 			: base(tagsId, data)
 		{
-			this.ProductCategory = productCategory.ToEnumValue(LanderexDefines.ProductCategory.Unknwon);
+			this.ProductCategory = productCategory.ToEnumValue(LanderexDefines.ProductCategory.Unknown);
 			this.ProductName = productName;
 			this.Version = version;
 			this.VersionString = firmVersion;
@@ -135,11 +135,11 @@ namespace Garlatix.Landerex
 	/// <summary>
 	/// コンテキストタグ ((tag &amp; 0xE00) == 0xA00).
 	/// </summary>
-	public class SxsmptagCommonContext : LanderexTagBase
+	public class LanderexTagCommonContext : LanderexTagBase
 	{
 		public IList<LanderexContextData> ContextList { get; private set; }
 
-		public SxsmptagCommonContext(LanderexTagsId tagsId, byte[] data, List<LanderexContextData> contexts)
+		public LanderexTagCommonContext(LanderexTagsId tagsId, byte[] data, List<LanderexContextData> contexts)
 			: base(tagsId, data)
 		{
 			this.ContextList = contexts;
@@ -319,10 +319,10 @@ namespace Garlatix.Landerex
 	{
 		public byte[] EthernetAddress { get; private set; }
 		public LanderexDefines.IEEE80211ModeType Mode { get; private set; }
-		public LanderexDefines.ChannelWidhtType ChannelWidth { get; private set; }
+		public LanderexDefines.ChannelWidthType ChannelWidth { get; private set; }
 
 		public LanderexTagIfHalInfo(LanderexTagsId tagsId, byte[] data, byte[] ethernetAddress,
-			LanderexDefines.IEEE80211ModeType mode, LanderexDefines.ChannelWidhtType channelWidth)
+			LanderexDefines.IEEE80211ModeType mode, LanderexDefines.ChannelWidthType channelWidth)
 			: base(tagsId, data)
 		{
 			this.EthernetAddress = ethernetAddress;

@@ -693,7 +693,7 @@ namespace Garlatix.Landerex
                                             }
                                         }
                                     }
-                                    return new SxsmptagCommonContext(tagsId, bData, result);
+                                    return new LanderexTagCommonContext(tagsId, bData, result);
                                 });
                             }
                             case 0xC00: // コンフィグ

@@ -545,25 +545,25 @@ namespace Garlatix.MeshMonitor
                     if (_wlanModuleInfo != null && _wlanModuleInfo.HalInfo != null)
                     {
                         LanderexDefines.IEEE80211ModeType mode = _wlanModuleInfo.HalInfo.Mode;
-                        LanderexDefines.ChannelWidhtType width = _wlanModuleInfo.HalInfo.ChannelWidth;
+                        LanderexDefines.ChannelWidthType width = _wlanModuleInfo.HalInfo.ChannelWidth;
 
                         // A mode of 0 is Unknown. After that, ac is tested first. Then a, which
                         // becomes NAN when n is also set. Then n alone, as NG. Anything else is
                         // Legacy. For example, a|n at HT20 gives NAN_20.
-                        if (mode == LanderexDefines.IEEE80211ModeType.Unknwon)
+                        if (mode == LanderexDefines.IEEE80211ModeType.Unknown)
                         {
                             WirelessMode = DeviceWirelessMode.Unknown;
                         }
                         else if (mode.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211ac))
                         {
                             // Any width other than HT20 maps to the 40 variant.
-                            WirelessMode = width == LanderexDefines.ChannelWidhtType.HT20 ? DeviceWirelessMode.EightOlderA_AC_20 : DeviceWirelessMode.EightOlderA_AC_40;
+                            WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.EightOlderA_AC_20 : DeviceWirelessMode.EightOlderA_AC_40;
                         }
                         else if (mode.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211a))
                         {
                             if (mode.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211n))
                             {
-                                WirelessMode = width == LanderexDefines.ChannelWidhtType.HT20 ? DeviceWirelessMode.NAN_20 : DeviceWirelessMode.NAN_40;
+                                WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.NAN_20 : DeviceWirelessMode.NAN_40;
                             }
                             else
                             {
@@ -572,7 +572,7 @@ namespace Garlatix.MeshMonitor
                         }
                         else if (mode.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211n))
                         {
-                            WirelessMode = width == LanderexDefines.ChannelWidhtType.HT20 ? DeviceWirelessMode.NG_20 : DeviceWirelessMode.NG_40;
+                            WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.NG_20 : DeviceWirelessMode.NG_40;
                         }
                         else
                         {

@@ -589,7 +589,7 @@ namespace Garlatix.MeshMonitor
                                     {
                                         AnalyzeConfig(d);
                                     }
-                                    if (d.TagData is SxsmptagCommonContext)
+                                    if (d.TagData is LanderexTagCommonContext)
                                     {
                                         AnalyzeContext(d);
                                     }
@@ -817,7 +817,7 @@ namespace Garlatix.MeshMonitor
         /// </summary>
         void AnalyzeContext_Mesh(LanderexGetData data)
         {
-            SxsmptagCommonContext taglist = (SxsmptagCommonContext)data.TagData;
+            LanderexTagCommonContext taglist = (LanderexTagCommonContext)data.TagData;
             foreach (var context in taglist.ContextList)
             {
                 uint confId = context.ConfId.ConfId;
@@ -835,7 +835,7 @@ namespace Garlatix.MeshMonitor
 
         void AnalyzeContext_MeshProfile(LanderexGetData data)
         {
-            SxsmptagCommonContext taglist = (SxsmptagCommonContext)data.TagData;
+            LanderexTagCommonContext taglist = (LanderexTagCommonContext)data.TagData;
             foreach (var context in taglist.ContextList)
             {
                 uint confId = context.ConfId.ConfId;

@@ -1156,26 +1156,26 @@ namespace Garlatix.MeshMonitor
     private static DeviceWirelessMode GetWirelessMode(WirelessModuleInfo halInfo)
     {
       var mode = DeviceWirelessMode.Unknown;
-      var type = halInfo?.HalInfo.Mode ?? LanderexDefines.IEEE80211ModeType.Unknwon;
-      var width = halInfo?.HalInfo.ChannelWidth ?? LanderexDefines.ChannelWidhtType.Unknwon;
+      var type = halInfo?.HalInfo.Mode ?? LanderexDefines.IEEE80211ModeType.Unknown;
+      var width = halInfo?.HalInfo.ChannelWidth ?? LanderexDefines.ChannelWidthType.Unknown;
 
       if (type.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211ac))
       {
          // ac defaults to the 20 MHz mode when no width flag matches.
          mode = DeviceWirelessMode.AC_HT20;
-        if (width.HasFlag(LanderexDefines.ChannelWidhtType.VHT20))
+        if (width.HasFlag(LanderexDefines.ChannelWidthType.VHT20))
         {
           mode = DeviceWirelessMode.AC_HT20;
         }
-        else if (width.HasFlag(LanderexDefines.ChannelWidhtType.VHT40))
+        else if (width.HasFlag(LanderexDefines.ChannelWidthType.VHT40))
         {
           mode = DeviceWirelessMode.AC_HT40;
         }
-        else if (width.HasFlag(LanderexDefines.ChannelWidhtType.VHT80))
+        else if (width.HasFlag(LanderexDefines.ChannelWidthType.VHT80))
         {
           mode = DeviceWirelessMode.AC_HT80;
         }
-        else if (width.HasFlag(LanderexDefines.ChannelWidhtType.VHT160))
+        else if (width.HasFlag(LanderexDefines.ChannelWidthType.VHT160))
         {
           mode = DeviceWirelessMode.AC_HT160;
         }
@@ -1186,11 +1186,11 @@ namespace Garlatix.MeshMonitor
         mode = DeviceWirelessMode.A;
         if (type.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211n))
         {
-          if (width.HasFlag(LanderexDefines.ChannelWidhtType.HT20))
+          if (width.HasFlag(LanderexDefines.ChannelWidthType.HT20))
           {
             mode = DeviceWirelessMode.NA_HT20;
           }
-          else if (width.HasFlag(LanderexDefines.ChannelWidhtType.HT40))
+          else if (width.HasFlag(LanderexDefines.ChannelWidthType.HT40))
           {
             mode = DeviceWirelessMode.NA_HT40;
           }
@@ -1202,11 +1202,11 @@ namespace Garlatix.MeshMonitor
         mode = DeviceWirelessMode.Legacy;
         if (type.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211n))
         {
-          if (width.HasFlag(LanderexDefines.ChannelWidhtType.HT20))
+          if (width.HasFlag(LanderexDefines.ChannelWidthType.HT20))
           {
             mode = DeviceWirelessMode.NGB_HT20;
           }
-          else if (width.HasFlag(LanderexDefines.ChannelWidhtType.HT40))
+          else if (width.HasFlag(LanderexDefines.ChannelWidthType.HT40))
           {
             mode = DeviceWirelessMode.NGB_HT40;
           }

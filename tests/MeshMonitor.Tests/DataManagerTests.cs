@@ -27,7 +27,7 @@ namespace Garlatix.MeshMonitor.Tests
 			var mesh = new WirelessLanInfo(new LanderexTagIfVapInfo(new LanderexTagsId(0x200301, 3), null, wlan, LanderexDefines.WirelessModeType.Mesh),
 				new LanderexTagNetMeshInfo(new LanderexTagsId(0x30A201, 3), null, "mesh", true, false), WirelessBand.Band24, time);
 			var hal = new WirelessModuleInfo(new LanderexTagIfHalInfo(new LanderexTagsId(0x200201, 1), null, wlan,
-				LanderexDefines.IEEE80211ModeType.IEEE80211g | LanderexDefines.IEEE80211ModeType.IEEE80211n, LanderexDefines.ChannelWidhtType.HT40), WirelessBand.Band24, time);
+				LanderexDefines.IEEE80211ModeType.IEEE80211g | LanderexDefines.IEEE80211ModeType.IEEE80211n, LanderexDefines.ChannelWidthType.HT40), WirelessBand.Band24, time);
 			var connect = new LanderexTagNetMeshConnect(new LanderexTagsId(0x30A202, 3), null,
 				peers.Select(p => new LanderexMeshConnection(new byte[] { 0x02, 0x1A, 0, 0, 0, p }, -50, 100, false, null, null, null, null)).ToList());
 			var route = new LanderexTagNetMeshRoute(new LanderexTagsId(0x30A203, 3), null, new List<LanderexMeshRouteInfo>());

@@ -16,7 +16,7 @@ namespace Garlatix.MeshMonitor.Tests
 		static byte[] Mac(byte last) { return new byte[] { 0x00, 0x1A, 0x00, 0x00, 0x00, last }; }
 		static byte[] Wlan(byte last) { return new byte[] { 0x02, 0x1A, 0x00, 0x00, 0x00, last }; }
 
-		static WirelessModuleInfo Hal(byte last, LanderexDefines.IEEE80211ModeType mode, LanderexDefines.ChannelWidhtType width, DateTime? time = null)
+		static WirelessModuleInfo Hal(byte last, LanderexDefines.IEEE80211ModeType mode, LanderexDefines.ChannelWidthType width, DateTime? time = null)
 		{
 			return new WirelessModuleInfo(new LanderexTagIfHalInfo(new LanderexTagsId(0x200201, 1), null, Wlan(last), mode, width), WirelessBand.Band24, time);
 		}
@@ -29,7 +29,7 @@ namespace Garlatix.MeshMonitor.Tests
 		internal static MeshDevice Mesh(byte last, LanderexMeshConnection[] links, params (byte target, byte via)[] routes)
 		{
 			var device = new MeshDevice(Mac(last).ToMacAddressString());
-			device.WlanModuleInfo = Hal(last, LanderexDefines.IEEE80211ModeType.IEEE80211g | LanderexDefines.IEEE80211ModeType.IEEE80211n, LanderexDefines.ChannelWidhtType.HT20);
+			device.WlanModuleInfo = Hal(last, LanderexDefines.IEEE80211ModeType.IEEE80211g | LanderexDefines.IEEE80211ModeType.IEEE80211n, LanderexDefines.ChannelWidthType.HT20);
 			device.MeshConnect = new LanderexTagNetMeshConnect(new LanderexTagsId(0x30A202, 3), null, links.ToList());
 			device.MeshRoute = new LanderexTagNetMeshRoute(new LanderexTagsId(0x30A203, 3), null,
 				routes.Select(r => new LanderexMeshRouteInfo(Wlan(r.target), Wlan(r.via), 100, 1)).ToList());
@@ -199,15 +199,15 @@ namespace Garlatix.MeshMonitor.Tests
 		public void WirelessModeComesFromTheRadioStandardAndWidth()
 		{
 			var device = new MeshDevice(Mac(1).ToMacAddressString());
-			device.WlanModuleInfo = Hal(1, LanderexDefines.IEEE80211ModeType.IEEE80211a | LanderexDefines.IEEE80211ModeType.IEEE80211n, LanderexDefines.ChannelWidhtType.HT40);
+			device.WlanModuleInfo = Hal(1, LanderexDefines.IEEE80211ModeType.IEEE80211a | LanderexDefines.IEEE80211ModeType.IEEE80211n, LanderexDefines.ChannelWidthType.HT40);
 			Assert.Equal(DeviceWirelessMode.NA_HT40, device.WirelessMode);
 			Assert.Equal("02:1A:00:00:00:01", device.WlanAddress);
 
-			device.WlanModuleInfo = Hal(1, LanderexDefines.IEEE80211ModeType.IEEE80211ac, LanderexDefines.ChannelWidhtType.HT20);
+			device.WlanModuleInfo = Hal(1, LanderexDefines.IEEE80211ModeType.IEEE80211ac, LanderexDefines.ChannelWidthType.HT20);
 			Assert.Equal(DeviceWirelessMode.AC_HT20, device.WirelessMode);
-			device.WlanModuleInfo = Hal(1, LanderexDefines.IEEE80211ModeType.IEEE80211b, LanderexDefines.ChannelWidhtType.Legacy);
+			device.WlanModuleInfo = Hal(1, LanderexDefines.IEEE80211ModeType.IEEE80211b, LanderexDefines.ChannelWidthType.Legacy);
 			Assert.Equal(DeviceWirelessMode.Legacy, device.WirelessMode);
-			device.WlanModuleInfo = Hal(1, LanderexDefines.IEEE80211ModeType.Unknwon, LanderexDefines.ChannelWidhtType.Legacy);
+			device.WlanModuleInfo = Hal(1, LanderexDefines.IEEE80211ModeType.Unknown, LanderexDefines.ChannelWidthType.Legacy);
 			Assert.Equal(DeviceWirelessMode.Unknown, device.WirelessMode);
 		}
 
@@ -216,7 +216,7 @@ namespace Garlatix.MeshMonitor.Tests
 		{
 			var poll = new DateTime(2026, 12, 1, 10, 0, 0);
 			var device = new WdsDevice(Mac(20).ToMacAddressString());
-			var module = Hal(21, LanderexDefines.IEEE80211ModeType.IEEE80211a, LanderexDefines.ChannelWidhtType.HT20, poll);
+			var module = Hal(21, LanderexDefines.IEEE80211ModeType.IEEE80211a, LanderexDefines.ChannelWidthType.HT20, poll);
 			WirelessLanInfo Sta(DateTime time) { return new WirelessLanInfo(Vap(21, 7, LanderexDefines.WirelessModeType.Station), null, WirelessBand.Band5, time); }
 
 			WDSDeviceHistory History(WirelessModuleInfo m5, WirelessLanInfo sta5)

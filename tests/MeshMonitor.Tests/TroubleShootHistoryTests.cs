@@ -30,7 +30,7 @@ namespace Garlatix.MeshMonitor.Tests
 			var mesh = new WirelessLanInfo(new LanderexTagIfVapInfo(new LanderexTagsId(0x200301, 3), null, Wlan(last), LanderexDefines.WirelessModeType.Mesh),
 				new LanderexTagNetMeshInfo(new LanderexTagsId(0x30A201, 3), null, "mesh", false, false), WirelessBand.Band24, time);
 			var hal = new WirelessModuleInfo(new LanderexTagIfHalInfo(new LanderexTagsId(0x200201, 1), null, Wlan(last),
-				LanderexDefines.IEEE80211ModeType.IEEE80211g, LanderexDefines.ChannelWidhtType.Legacy), WirelessBand.Band24, time);
+				LanderexDefines.IEEE80211ModeType.IEEE80211g, LanderexDefines.ChannelWidthType.Legacy), WirelessBand.Band24, time);
 			var connect = new LanderexTagNetMeshConnect(new LanderexTagsId(0x30A202, 3), null,
 				peers.Select(p => new LanderexMeshConnection(Wlan(p), -50, 100, false, null, null, null, null)).ToList());
 			return new MeshReading(Info(last, LanderexDefines.SpecialFunction.Mesh, time), mesh, connect,
