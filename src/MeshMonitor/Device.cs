@@ -548,8 +548,8 @@ namespace Garlatix.MeshMonitor
                         LanderexDefines.ChannelWidthType width = _wlanModuleInfo.HalInfo.ChannelWidth;
 
                         // A mode of 0 is Unknown. After that, ac is tested first. Then a, which
-                        // becomes NAN when n is also set. Then n alone, as NG. Anything else is
-                        // Legacy. For example, a|n at HT20 gives NAN_20.
+                        // becomes NA when n is also set. Then n alone, as NGB. Anything else is
+                        // Legacy. For example, a|n at HT20 gives NA_HT20.
                         if (mode == LanderexDefines.IEEE80211ModeType.Unknown)
                         {
                             WirelessMode = DeviceWirelessMode.Unknown;
@@ -557,13 +557,13 @@ namespace Garlatix.MeshMonitor
                         else if (mode.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211ac))
                         {
                             // Any width other than HT20 maps to the 40 variant.
-                            WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.EightOlderA_AC_20 : DeviceWirelessMode.EightOlderA_AC_40;
+                            WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.AC_HT20 : DeviceWirelessMode.AC_HT40;
                         }
                         else if (mode.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211a))
                         {
                             if (mode.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211n))
                             {
-                                WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.NAN_20 : DeviceWirelessMode.NAN_40;
+                                WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.NA_HT20 : DeviceWirelessMode.NA_HT40;
                             }
                             else
                             {
@@ -572,7 +572,7 @@ namespace Garlatix.MeshMonitor
                         }
                         else if (mode.HasFlag(LanderexDefines.IEEE80211ModeType.IEEE80211n))
                         {
-                            WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.NG_20 : DeviceWirelessMode.NG_40;
+                            WirelessMode = width == LanderexDefines.ChannelWidthType.HT20 ? DeviceWirelessMode.NGB_HT20 : DeviceWirelessMode.NGB_HT40;
                         }
                         else
                         {

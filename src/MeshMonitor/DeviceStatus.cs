@@ -58,13 +58,6 @@ namespace Garlatix.MeshMonitor
         AC_HT40,
         AC_HT80,
         AC_HT160,
-        // The names the device model uses for the same modes.
-        NG_20 = NGB_HT20,
-        NG_40 = NGB_HT40,
-        NAN_20 = NA_HT20,
-        NAN_40 = NA_HT40,
-        EightOlderA_AC_20 = AC_HT20,
-        EightOlderA_AC_40 = AC_HT40,
     }
 
     /// <summary>
