@@ -210,7 +210,7 @@ namespace Garlatix.MeshMonitor
             var info = e.Reading.Info;
             var device = GetOrCreateDevice(info.EthernetAddress.ToMacAddressString(), e.Reading is AmcMeshReading, info.InfoMac?.HostName);
             FillDevice(device, e.Reading);
-            device.IsRegisterd = true;
+            device.IsRegistered = true;
             if (device.RetainCount > 0)
             {
                 if (device is MeshDevice && device.MeshTagsIfIndex != 0)
@@ -421,7 +421,7 @@ namespace Garlatix.MeshMonitor
         /// <summary>
         /// マップの画像を変える (履歴に新しい画像を追加する)
         /// </summary>
-        public bool ResetMapInfoPah(string newPath, MapInfo map)
+        public bool ResetMapInfoPath(string newPath, MapInfo map)
         {
             ReplaceImage(map, map.FilePath, newPath);
             return MapDataManager.Instance.UpdateMapImage(map);

@@ -87,18 +87,18 @@ namespace Garlatix.MeshMonitor
         /// <summary>
         /// DeviceList で表示済みの機器かどうか
         /// </summary>
-        public bool IsRegisterd
+        public bool IsRegistered
         {
             get
             {
-                return _registerd;
+                return _registered;
             }
             // Raises no PropertyChanged, unlike the other setters.
             set
             {
-                if (_registerd != value)
+                if (_registered != value)
                 {
-                    _registerd = value;
+                    _registered = value;
                 }
             }
         }
@@ -302,7 +302,7 @@ namespace Garlatix.MeshMonitor
             }
         }
 
-        private bool _registerd;
+        private bool _registered;
 
         /// <summary>
         /// MeshConnect (0) means neither band is connected.

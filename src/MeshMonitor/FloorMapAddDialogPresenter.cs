@@ -127,7 +127,7 @@ namespace Garlatix.MeshMonitor
 
                     if(string.IsNullOrEmpty(_viewModel.MapPath) == false)
                     {
-                        manager.ResetMapInfoPah(_viewModel.MapPath, targetInfo);
+                        manager.ResetMapInfoPath(_viewModel.MapPath, targetInfo);
                     }else
                     {
                         // With no new path, the map info is still updated, for example after a

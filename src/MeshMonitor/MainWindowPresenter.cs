@@ -830,7 +830,7 @@ namespace Garlatix.MeshMonitor
 					{
 						foreach (Device item in _manager.DeviceList.Values.ToList())
 						{
-							if (item.RetainCount > 0 && item.IsRegisterd)
+							if (item.RetainCount > 0 && item.IsRegistered)
 							{
 								// Mesh devices are registered only when they have a non-zero
 								// MeshTagsIfIndex. WDS devices always use 255 (byte.MaxValue) as
@@ -956,7 +956,7 @@ namespace Garlatix.MeshMonitor
 			}
 			foreach (Device item in _manager.DeviceList.Values.ToList())
 			{
-				if (item.RetainCount > 0 && item.IsRegisterd)
+				if (item.RetainCount > 0 && item.IsRegistered)
 				{
 					if (item is MeshDevice && item.MeshTagsIfIndex != 0 && !_manager.RegistMeshRequest(item.EthernetAddressBytes, item.MeshTagsIfIndex))
 					{

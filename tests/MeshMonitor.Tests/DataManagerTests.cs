@@ -82,7 +82,7 @@ namespace Garlatix.MeshMonitor.Tests
 
 			var mesh = Assert.IsType<MeshDevice>(manager.DeviceList[MeshAddress]);
 			Assert.Equal(DeviceStatus.DeviceFound, mesh.DeviceStatus);
-			Assert.True(mesh.IsRegisterd);
+			Assert.True(mesh.IsRegistered);
 			Assert.Equal("mesh-1", mesh.HostName);
 			Assert.Equal("192.168.0.5", mesh.IpAddress);
 			Assert.Equal(DeviceModeType.MeshAccessPoint, mesh.Type);
@@ -258,7 +258,7 @@ namespace Garlatix.MeshMonitor.Tests
 			Assert.True(MapDataManager.Instance.UpdateMapInfo(map));
 			var image = Path.Combine(TestEnvironment.AppData, "other.png");
 			File.WriteAllBytes(image, new byte[] { 4, 5, 6 });
-			Assert.True(manager.ResetMapInfoPah(image, map));
+			Assert.True(manager.ResetMapInfoPath(image, map));
 			Assert.NotEqual(firstImage, map.MapImageId);
 
 			Assert.Equal(3, MapDataManager.Instance.GetHistories(map).Count);
