@@ -90,22 +90,22 @@ namespace Garlatix.MeshMonitor
 
         private void RootGrid_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            _viewModel._MouseMove?.Invoke(sender, e);
+            _viewModel.MouseMove?.Invoke(sender, e);
         }
 
         private void RootGrid_PreviewTouchMove(object sender, TouchEventArgs e)
         {
-            _viewModel._TouchMove?.Invoke(sender, e);
+            _viewModel.TouchMove?.Invoke(sender, e);
         }
 
         private void RootGrid_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            _viewModel._MouseLeftButtonUp?.Invoke(sender, e);
+            _viewModel.MouseLeftButtonUp?.Invoke(sender, e);
         }
 
         private void RootGrid_PreviewTouchUp(object sender, TouchEventArgs e)
         {
-            _viewModel._TouchUp?.Invoke(sender, e);
+            _viewModel.TouchUp?.Invoke(sender, e);
         }
 
         private void MapView_FilterChangeRequest(object sender, RoutedEventArgs e)

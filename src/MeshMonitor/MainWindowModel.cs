@@ -69,7 +69,7 @@ namespace Garlatix.MeshMonitor
 
 		#region Event members
 
-		public ICommand MAPContextClicked { get; set; }
+		public ICommand MapContextClicked { get; set; }
 		public ICommand NodeContextClicked { get; set; }
 		public ICommand DeviceContextMenuCommand { get; set; }
 		public EventHandler<EventArgs> CanvasScaleChanged { get; set; }
@@ -128,10 +128,10 @@ namespace Garlatix.MeshMonitor
 
 		public EventHandler<EventArgs> FloorMapClicked { get; set; }
 		public EventHandler<EventArgs> FilterModeChanged { get; set; }
-		public MouseEventHandler _MouseMove { get; set; }
-		public EventHandler<TouchEventArgs> _TouchMove { get; set; }
-		public MouseButtonEventHandler _MouseLeftButtonUp { get; set; }
-		public EventHandler<TouchEventArgs> _TouchUp { get; set; }
+		public MouseEventHandler MouseMove { get; set; }
+		public EventHandler<TouchEventArgs> TouchMove { get; set; }
+		public MouseButtonEventHandler MouseLeftButtonUp { get; set; }
+		public EventHandler<TouchEventArgs> TouchUp { get; set; }
 		public EventHandler<CustomSliderValueChangedEventArgs> MapScaleChanged { get; set; }
 		public EventHandler MapScaleFitModeChanged { get; set; }
 
@@ -484,7 +484,7 @@ namespace Garlatix.MeshMonitor
 		/// <summary>
 		/// 検索結果 エクスパンダーが開いているかのフラグ
 		/// </summary>
-		public bool IsSearhedListEnabled
+		public bool IsSearchedListEnabled
 		{
 			get
 			{

@@ -38,9 +38,9 @@ namespace Garlatix.MeshMonitor
 
 		private const int MaxDeviceNum = 32;
 
-		private const int WatherInterval = 100;
+		private const int WatcherInterval = 100;
 
-		private const int WatherWorkTime = 1000;
+		private const int WatcherWorkTime = 1000;
 
 		private const double TreeViewItemHeight = 22.0;
 
@@ -104,7 +104,7 @@ namespace Garlatix.MeshMonitor
 		private void InitializeViewModel()
 		{
 			_viewModel = new MainWindowModel();
-			_viewModel.MAPContextClicked = new RelayCommand(OnTreeMapContextClicked, CanTreeMapContextClick);
+			_viewModel.MapContextClicked = new RelayCommand(OnTreeMapContextClicked, CanTreeMapContextClick);
 			_viewModel.NodeContextClicked = new RelayCommand(OnTreeNodeContextClicked, CanTreeNodeContextClick);
 			_viewModel.DeviceContextMenuCommand = new RelayCommand(OnDeviceContextMenuClick, CanDeviceContextMenuClick);
 			_viewModel.TreeMapContextClicked = new RelayCommand(OnTreeMapContextClicked, CanTreeMapContextClick);
@@ -120,14 +120,14 @@ namespace Garlatix.MeshMonitor
 			_viewModel.DeviceListRowClicked += OnDeviceListRowClicked;
 			_viewModel.FloorMapClicked += OnFloorMapClicked;
 			_viewModel.ViewerCloseButtonClicked = new RelayCommand(OnViewerCloseButtonClicked);
-			_viewModel._MouseMove += OnPreviewMouseMove;
-			_viewModel._TouchMove += OnPreviewMouseMove;
-			_viewModel._MouseLeftButtonUp += OnMouseLeftButtonUp;
-			_viewModel._TouchUp += OnMouseLeftButtonUp;
+			_viewModel.MouseMove += OnPreviewMouseMove;
+			_viewModel.TouchMove += OnPreviewMouseMove;
+			_viewModel.MouseLeftButtonUp += OnMouseLeftButtonUp;
+			_viewModel.TouchUp += OnMouseLeftButtonUp;
 			_viewModel.LoopDetectedEvent += OnLoopDetected;
 			_viewModel.FilterChangeRequest += OnFilterChangeRequest;
 			_viewModel.IsRssiEnabled = ProgramSettings.MainWindowShowRssi;
-			_viewModel.IsSearhedListEnabled = ProgramSettings.MainWindowShowList;
+			_viewModel.IsSearchedListEnabled = ProgramSettings.MainWindowShowList;
 			_viewModel.IsDevicePropertyEnabled = ProgramSettings.MainWindowShowProperty;
 			_viewModel.MaskSetting = new MaskSetting(ProgramSettings.OptionUseBrightness, ProgramSettings.OptionBrightness);
 			_viewModel.ShowColorBar = ProgramSettings.OptionShowColorBar;
@@ -222,7 +222,7 @@ namespace Garlatix.MeshMonitor
 			ProgramSettings.MainWindowWidth = _window.Width;
 			ProgramSettings.MainWindowHeight = _window.Height;
 			ProgramSettings.MainWindowShowRssi = _viewModel.IsRssiEnabled;
-			ProgramSettings.MainWindowShowList = _viewModel.IsSearhedListEnabled;
+			ProgramSettings.MainWindowShowList = _viewModel.IsSearchedListEnabled;
 			ProgramSettings.MainWindowShowProperty = _viewModel.IsDevicePropertyEnabled;
 			ProgramSettings.MainWindowDeviceInfoWidth = _viewModel.DevicePropertyWidth.Value;
 			ProgramSettings.MainWindowDeviceInfoHeight = _viewModel.DevicePropertyHeight.Value;
@@ -266,7 +266,7 @@ namespace Garlatix.MeshMonitor
 						{
 							break;
 						}
-						if (elapsed >= WatherWorkTime)
+						if (elapsed >= WatcherWorkTime)
 						{
 							elapsed = 0;
 							// Redraw is skipped while a route filter change is in progress, so the
@@ -281,8 +281,8 @@ namespace Garlatix.MeshMonitor
 								_viewModel.UpdateLines();
 							}
 						}
-						Thread.Sleep(WatherInterval);
-						elapsed += WatherInterval;
+						Thread.Sleep(WatcherInterval);
+						elapsed += WatcherInterval;
 					}
 					_isWatcherWorking = false;
 				});
@@ -2368,7 +2368,7 @@ namespace Garlatix.MeshMonitor
 			switch (param?.ToString())
 			{
 			case "SearchedList":
-				_viewModel.IsSearhedListEnabled = false;
+				_viewModel.IsSearchedListEnabled = false;
 				break;
 			case "DeviceInfo":
 				_viewModel.IsDevicePropertyEnabled = false;
